@@ -1,0 +1,11 @@
+namespace dorraVan.Containers {
+    public static class MappingList {
+        /// <summary>
+        /// Shared by all callers. ResetSnapThreshold brings it back to 100.
+        /// </summary>
+        static int snap_threshold = 100;
+        public static void ResetSnapThreshold() {
+            snap_threshold = 100;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace tOposCore.Solver
+{
+    /// <summary>
+    /// Selects the stiffness solver variant.
+    /// </summary>
+    public enum SolverType
+    {
+        Auto,
+        MatrixFree,
+        PreAssembly
+    }
+}

@@ -1,0 +1,12 @@
+namespace tOposCore.Utilities
+{
+    /// <summary>
+    /// Units for reported memory sizes.
+    /// </summary>
+    public enum MemoryUnits
+    {
+        B,
+        kB,
+        MB
+    }
+}
