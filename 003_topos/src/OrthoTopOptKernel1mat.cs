@@ -503,8 +503,8 @@ public class OrthoTopOptKernel1mat
             // Nodes are numbered column by column: node = x * ny + y, dof = 2 * node, plus 1 for
             // the y component. With ny = 3, node (2,1) is 7, giving dofs 14 and 15. Repeated
             // entries for the same node add up.
-            int f = 2 * ((int)forces[i].x * (ny) + (int)forces[i].y);
-            int f1 = 2 * ((int)forces[i].x * (ny) + (int)forces[i].y) + 1;
+            int f = 2 * ((int)Math.Round(forces[i].x) * (ny) + (int)Math.Round(forces[i].y));
+            int f1 = 2 * ((int)Math.Round(forces[i].x) * (ny) + (int)Math.Round(forces[i].y)) + 1;
             // force indices of external forces based on node and direction storage bins
             F[f] += forces[i].z;
             F[f1] += forces[i].w;
@@ -520,7 +520,7 @@ public class OrthoTopOptKernel1mat
         for (int i = 0; i < supports.Length; i++)
         {
             // z selects the constrained component: 0 for x, 1 for y.
-            int n = 2 * ((int)supports[i].x * (ny) + (int)supports[i].y) + (int)supports[i].z;
+            int n = 2 * ((int)Math.Round(supports[i].x) * (ny) + (int)Math.Round(supports[i].y)) + (int)supports[i].z;
             eDof[i] = n;
         }
 

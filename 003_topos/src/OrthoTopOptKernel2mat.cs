@@ -640,8 +640,8 @@ public class OrthoTopOptKernel2mat
         for (int i = 0; i < forces.Length; i++)
         {
             // Node no. to reduced matrix no.
-            int dummy1 = 2 * ((int)forces[i].x * ny + (int)forces[i].y);
-            int dummy2 = 2 * ((int)forces[i].x * ny + (int)forces[i].y) + 1;
+            int dummy1 = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y));
+            int dummy2 = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y)) + 1;
             F[dummy1] += forces[i].z;
             F[dummy2] += forces[i].w;
             tmp[dummy1] += forces[i].z;
@@ -654,7 +654,7 @@ public class OrthoTopOptKernel2mat
         for (int i = 0; i < supports.Length; i++)
         {
             //Derive reduced force matrix no. and add support index
-            int dummy = 2 * ((int)supports[i].x * ny + (int)supports[i].y) + (int)supports[i].z;
+            int dummy = 2 * ((int)Math.Round(supports[i].x) * ny + (int)Math.Round(supports[i].y)) + (int)supports[i].z;
             sup[i] = dummy;
         }
 

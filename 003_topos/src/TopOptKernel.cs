@@ -303,7 +303,7 @@ public class TopOptKernel
 					else if (passive[i] == 1)
 						rhonew[i] = Emax;
 
-					g = g + rhonew[i] * (1 - passive[i]);
+					g = g + rhonew[i] * (passive[i] == 0 ? 1 : 0);
 				}
 				// g = 0 means the active cells average volfrac. This final g is the reported
 				// constraint.
@@ -408,8 +408,8 @@ public class TopOptKernel
 			{
 				// Nodes are numbered column*ny + row, with two DOFs per node, x first. Forces at
 				// the same node add up.
-				int xDof = 2 * ((int)forces[i].x * ny + (int)forces[i].y);
-				int yDof = 2 * ((int)forces[i].x * ny + (int)forces[i].y) + 1;
+				int xDof = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y));
+				int yDof = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y)) + 1;
 				F[xDof] += forces[i].z;
 				F[yDof] += forces[i].w;
 			}
@@ -417,7 +417,7 @@ public class TopOptKernel
 			int[] globFix = new int[supports.Length];
 			for (int i = 0; i < supports.Length; i++)
 			{
-				int indexBC = 2 * ((int)supports[i].x * ny + (int)supports[i].y) + (int)supports[i].z;
+				int indexBC = 2 * ((int)Math.Round(supports[i].x) * ny + (int)Math.Round(supports[i].y)) + (int)supports[i].z;
 				globFix[i] = indexBC;
 			}
 

@@ -45,6 +45,7 @@ namespace GrasshopperHost
                 }
             }
             Document.NewSolution(false);
+            GH_PreviewArgs.RedrawViewports(Document);
             Print();
             return Document;
         }
@@ -155,7 +156,9 @@ namespace GrasshopperHost
             using (var menu = new ContextMenuStrip())
             {
                 ((GH_DocumentObject)obj).AppendMenuItems(menu);
-                var item = All(menu.Items).FirstOrDefault(i => i.Text?.Trim() == text)
+                // "Heading > Item" takes the first item of that text after the heading, for menus that repeat a text under several headings.
+                int split = text.IndexOf(" > ");
+                var item = All(menu.Items).SkipWhile(i => split >= 0 && i.Text?.Trim() != text.Substring(0, split)).FirstOrDefault(i => i.Text?.Trim() == (split >= 0 ? text.Substring(split + 3) : text))
                     ?? throw new DefinitionException($"line {m_lineNumber}: {obj.NickName} has no menu item '{text}' (has: {string.Join(", ", All(menu.Items).Select(i => i.Text))})");
                 item.PerformClick();
             }
@@ -231,6 +234,7 @@ namespace GrasshopperHost
                 case "rect":
                     return new PolylineCurve(new[] { new Point3d(v[0], v[1], 0), new Point3d(v[2], v[1], 0), new Point3d(v[2], v[3], 0), new Point3d(v[0], v[3], 0), new Point3d(v[0], v[1], 0) });
                 case "box": return BoxMesh(new Point3d(v[0], v[1], v[2]), new Point3d(v[3], v[4], v[5]));
+                case "quad": var quad = new Mesh(); Points(v, 4).ForEach(p => quad.Vertices.Add(p)); quad.Faces.AddFace(0, 1, 2, 3); return quad;
                 default: throw new FormatException($"unknown literal '{token}'");
             }
         }

@@ -73,7 +73,8 @@ namespace Grasshopper.Kernel
         public override void ClearData()
         {
             base.ClearData();
-            foreach (var p in Params.Input.Concat(Params.Output)) p.ClearData();
+            // Called from SolveInstance it clears the outputs only: the inputs hold this solution's data.
+            foreach (var p in Phase == GH_SolutionPhase.Computing ? Params.Output : Params.Input.Concat(Params.Output)) p.ClearData();
         }
 
         public override void CollectData()

@@ -184,6 +184,7 @@ namespace Rhino.Geometry
         }
         public void Union(Point3d p)
         {
+            if (!IsValid) { Min = p; Max = p; return; }
             Min = new Point3d(Math.Min(Min.X, p.X), Math.Min(Min.Y, p.Y), Math.Min(Min.Z, p.Z));
             Max = new Point3d(Math.Max(Max.X, p.X), Math.Max(Max.Y, p.Y), Math.Max(Max.Z, p.Z));
         }
