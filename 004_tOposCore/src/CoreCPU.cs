@@ -4,7 +4,7 @@ using System.Linq;
 using tOposCore.Model;
 using tOposCore.Model.VoxelGrid;
 using tOposCore.Solver;
-using tOposCore.Solver.Parallelizer;
+using Parameters = tOposCore.Model.Parameters;
 using System.Threading.Tasks;
 
 namespace tOposCore

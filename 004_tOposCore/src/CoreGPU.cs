@@ -931,7 +931,7 @@ namespace tOposCore
             setLinearGridSize(stressElementCenter, model.Elements.Count);
 
             stressElementCenter.Run(stress.DevicePointer, model.Nodes.d_Deflection.DevicePointer, model.Elements.Geometry.d_NodeIdPerElement.DevicePointer,
-                model.Elements.d_Density.DevicePointer, model.Elements.Count);
+                model.Elements.Count);
 
             // The cast copies to the host before the device buffer is released.
             var ret = (float[])stress;

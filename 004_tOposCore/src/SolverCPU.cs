@@ -189,9 +189,8 @@ namespace tOposCore
                     }
                     else
                     {
-                        // With no previous guess, the load vector is used as x0. The deflection
-                        // array is not reset here, so it is assumed to hold x0's counterpart.
-                        CoreCPU.Sparse.DmvMatrixFree(model, r, Q, pExp);
+                        // With no previous guess, the deflection array (zero after a reset) is x0.
+                        CoreCPU.Sparse.DmvMatrixFree(model, model.Nodes.Deflection, Q, pExp);
                         stat.AddMatVec();
                         CoreCPU.Blas.Daxpy(-1.0, Q, r);
                         stat.AddAxpy();
@@ -270,7 +269,7 @@ namespace tOposCore
                     {
                         CoreCPU.Sparse.DcsrAssembler(model, K, pExp);
                         stat.AddAssembler();
-                        CoreCPU.Sparse.Dcsrmv(1.0, K, r, 0.0, Q);
+                        CoreCPU.Sparse.Dcsrmv(1.0, K, model.Nodes.Deflection, 0.0, Q);
                         stat.AddMatVec();
                         // r0 = b-Ax0
                         CoreCPU.Blas.Daxpy(-1.0, Q, r);

@@ -209,7 +209,8 @@ namespace tOposCore
                     }
                     else
                     {
-                        CoreGPU.SmvMatrixFreev2(CoreGPU.Sparse, model, r, Q, pExp);
+                        // With no previous guess, the deflection (zero after a reset) is x0.
+                        CoreGPU.SmvMatrixFreev2(CoreGPU.Sparse, model, model.Nodes.d_Deflection, Q, pExp);
                         stat.AddMatVec();
                         CoreGPU.Blas.Axpy(-1.0f, Q, 1, r, 1);
                         stat.AddAxpy();
@@ -295,9 +296,9 @@ namespace tOposCore
                     {
                         CoreGPU.CsrAssemblerV2(CoreGPU.Sparse, model, globalStiffnessMatrix, pExp);
                         stat.AddAssembler();
-                        // The sign is flipped compared with the CPU path: Q = -K r, so the
-                        // following axpy with +1 gives r = b - K b, the same start residual.
-                        CoreGPU.Sparse.Csrmv(cusparseOperation.NonTranspose, model.Nodes.Dofs, model.Nodes.Dofs, -1.0f, new CudaSparseMatrixDescriptor(), globalStiffnessMatrix.Val, globalStiffnessMatrix.RowPtr, globalStiffnessMatrix.ColInd, r, 0.0f, Q);
+                        // The sign is flipped compared with the CPU path: Q = -K x0, so the
+                        // following axpy with +1 gives r = b - K x0, the same start residual.
+                        CoreGPU.Sparse.Csrmv(cusparseOperation.NonTranspose, model.Nodes.Dofs, model.Nodes.Dofs, -1.0f, new CudaSparseMatrixDescriptor(), globalStiffnessMatrix.Val, globalStiffnessMatrix.RowPtr, globalStiffnessMatrix.ColInd, model.Nodes.d_Deflection, 0.0f, Q);
                         stat.AddMatVec();
                         CoreGPU.Blas.Axpy(1.0f, Q, 1, r, 1);
                         stat.AddAxpy();

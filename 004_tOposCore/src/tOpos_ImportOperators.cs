@@ -1,5 +1,3 @@
-using tOposCore.Filters;
-
 namespace tOposCore
 {
     /// <summary>

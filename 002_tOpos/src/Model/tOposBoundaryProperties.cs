@@ -97,7 +97,7 @@ namespace tOpos.Model
 
             if (VoidMesh.DataCount > 0)
             {
-                VoidMesh.FlattenData();
+                BP.AddVoidBoundary(VoidMesh.FlattenData().Select(m => m.Value).ToList());
                 somethingOut = true;
             }
 

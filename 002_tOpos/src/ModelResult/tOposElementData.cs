@@ -13,7 +13,6 @@ using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 
-using tOposCore.DataStructs;
 
 namespace tOpos.ModelResult
 {
@@ -63,7 +62,7 @@ namespace tOpos.ModelResult
         {
             DA.GetData(0, ref model);
 
-            DA.SetDataList(0, model.Location(tOposCore.Model.ModelSubtype.ELEMENT));
+            DA.SetDataList(0, model.Location(tOposCore.Model.ModelSubtype.Element));
             // The two checks below are exclusive, so output 1 is always set exactly once.
             if (asPhysicalDensity)
             {
@@ -72,7 +71,7 @@ namespace tOpos.ModelResult
 
             if (!asPhysicalDensity)
             {
-                DA.SetDataList(1, model.Density(tOposCore.Model.ModelSubtype.ELEMENT));
+                DA.SetDataList(1, model.Density(tOposCore.Model.ModelSubtype.Element));
             }
 
             DA.SetDataList(2, model.Compliance());

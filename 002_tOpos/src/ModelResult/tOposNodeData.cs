@@ -54,11 +54,11 @@ namespace tOpos.ModelResult
         {
             DA.GetData(0, ref model);
 
-            // All three outputs use ModelSubtype.NODE, so item i of each list describes the same
+            // All three outputs use ModelSubtype.Node, so item i of each list describes the same
             // node.
-            DA.SetDataList(0, model.Location(tOposCore.Model.ModelSubtype.NODE));
-            DA.SetDataList(1, model.Density(tOposCore.Model.ModelSubtype.NODE));
-            DA.SetDataList(2, model.Deflection(tOposCore.Model.ModelSubtype.NODE));
+            DA.SetDataList(0, model.Location(tOposCore.Model.ModelSubtype.Node));
+            DA.SetDataList(1, model.Density(tOposCore.Model.ModelSubtype.Node));
+            DA.SetDataList(2, model.Deflection(tOposCore.Model.ModelSubtype.Node));
         }
 
         protected override System.Drawing.Bitmap Icon

@@ -35,7 +35,7 @@ namespace tOpos.Optimus
         public tOposOptimus()
             : base("Optimus", "Optimus", "3D Topology Optimisation engine based on Bendsoe and Sigmund theorem using Optimality Criteria algorithm to update densities.", "tOpos", "Solvers")
         {
-            this.sType = SolverType.AUTO;
+            this.sType = SolverType.Auto;
             this.state = OptimusState.Created;
             this.reset = true;
             this.run = false;
@@ -216,7 +216,7 @@ namespace tOpos.Optimus
         /// </summary>
         private void MenuSmooth(Object Sender, EventArgs e)
         {
-            this.model.FilterDensities(tOposCore.FilteringType.Cone, 2f);
+            this.model.FilterDensities(tOposCore.FilteringType.Linear, 2f);
             this.model.CopyDataToHost(false, true, false);
             this.ExpireSolution(true);
         }
@@ -250,19 +250,19 @@ namespace tOpos.Optimus
         private void MenuAutoMode(Object Sender, EventArgs e)
         {
             this.state = OptimusState.Reseting;
-            this.sType = SolverType.AUTO;
+            this.sType = SolverType.Auto;
             this.ExpireSolution(true);
         }
         private void MenuPreAssembleMode(Object Sender, EventArgs e)
         {
             this.state = OptimusState.Reseting;
-            this.sType = SolverType.PREASSEMBLE;
+            this.sType = SolverType.PreAssembly;
             this.ExpireSolution(true);
         }
         private void MenuMatrixFreeMode(Object Sender, EventArgs e)
         {
             this.state = OptimusState.Reseting;
-            this.sType = SolverType.MATRIXFREE;
+            this.sType = SolverType.MatrixFree;
             this.ExpireSolution(true);
         }
 

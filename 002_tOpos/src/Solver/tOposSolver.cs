@@ -24,7 +24,7 @@ namespace tOpos.Solver
                 "Calculating model deflection based on acting Boundary Conditions",
                 "tOpos", "Solvers")
         {
-            solverType = SolverType.AUTO;
+            solverType = SolverType.Auto;
             sParam = new SolverParameters();
         }
 
@@ -79,19 +79,19 @@ namespace tOpos.Solver
 
         protected void MenuAutoMode(Object Sender, EventArgs e)
         {
-            solverType = SolverType.AUTO;
+            solverType = SolverType.Auto;
             this.ExpireSolution(true);
         }
 
         protected void MenuPreAssembleMode(Object Sender, EventArgs e)
         {
-            solverType = SolverType.PREASSEMBLE;
+            solverType = SolverType.PreAssembly;
             this.ExpireSolution(true);
         }
 
         protected void MenuMatrixFreeMode(Object Sender, EventArgs e)
         {
-            solverType = SolverType.MATRIXFREE;
+            solverType = SolverType.MatrixFree;
             this.ExpireSolution(true);
         }
 

@@ -58,8 +58,8 @@ namespace tOposCore.Model
         }
         /// <summary>
         /// Order matters: the grid must exist before CreateMaterial, because the element stiffness
-        /// matrix is sized from grid.ElementGrid.SizeDouble. Level starts at 0 and subclasses raise
-        /// it on each subdivision.
+        /// matrix is sized from grid.ElementGrid.HalfSize (Hex is for a cube of edge 2). Level
+        /// starts at 0 and subclasses raise it on each subdivision.
         /// </summary>
         public ModelBase(BoundaryDomain domain, BoundaryPropertiesBase properties, Resolution resolution)
         {
@@ -76,7 +76,7 @@ namespace tOposCore.Model
         /// </summary>
         public void CreateMaterial(double P, double Y)
         {
-            mat = new Material(P, Y); hex = new Parameters.Hex(Mat.Poisson, grid.ElementGrid.SizeDouble);
+            mat = new Material(P, Y); hex = new Parameters.Hex(Mat.Poisson, grid.ElementGrid.HalfSize);
         }
         public virtual void Dispose() { }
         public virtual void CopyDataToHost(bool deflection, bool densities, bool compliance) { }

@@ -30,7 +30,7 @@ namespace tOposCore.Model
             this.platform = ModelPlatform.CPU; this.status = ModelStatus.Initialised;
             // Both the base field and the typed field point to the same double-precision copy of
             // the properties.
-            boundaryProp = boundaryProperties = new BoundaryProperties<double>(properties);
+            boundaryProp = boundaryProperties = new BoundaryProperties<double>(properties.Densities, properties);
 
             // 1. Data creation (BC not included) + properties
             elements = new ElementsCPU(grid, boundaryProperties); Perf.AddEvent("Element Creation");
@@ -98,6 +98,7 @@ namespace tOposCore.Model
         {
             Perf.AddSeparator("Subdividing Model");
             double[] oldDensity = grid.Subdivide(elements, threshold); Perf.AddEvent("Creating new, denser Grid");
+            CreateMaterial(boundDomain.Poisson, boundDomain.Young);
             elements = new ElementsCPU(grid, boundaryProperties);
             elements.ApplyNewDensities(oldDensity);
             if (boundaryProperties != null && boundaryProperties.IsFixed)
@@ -108,6 +109,7 @@ namespace tOposCore.Model
             nodes = new NodesCPU(grid, elements); Perf.AddEvent("Nodes Data Creation");
             this.ApplyBoundaryConditions(this.bc);
             modelLevel++;
+            this.status = ModelStatus.Refined;
         }
         /// <summary>
         /// Same steps as above, but every new element gets one uniform density instead of the
@@ -117,6 +119,7 @@ namespace tOposCore.Model
         {
             Perf.AddSeparator("Subdividing Model");
             grid.Subdivide(elements, threshold); Perf.AddEvent("Creating new, denser Grid");
+            CreateMaterial(boundDomain.Poisson, boundDomain.Young);
             elements = new ElementsCPU(grid, boundaryProperties);
             elements.ApplyNewDensities(density);
             if (boundaryProperties != null && boundaryProperties.IsFixed)
@@ -127,6 +130,7 @@ namespace tOposCore.Model
             nodes = new NodesCPU(grid, elements); Perf.AddEvent("Nodes Data Creation");
             this.ApplyBoundaryConditions(this.bc);
             modelLevel++;
+            this.status = ModelStatus.Refined;
         }
         public override void FilterDensities(FilteringType filterType, float radius)
         {          

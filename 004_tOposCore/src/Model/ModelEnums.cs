@@ -14,7 +14,9 @@ namespace tOposCore.Model
         AnalysingReady,
         Analysed,
         OptimisationReady,
-        Optimised
+        Optimised,
+        Refined,
+        Subdivided
     }
     public enum ModelPlatform
     {

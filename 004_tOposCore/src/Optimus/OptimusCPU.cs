@@ -25,7 +25,7 @@ namespace tOposCore.Optimus
         SparseMatrix<double> sensitivityFilterMatrix;
         /// <summary>
         /// Either matrix may be null: it is cleared when its filter type is None and is only built
-        /// once OptIter exceeds the start of the iteration range.
+        /// once OptIter reaches the start of the iteration range.
         /// </summary>
         SparseMatrix<double> densityFilterMatrix;
 
@@ -74,10 +74,8 @@ namespace tOposCore.Optimus
                 this.model.Perf.Memory.DensityFilterMemory = 0;
                 return;
             }
-            // Before the range start no matrix is built; with the default start of 0 and OptIter
-            // reset to 0 in Setup, this test fails and the matrix stays null until a later update
-            // or a continuation rebuild.
-            if (this.OptIter > oParam.IterationRange.T0)
+            // Before the range start no matrix is built; from it on, Setup included, it is.
+            if (this.OptIter >= oParam.IterationRange.T0)
             {
                 // Compared against the parameters still in use, so this must run before
                 // base.UpdateParameters replaces them.
@@ -99,7 +97,7 @@ namespace tOposCore.Optimus
                 this.model.Perf.Memory.SensitivityFilterMemory = 0;
                 return;
             }
-            if (this.OptIter > oParam.IterationRange.T0)
+            if (this.OptIter >= oParam.IterationRange.T0)
             {
                 if (sensitivityFilterMatrix == null || this.parameters.SensitivityFilterRadiusRange != oParam.SensitivityFilterRadiusRange)
                 {
@@ -355,13 +353,12 @@ namespace tOposCore.Optimus
                     // Filtering.
                     if (densFilterTyp != FilteringType.None)
                     {
-                        // Filtered densities are written into PhysicalDensity, then the copy below
-                        // overwrites them with the unfiltered candidates.
+                        // Filtered densities are written into PhysicalDensity.
                         CoreCPU.Filter.Weighted(densFilterTyp, model, model.Elements.PhysicalDensity, NewDens, relationMatrix, filterRadius);
                     }
-
                     // Compute candidate dens.
-                    NewDens.CopyTo(model.Elements.PhysicalDensity, 0);
+                    else
+                        NewDens.CopyTo(model.Elements.PhysicalDensity, 0);
 
                     // Total material is compared with the target assuming every element has the
                     // same volume; too much material raises the lower bound so the multiplier

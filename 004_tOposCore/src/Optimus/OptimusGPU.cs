@@ -86,9 +86,8 @@ namespace tOposCore.Optimus
                 this.model.Perf.Memory.DensityFilterMemory = 0;
                 return;
             }
-            // Unlike the sensitivity check below, the density matrix is only built while OptIter
-            // is below the range start.
-            if (this.OptIter < oParam.IterationRange.T0)
+            // Built from the range start onward, as the sensitivity matrix below.
+            if (this.OptIter >= oParam.IterationRange.T0)
             {
                 if (densityFilterMatrix == null || densityFilterMatrix.IsDisposed)
                 {

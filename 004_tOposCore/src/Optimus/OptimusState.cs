@@ -5,9 +5,10 @@ namespace tOposCore.Optimus
     /// </summary>
     public enum OptimusState
     {
-        FirstUse,
-        Initialised,
-        Reset,
+        Created,
+        Initiating,
+        Reseting,
+        Ready,
         Running,
         Stopped,
         ModeSwitching

@@ -253,7 +253,7 @@ namespace tOposCore.Utilities
           return memorySize;
         case MemoryUnits.kB:
           return memorySize/1024.0;
-        case MemoryUnits.MB:
+        case MemoryUnits.megabytes:
           return memorySize/(1024.0*1024);
         default:
           return 0.0;

@@ -7,6 +7,6 @@ namespace tOposCore.Utilities
     {
         B,
         kB,
-        MB
+        megabytes
     }
 }

@@ -2,7 +2,6 @@ using Rhino.Geometry;
 using tOposCore.Model.VoxelGrid;
 using tOposCore.Model.Parameters;
 using System.Threading.Tasks;
-using tOposCore.Model.Physics;
 using Rhino;
 
 namespace tOposCore.Model.Data
@@ -108,6 +107,7 @@ namespace tOposCore.Model.Data
                 var bigId = i + Geometry.ActiveCount;
                 var coord = Geometry.GetCoordinates(bigId, VoxelId.Local);
                 int count = 0;
+                BoundaryDeflection[3 * i] = BoundaryDeflection[3 * i + 1] = BoundaryDeflection[3 * i + 2] = 0;
 
                 for (int x = -1; x <= 1; x++)
                 {
@@ -124,8 +124,7 @@ namespace tOposCore.Model.Data
                                 {
                                     int localId = Geometry.GetLocalId(globalId);
 
-                                    // Adds onto existing values, so BoundaryDeflection must be
-                                    // zero beforehand for the mean to be right.
+                                    // Sums from the zero set above, for the mean.
                                     BoundaryDeflection[3 * i] += Deflection[3 * localId];
                                     BoundaryDeflection[3 * i + 1] += Deflection[3 * localId + 1];
                                     BoundaryDeflection[3 * i + 2] += Deflection[3 * localId + 2];
@@ -135,7 +134,7 @@ namespace tOposCore.Model.Data
                         }
                     }
                 }
-                // With no active neighbour the entry keeps whatever it held.
+                // With no active neighbour the entry stays zero.
                 if (count != 0)
                 {
                     BoundaryDeflection[3 * i] /= count;

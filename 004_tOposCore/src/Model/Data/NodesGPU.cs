@@ -94,12 +94,12 @@ namespace tOposCore.Model.Data
         }
         /// <summary>
         /// Each boundary node gets the mean deflection of the active nodes in its 3x3x3
-        /// neighbourhood, itself included; with none active it keeps its earlier value.
+        /// neighbourhood, itself included; with none active it gets zero.
         /// </summary>
         public void ComputeBoundaryNodeDeflection()
         {
-            // The running sums start from what BoundaryDeflection already holds and are never
-            // cleared here, so repeated calls build on earlier results.
+            // The running sums start from zero on every call.
+            BoundaryDeflection = new float[3 * Geometry.BoundaryCount];
             Parallel.For(0, Geometry.BoundaryCount, b =>
             {
                 // Boundary nodes follow the active ones in local numbering, so boundary index b

@@ -4,7 +4,6 @@ using tOposCore.Model.Data;
 using Rhino.Geometry;
 using ManagedCuda;
 using System.Threading.Tasks;
-using tOposCore.Preference;
 using ManagedCuda.BasicTypes;
 using tOposCore.Model.Parameters;
 
