@@ -23,11 +23,18 @@ namespace Grasshopper
 
         public delegate void CanvasCreatedEventHandler(GH_Canvas canvas);
         public static event CanvasCreatedEventHandler CanvasCreated;
-        /// <summary>Makes the canvas the active one and tells the listeners, as the editor does when it creates a canvas.</summary>
+        /// <summary>
+        /// Makes the canvas the active one and tells the listeners, as the editor does when it creates a canvas. A listener
+        /// that throws is reported, and the others still hear of the canvas.
+        /// </summary>
         public static void OnCanvasCreated(GH_Canvas canvas)
         {
             ActiveCanvas = canvas;
-            CanvasCreated?.Invoke(canvas);
+            foreach (CanvasCreatedEventHandler handler in CanvasCreated?.GetInvocationList() ?? new Delegate[0])
+            {
+                try { handler(canvas); }
+                catch (Exception e) { Console.Error.WriteLine($"CanvasCreated handler {handler.Method.DeclaringType}.{handler.Method.Name} failed: {e}"); }
+            }
         }
 
         public static void RedrawCanvas() => ActiveCanvas?.Refresh();

@@ -70,7 +70,7 @@ namespace calviVel
                 EventDatabase.ResolveDatabase(components, EventDatabase.WriteSetter);
             }
 
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.LogoutMerchant);
+            base.Dispose(disposing);
         }
 
         #region Windows Form Designer generated code

@@ -70,7 +70,7 @@ namespace dorraVan
                 EventDatabase.ResolveDatabase(this.components, EventDatabase.WriteSetter);
             }
 
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.LogoutMerchant);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

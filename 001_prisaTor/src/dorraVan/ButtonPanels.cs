@@ -34,7 +34,7 @@ namespace dorraVan
                 // skip this.
                 EventDatabase.ResolveDatabase(components, EventDatabase.WriteSetter);
             }
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.PopError);
+            base.Dispose(disposing);
         }
 
         //NOTE: The following procedure is required by the Windows Form Designer

@@ -97,7 +97,7 @@ namespace dorraVan
             {
                 EventDatabase.ResolveDatabase(components, EventDatabase.WriteSetter);
             }
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.LogoutMerchant);
+            base.Dispose(disposing);
         }
 
         private void InitializeComponent()

@@ -604,7 +604,7 @@ namespace dorraVan
             // SelectedItem index into that order.
             Array.Sort(keys, sorted);
             // The reverse must follow the sort. Otherwise the list shows fastest first.
-            sorted = sorted.Reverse().ToArray();
+            sorted = Enumerable.Reverse(sorted).ToArray();
             foreach (IGH_ActiveObject obj in sorted)
             {
                 items.Add(new Profiler_Item(obj));

@@ -39,7 +39,7 @@ namespace dorraVan
         {
             if (disposing && (pageList != null))
                 EventDatabase.ResolveDatabase(pageList, EventDatabase.WriteSetter);
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.LogoutMerchant);
+            base.Dispose(disposing);
         }
 
         /// <summary>

@@ -198,7 +198,7 @@ namespace dorraVan
             }
 
             // The base disposal always runs, whatever the disposing flag is.
-            CallbackDatabase.ResolveDatabase(this, disposing, CallbackDatabase.LogoutMerchant);
+            base.Dispose(disposing);
         }
 
         private void CloneAuthentication()

@@ -105,6 +105,7 @@ namespace tOposCore.Model
              Perf.StartMeasuring();
              Perf.AddSeparator("Model Subdivision");
              float[] oldDensity = grid.Subdivide(elements, threshold);                                              Perf.AddEvent("New, denser grid creation");
+             CreateMaterial(boundDomain.Poisson, boundDomain.Young); CoreGPU.InitalizeSolverKernels(this);
              elements = new ElementsGPU(grid, boundaryProperties);
              elements.ApplyNewDensities(oldDensity);
              if (boundaryProperties != null && boundaryProperties.IsFixed)
@@ -115,6 +116,7 @@ namespace tOposCore.Model
              nodes = new NodesGPU(grid, elements);                                                   Perf.AddEvent("Nodes Data Creation");
              this.ApplyBoundaryConditions(this.bc);
              modelLevel++;
+             this.status = ModelStatus.Refined;
         }
         /// <summary>
         /// The grid is subdivided without carrying densities, and each new element gets the same
@@ -125,6 +127,7 @@ namespace tOposCore.Model
             Perf.StartMeasuring();
             Perf.AddSeparator("Model Subdivision");
             grid.SubdivideWoDens(elements, threshold);                                              Perf.AddEvent("New, denser grid creation");
+            CreateMaterial(boundDomain.Poisson, boundDomain.Young); CoreGPU.InitalizeSolverKernels(this);
             elements = new ElementsGPU(grid, boundaryProperties);
             elements.ApplyNewDensities(Convert.ToSingle(density));
             if (boundaryProperties != null && boundaryProperties.IsFixed)
@@ -135,6 +138,7 @@ namespace tOposCore.Model
             nodes = new NodesGPU(grid, elements);                                                   Perf.AddEvent("Nodes Data Creation");
              this.ApplyBoundaryConditions(this.bc);
              modelLevel++;
+             this.status = ModelStatus.Refined;
         }
 
         /// <summary>

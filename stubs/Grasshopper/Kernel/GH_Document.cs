@@ -18,9 +18,9 @@ namespace Grasshopper.Kernel
         bool m_solving, m_anotherPass;
         public const int MaxPasses = 100000;
 
-        public GH_Document() { DocumentID = Guid.NewGuid(); }
+        public GH_Document() { DocumentIdField = Guid.NewGuid(); }
 
-        public Guid DocumentID { get; }
+        public Guid DocumentID => DocumentIdField;
         public string FilePath { get; set; }
         public bool Enabled { get; set; } = true;
         public IGH_DocumentOwner Owner { get; set; }

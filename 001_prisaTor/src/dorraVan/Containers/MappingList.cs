@@ -7,5 +7,10 @@ namespace dorraVan.Containers {
         public static void ResetSnapThreshold() {
             snap_threshold = 100;
         }
+        /// <summary>
+        /// The obfuscator's hook run by static constructors; there is nothing to do.
+        /// </summary>
+        public static void kLjw4iIsCLsZtxc4lksN0j() {
+        }
     }
 }

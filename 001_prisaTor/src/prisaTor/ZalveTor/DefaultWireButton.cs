@@ -16,6 +16,14 @@ namespace prisaTor.ZalveTor
     {
         internal static DefaultWireButton IncludePrototype;
 
+        public DefaultWireButton()
+        {
+            FlushPrototype();
+            SelectTokenizer();
+            Load();
+            MouseDown += ReflectTokenizer;
+        }
+
         private void SelectTokenizer()
         {
             this.Text = (string)ConcatPrototype(798);

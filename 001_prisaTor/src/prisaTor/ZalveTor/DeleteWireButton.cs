@@ -41,8 +41,11 @@ namespace prisaTor.ZalveTor
             dorraVan.Containers.MappingList.kLjw4iIsCLsZtxc4lksN0j();
         }
 
-        DeleteWireButton()
+        public DeleteWireButton()
         {
+            RunTokenizer();
+            Load();
+            MouseDown += VisitTokenizer;
         }
         void Load()
         {

@@ -93,7 +93,7 @@ namespace prisaTor.ZalveTor
 		{
 			ReponseSetter.ResolveDatabase(this.m_canvas, ReponseSetter.CompareTag);
 			CompareAlgo(this.m_canvas, new GH_Canvas.CanvasPostPaintObjectsEventHandler(this.ViewList));
-			ReponseSetter.ResolveDatabase(this, ReponseSetter.VerifyTag);
+			base.Destroy();
 		}
 
 		/// <summary>
@@ -138,14 +138,14 @@ namespace prisaTor.ZalveTor
 		/// </summary>
 		public override GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e)
 		{
-			InterceptorSetter.ResolveDatabase(this, sender, e, InterceptorSetter.LogoutTag);
+			base.RespondToMouseMove(sender, e);
 			this.CollectList();
 			bool flag = ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ReflectProcess) == MouseButtons.Right;
 			if (flag)
 			{
 				if (!ManagerDatabase.ResolveDatabase(this, ManagerDatabase.InstantiateTag))
 				{
-					InterceptorSetter.ResolveDatabase(this, sender, e, InterceptorSetter.LogoutTag);
+					base.RespondToMouseMove(sender, e);
 				}
 				if (!this.m_active || this.m_preventUpdate)
 				{

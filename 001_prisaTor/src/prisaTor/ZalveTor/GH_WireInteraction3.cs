@@ -155,7 +155,7 @@ namespace prisaTor.ZalveTor
             // subscription.
             ReponseSetter.ResolveDatabase(m_canvas, ReponseSetter.CompareTag);
             m_canvas.CanvasPostPaintObjects -= new GH_Canvas.CanvasPostPaintObjectsEventHandler(Canvas_PostPaintObjects);
-            ReponseSetter.ResolveDatabase(this, ReponseSetter.CalcTag);
+            base.Destroy();
         }
 
         #endregion
@@ -206,7 +206,7 @@ namespace prisaTor.ZalveTor
         #region Event
         public override GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e)
         {
-            InterceptorSetter.ResolveDatabase(this, sender, e, InterceptorSetter.TestTag);
+            base.RespondToMouseMove(sender, e);
             // Re-evaluates the mode on every move, because modifier changes are also picked up
             // here and not only through the key events.
             UpdateWireMode();
@@ -216,7 +216,7 @@ namespace prisaTor.ZalveTor
             {
                 if (!ManagerDatabase.ResolveDatabase(this, ManagerDatabase.InstantiateTag))
                 {
-                    InterceptorSetter.ResolveDatabase(this, sender, e, InterceptorSetter.TestTag);
+                    base.RespondToMouseMove(sender, e);
                 }
                 if (!m_active)
                 {

@@ -18,6 +18,13 @@ namespace prisaTor.ZalveTor
     public class ReloadAssemblies : ToolStripButton
     {
         PluginNameGetForm _Adapter;
+        public ReloadAssemblies()
+        {
+            EnableTokenizer();
+            _Adapter = new PluginNameGetForm();
+            Load();
+            MouseDown += InterruptTokenizer;
+        }
         void EnableTokenizer()
         {
             DecoratorDatabase.ResolveDatabase(this, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(668), DecoratorDatabase.DeleteSetter);

@@ -17,6 +17,14 @@ namespace prisaTor.ZalveTor
 
 		private ManageGhuserDialog m_GhuserDialog;
 
+		public ManagePlugins()
+		{
+			PostDecorator();
+			InitializeButton();
+			Load();
+			StructDatabase.ResolveDatabase(this, new MouseEventHandler(OnButtonMouseDown), StructDatabase.CheckSetter);
+		}
+
 		private void InitializeButton()
 		{
 			DecoratorDatabase.ResolveDatabase(this, WrapperAdapterDeSerializer.VisitAuthentication(990), DecoratorDatabase.DeleteSetter);

@@ -98,8 +98,6 @@ namespace tOposCore.Model.Data
         /// </summary>
         public void ComputeBoundaryNodeDeflection()
         {
-            // The running sums start from zero on every call.
-            BoundaryDeflection = new float[3 * Geometry.BoundaryCount];
             Parallel.For(0, Geometry.BoundaryCount, b =>
             {
                 // Boundary nodes follow the active ones in local numbering, so boundary index b
@@ -107,6 +105,8 @@ namespace tOposCore.Model.Data
                 int id = b + Geometry.ActiveCount;
                 Vector3i coordinates = Geometry.GetCoordinates(id,VoxelId.Local);
                 int counter = 0;
+                // The running sums start from zero on every call.
+                BoundaryDeflection[3 * b] = BoundaryDeflection[3 * b + 1] = BoundaryDeflection[3 * b + 2] = 0;
                 for (int k = -1; k <= 1; k++)
                 {
                     for (int j = -1; j <= 1; j++)

@@ -1,0 +1,15 @@
+namespace dorraVan.Items
+{
+    /// <summary>
+    /// The obfuscator's hook at the start of instance constructors.
+    /// </summary>
+    internal static class PrinterWriterItem
+    {
+        /// <summary>
+        /// There is nothing to do per instance.
+        /// </summary>
+        internal static void CloneCallback()
+        {
+        }
+    }
+}
