@@ -70,9 +70,8 @@ namespace tOpos
                 if (reset) Reset();
 
                 DA.SetDataList(0, CoreGPU.Perf.PrintAll());
-                // The free size is cast to uint, so values of 4 GB or more wrap before conversion.
                 // Rounded to 2 decimals, for example 1536.257 MB gives 1536.26.
-                DA.SetData(1, Math.Round(MemoryManager.MemoryUnitConverter((uint)CoreGPU.Ctx.GetFreeDeviceMemorySize(), units), 2));
+                DA.SetData(1, Math.Round(MemoryManager.MemoryUnitConverter((ulong)CoreGPU.Ctx.GetFreeDeviceMemorySize(), units), 2));
 
                 GH_Structure<GH_String> charTree = new GH_Structure<GH_String>();
                 List<string[]> descriptors = CoreGPU.GenerateAllKernelStatisticData();

@@ -192,7 +192,7 @@ namespace tOposCore.Utilities
       return memoryUnitConverter(getFreeMemory(), units);
     }
 
-    protected abstract uint getFreeMemory();
+    protected abstract ulong getFreeMemory();
 
     /// <summary>
     /// Filter lines appear only when nonzero, so the report length varies. The heading says GPU
@@ -236,7 +236,7 @@ namespace tOposCore.Utilities
       return output;
     }
 
-    public static double MemoryUnitConverter(uint memorySize, MemoryUnits units)
+    public static double MemoryUnitConverter(ulong memorySize, MemoryUnits units)
     {
       return memoryUnitConverter(memorySize, units);
     }
@@ -245,7 +245,7 @@ namespace tOposCore.Utilities
     /// Units are binary, so 1 kB = 1024 B and 1 MB = 1048576 B. An unlisted unit returns 0 rather
     /// than throwing.
     /// </summary>
-    protected static double memoryUnitConverter(uint memorySize, MemoryUnits units)
+    protected static double memoryUnitConverter(ulong memorySize, MemoryUnits units)
     {
       switch ( units )
       {
@@ -311,11 +311,9 @@ namespace tOposCore.Utilities
       throw new InvalidOperationException("Not enough RAM memory for Solving system");
     }
 
-    protected override uint getFreeMemory()
+    protected override ulong getFreeMemory()
     {
-      // AvailablePhysicalMemory is ulong. The cast keeps only the low 32 bits, so above 4 GB free
-      // the value wraps and may look small.
-      return (uint) info.AvailablePhysicalMemory; //ulong -> uint (B) 32bit & 64 Bit
+      return info.AvailablePhysicalMemory; // (B)
     }
   }
 
@@ -347,11 +345,10 @@ namespace tOposCore.Utilities
         }
     }
 
-    protected override uint getFreeMemory()
+    protected override ulong getFreeMemory()
     {
-      // Reads free memory on the current CUDA context, so CoreGPU.Ctx must already exist. Free
-      // space above 4 GB wraps on the cast to uint.
-      return (uint) CoreGPU.Ctx.GetFreeDeviceMemorySize() ;
+      // Reads free memory on the current CUDA context, so CoreGPU.Ctx must already exist.
+      return (ulong) CoreGPU.Ctx.GetFreeDeviceMemorySize() ;
     }
 
     public override SolverType SolverChoise()
