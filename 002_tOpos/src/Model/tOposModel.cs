@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 
 using Grasshopper.Kernel;
+using ManagedCuda;
 
 using tOposCore;
 using tOposCore.Model;
@@ -70,6 +71,8 @@ namespace tOpos.Model
                 this.Message = this.platform.ToString();
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "No compatible CUDA device, the model is computed on the CPU");
             }
+            else if (this.platform == ModelPlatform.GPU && !CoreGPU.IsInitialised)
+                CoreGPU.InitCuda(CudaContext.GetMaxGflopsDeviceId());
 
             // A run on the same input objects after a subdivision keeps the refined model; any
             // other run builds it anew.
