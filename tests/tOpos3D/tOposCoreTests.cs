@@ -166,6 +166,94 @@ public class tOposCoreTests
     }
 
     [Fact]
+    public void ElementDeflectionIsTheMeanOfItsNodes()
+    {
+        var model = Block();
+        var solver = SolverBase.Create(model);
+        solver.Setup(SolverType.PreAssembly, new SolverParameters(5000, 1e-12));
+        solver.Solve();
+        model.Elements.ComputeElementDeflection();
+        List<Vector3d> deflection = model.Deflection(ModelSubtype.Element);
+        Assert.Equal(model.Elements.Count, deflection.Count);
+        for (int i = 0; i < deflection.Count; i++)
+        {
+            Vector3d mean = model.NodesDeflectionPerElement(i).Aggregate(Vector3d.Zero, (a, b) => a + b) / 8;
+            Assert.True((deflection[i] - mean).Length <= 1e-6 * mean.Length, $"element {i}");
+        }
+    }
+
+    [Fact]
+    public void RelationsUseTheSupportsTheyAreGiven()
+    {
+        var model = Block();
+        int supported = Array.IndexOf(model.Nodes.IsSupported, true);
+        Assert.All(Enumerable.Range(0, 8), p => Assert.Equal(-1, model.Nodes.Geometry.GetAdjacentElementId(supported, p)));
+        model.Nodes.RelationsToNodesWithSupport(new bool[model.Nodes.Count]);
+        Assert.Contains(Enumerable.Range(0, 8), p => model.Nodes.Geometry.GetAdjacentElementId(supported, p) != -1);
+    }
+
+    [Fact]
+    public void MeshAddedToTheDomainGetsItsElements()
+    {
+        var domain = new BoundaryDomain(new List<Mesh> { Box(0, 0, 0, 2, 2, 2) }, new List<double> { 0.5 }, 1, 0.3);
+        domain.AddDomain(Box(2, 0, 0, 4, 2, 2), 0.7);
+        var grid = new ModelGrid(domain, new BoundaryPropertiesBase(), new Resolution(1.0));
+        Assert.Equal((16, 8, 8), (grid.ElementGrid.ActiveCount, domain.GetNodeIdForMesh(0).Count, domain.GetNodeIdForMesh(1).Count));
+    }
+
+    [Fact]
+    public void YoungSetOnAMaterialIsKeptAndRebuildsItsMatrices()
+    {
+        var material = new Material(0.3, 1);
+        material.Young = material.Young;
+        Assert.Equal(1e6, material.Young);
+        material.Young = 2e6;
+        Assert.Equal(2e6 * 0.7 / (1.3 * 0.4), material.ConstitutiveMatrixElements[0], 6);
+        Assert.Equal(1 / 2e6, material.InvertedConstitutiveMatrixElements[0], 15);
+    }
+
+    [Fact]
+    public void GridCountsCellsAlikeOnEveryAxisAndSubBoxesKeepItsIndices()
+    {
+        var domain = new BoundaryDomain(new List<Mesh> { Box(0, 0, 0, 6, 3, 3) }, new List<double> { 0.5 }, 1, 0.3);
+        foreach (var resolution in new[] { new Resolution(1.0), new Resolution(6) })
+            Assert.Equal(new Vector3i(6, 3, 3), new ModelGrid(domain, new BoundaryPropertiesBase(), resolution).ElementGrid.Resolution);
+
+        ElementsGrid e = new ModelGrid(domain, new BoundaryPropertiesBase(), new Resolution(1.0)).ElementGrid;
+        GridBoundingBox sub = e.GetNewBoundary(Box(2.2, 0.2, 0.2, 4.8, 2.8, 2.8));
+        Assert.Equal((new Vector3i(1, 0, 0), new Vector3i(4, 2, 2)), (sub.Min, sub.Max));
+        Assert.Equal(e.GetClosestCoordinates(new Point3d(3.5, 1.5, 1.5)), sub.GetClosestCoordinates(new Point3d(3.5, 1.5, 1.5)));
+        GridBoundingBox again = sub.GetNewBoundary(Box(2.2, 0.2, 0.2, 4.8, 2.8, 2.8));
+        Assert.Equal((sub.Min, sub.Max), (again.Min, again.Max));
+    }
+
+    [Fact]
+    public void BoxInvertedOnAnyAxisIsInvalidUntilMadeValid()
+    {
+        var box = new OcT2.BBox(new Point3d(0, 5, 0), new Point3d(1, 2, 1));
+        Assert.False(box.CheckValid());
+        box.MakeValid();
+        Assert.Equal((new Point3d(0, 2, 0), new Point3d(1, 5, 1)), (box.Min, box.Max));
+    }
+
+    [Fact]
+    public void TitleSetLaterKeepsEventsAndTimesAligned()
+    {
+        var perf = new Performance();
+        perf.StartMeasuring();
+        System.Threading.Thread.Sleep(1);
+        perf.AddEvent("step");
+        perf.StopAll();
+        perf.SetTitle("title");
+        Assert.Equal(perf.EventNames.Count, perf.Times.Count);
+        List<string> lines = perf.PrintAll();
+        Assert.Equal("title", lines[0]);
+        Assert.EndsWith(" s - step", lines[1]);
+        Assert.Equal(lines[2], perf.PrintTotalTime);
+        Assert.EndsWith(" s - Total Time Elapsed", lines[2]);
+    }
+
+    [Fact]
     public void IsoMeshIsClosedAndFacesOutwards()
     {
         var model = Block(0, true);

@@ -107,14 +107,15 @@ namespace tOposCore.Model
         {
             switch (subType)
             {
-                case ModelSubtype.Element: return grid.ElementGrid.GetLocation(VoxelSubType.Active).AsParallel().ToList();
-                case ModelSubtype.Node: return grid.NodeGrid.GetLocation(VoxelSubType.Active).AsParallel().ToList();
+                case ModelSubtype.Element: return grid.ElementGrid.GetLocation(VoxelSubType.Active).AsParallel().AsOrdered().ToList();
+                case ModelSubtype.Node: return grid.NodeGrid.GetLocation(VoxelSubType.Active).AsParallel().AsOrdered().ToList();
             }
             throw new NotImplementedException();
         }
         /// <summary>
         /// Ids are local ids. The output keeps the input order because each parallel worker writes
-        /// only its own slot i. A duplicate id simply yields the same point twice.
+        /// only its own slot i and the list is taken in order. A duplicate id simply yields the same
+        /// point twice.
         /// </summary>
         public List<Point3d> Location(ModelSubtype subType, List<int> IdList)
         {
@@ -131,7 +132,7 @@ namespace tOposCore.Model
                 // computed.
                 default: throw new NotImplementedException();
             }
-            return pointList.AsParallel().ToList();
+            return pointList.AsParallel().AsOrdered().ToList();
         }
 
         public abstract List<double> PhysicalDensity();

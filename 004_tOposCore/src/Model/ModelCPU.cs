@@ -173,7 +173,7 @@ namespace tOposCore.Model
         }
         public override List<double> PhysicalDensity()
         {
-            return elements.PhysicalDensity.AsParallel().Select(x => { return (double)x; }).ToList();
+            return elements.PhysicalDensity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
         }
         /// <summary>
         /// Node densities are computed fresh on every call, which also updates the boundary node
@@ -183,11 +183,11 @@ namespace tOposCore.Model
         {
             switch (subType)
             {
-                case ModelSubtype.Element: return elements.Density.AsParallel().ToList();
+                case ModelSubtype.Element: return elements.Density.AsParallel().AsOrdered().ToList();
                 case ModelSubtype.Node: 
                     {
                         this.ComputeNodeDensities(true);
-                        return nodes.Density.AsParallel().ToList();
+                        return nodes.Density.AsParallel().AsOrdered().ToList();
                     }
             }
             throw new NotImplementedException();
@@ -208,8 +208,8 @@ namespace tOposCore.Model
 
         public override List<Vector3d> Deflection(ModelSubtype type)
         {
-            if (type == ModelSubtype.Element) { return Elements.GetDeflection().AsParallel().ToList(); }
-            else return Nodes.GetDeflection().AsParallel().ToList();
+            if (type == ModelSubtype.Element) { return Elements.GetDeflection().AsParallel().AsOrdered().ToList(); }
+            else return Nodes.GetDeflection().AsParallel().AsOrdered().ToList();
         }
         public override Vector3d Deflection(ModelSubtype type, int localId)
         {
@@ -222,7 +222,7 @@ namespace tOposCore.Model
         }
         public override List<Vector3d> Load()
         {
-            return Nodes.GetLoad().AsParallel().ToList();
+            return Nodes.GetLoad().AsParallel().AsOrdered().ToList();
         }
         public override Vector3d Load(int localId)
         {
@@ -231,11 +231,11 @@ namespace tOposCore.Model
         public override List<double> Compliance()
         {
             // Returns null rather than an empty list when compliance has not been allocated.
-            return (elements.Compliance != null) ? elements.Compliance.AsParallel().Select(x => { return (double)x; }).ToList() : null;
+            return (elements.Compliance != null) ? elements.Compliance.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList() : null;
         }
         public override List<double> Sensitivity()
         {
-            return (elements.Compliance != null) ? elements.Sensitivity.AsParallel().Select(x => { return (double)x; }).ToList() : null;
+            return (elements.Compliance != null) ? elements.Sensitivity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList() : null;
         }
 #endregion
     }

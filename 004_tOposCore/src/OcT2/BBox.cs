@@ -117,9 +117,9 @@ namespace OcT2{
 		// Determines whether or not an box is valid.
 		//BBoxes are usually valid after construction,
 		//but can become invalid if any of the constituent points are modified directly.
-		// True if BBox min<=max
+		// True if BBox min<=max on every axis
 		public bool CheckValid() {
-			if (m_min > m_max) { return false; }
+			if (m_min.X > m_max.X || m_min.Y > m_max.Y || m_min.Z > m_max.Z) { return false; }
 			return true;
 		}
 		// Makes an invalid BBox valid, by swapping minimum and maximum

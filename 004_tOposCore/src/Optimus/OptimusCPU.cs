@@ -238,9 +238,9 @@ namespace tOposCore.Optimus
                     }
 
                     // betaFactor doubles on each multiple of HeavisideStep, including iteration 0,
-                    // but only while no Heaviside projection is chosen; on CPU betaFactor is not
-                    // read further.
-                    if (this.OptIter % this.parameters.HeavisideStep == 0f && this.parameters.IsHeavisideNone)
+                    // while a Heaviside projection is chosen; on CPU betaFactor is not read
+                    // further.
+                    if (this.OptIter % this.parameters.HeavisideStep == 0f && !this.parameters.IsHeavisideNone)
                     {
                         this.betaFactor += this.betaFactor;
                     }

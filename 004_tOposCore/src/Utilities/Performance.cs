@@ -199,8 +199,8 @@ namespace tOposCore.Utilities
       }
 
       /// <summary>
-      /// Without a title, this inserts only a name at index 0 and no time. Names and times then
-      /// shift by one against each other, unless the time list is padded as well.
+      /// Without a title, this inserts the name at index 0 with a zero time, so names and times
+      /// stay aligned.
       /// </summary>
       public void SetTitle(string newTitle)
       {
@@ -209,6 +209,7 @@ namespace tOposCore.Utilities
         else
         {
           eventNames.Insert(0, newTitle);
+          times.Insert(0, 0);
           isTitle = true;
         }
       }

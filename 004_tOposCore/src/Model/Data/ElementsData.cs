@@ -6,8 +6,8 @@ using System;
 namespace tOposCore.Model.Data
 {
     /// <summary>
-    /// Per-element host arrays sized to the active element count, with Density and PhysicalDensity
-    /// kept as separate arrays.
+    /// Per-element host arrays sized to the active element count (Deflection three values per
+    /// element), with Density and PhysicalDensity kept as separate arrays.
     /// </summary>
     public class ElementsData<T> where T : struct
     {
@@ -34,7 +34,7 @@ namespace tOposCore.Model.Data
             count = Geometry.ActiveCount;
             Density = new T[count];
             PhysicalDensity = new T[count];
-            Deflection = new T[count];
+            Deflection = new T[3 * count];
             Compliance = new T[count];
             Sensitivity = new T[count];
             // Fixed element ids are computed only when the boundary properties are marked fixed.

@@ -30,7 +30,7 @@ namespace tOposCore.Model.Data
         }
         public void RelationsToNodesWithSupport(bool[] isSupported)
         {
-            Geometry.RelationsToNodes(IsSupported);
+            Geometry.RelationsToNodes(isSupported);
         }
 
         public void ComputeNodeDensities(bool avarage)

@@ -60,8 +60,7 @@ namespace tOposCore.Model.Parameters
             this.young = 1.0;
             this.poisson = 1.0;
 
-            // One node-id list per mesh, sized when the object is built; AddDomain does not resize
-            // it.
+            // One node-id list per mesh, sized when the object is built; AddDomain grows it.
             nodeIdPerMesh = new List<int>[boundaryMesh.Count];
         }
 
@@ -80,10 +79,11 @@ namespace tOposCore.Model.Parameters
         {
             boundaryMesh.Add(mesh);
             boundaryDensity.Add(density);
+            Array.Resize(ref nodeIdPerMesh, boundaryMesh.Count);
         }
 
         /// <summary>
-        /// meshId must be below the mesh count at the time the array was created.
+        /// meshId must be below the mesh count.
         /// </summary>
         public void SetNodeIdForMesh(int[] nodeIds, int meshId)
         {

@@ -146,7 +146,7 @@ namespace tOposCore.Model.Parameters
                         }
                     });
 
-                    fixedIds.Add(fixedVoxelId.AsParallel().SelectMany(x => x).ToArray());
+                    fixedIds.Add(fixedVoxelId.AsParallel().AsOrdered().SelectMany(x => x).ToArray());
 
                     FixedIdPtr[(meshCount + 1)] = FixedIdPtr[(meshCount)] + fixedIds[fixedIds.Count - 1].Length;
                 }
@@ -156,9 +156,8 @@ namespace tOposCore.Model.Parameters
                 }
             }
 
-            // AsParallel over a List keeps source order here because the results are turned into
-            // an array, so the per-mesh ranges stay in pointer order.
-            FixedId = fixedIds.AsParallel().SelectMany(x => x).ToArray();
+            // AsOrdered keeps the source order, so the per-mesh ranges stay in pointer order.
+            FixedId = fixedIds.AsParallel().AsOrdered().SelectMany(x => x).ToArray();
         }
 
         public void AddFixedBoundary(Mesh mesh, double density)

@@ -28,10 +28,8 @@ namespace tOposCore.Model.Parameters
         public double Young
         {
             get { return (young); }
-            // The setter multiplies its input by 1e6, but the getter returns the scaled value.
-            // Reading Young and writing the result back therefore multiplies by 1e6 again. The
-            // setter also does not rebuild either matrix.
-            set { young = value * Math.Pow(10, 6); }
+            // Takes the scaled value the getter returns, and rebuilds both matrices.
+            set { young = value; createConstitutiveMatrix(); createInvertedConstitutiveMatrix(); }
         }
 
         public float YoungSingle
@@ -52,9 +50,8 @@ namespace tOposCore.Model.Parameters
         public double Poisson
         {
             get { return poisson; }
-            // Changing Poisson afterwards does not update either matrix. They keep the values from
-            // the constructor.
-            set { poisson = value; }
+            // Rebuilds both matrices, as the Young setter does.
+            set { poisson = value; createConstitutiveMatrix(); createInvertedConstitutiveMatrix(); }
         }
 
         public float PoissonSingle

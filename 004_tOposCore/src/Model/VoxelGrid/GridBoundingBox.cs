@@ -93,13 +93,13 @@ namespace tOposCore.Model.VoxelGrid
             if (modelRes.IsSize)
             {
                 size = modelRes.Size;
-                // halfSize is still 0 here because it is set only after the branch, so the size
-                // path subtracts nothing.
-                xR = Convert.ToInt32(Math.Truncate((bBox.Max.X - bBox.Min.X - halfSize) / size));
+                // halfSize is set only after the branch, so the half cell is taken from size here.
+                xR = Convert.ToInt32(Math.Truncate((bBox.Max.X - bBox.Min.X - size / 2) / size));
             }
             else
             {
-                xR = modelRes.ResX;
+                // ResX cells, so the last X index is ResX - 1.
+                xR = modelRes.ResX - 1;
                 // In the resolution path, size comes from X alone; Y and Z are cut to whole cells
                 // of that same size.
                 size = (bBox.Max.X - bBox.Min.X) / modelRes.ResX;
@@ -168,11 +168,13 @@ namespace tOposCore.Model.VoxelGrid
         }
 
         /// <summary>
-        /// isVoxel is never assigned here, so it stays false.
+        /// Box is the parent's box, so indices stay relative to the parent grid; isVoxel is the
+        /// parent's.
         /// </summary>
-        private GridBoundingBox(Vector3i Min, Vector3i Max, OcT2.BBox Box, double Size)
+        private GridBoundingBox(Vector3i Min, Vector3i Max, OcT2.BBox Box, double Size, bool IsVoxel)
         {
             bBox = Box;
+            isVoxel = IsVoxel;
             size = Size;
             halfSize = size / 2;
 
@@ -245,8 +247,8 @@ namespace tOposCore.Model.VoxelGrid
 
         #region private Methods
         /// <summary>
-        /// Returns null when there is no common box; the new box keeps the parent's cell size, so
-        /// its indices line up with the parent grid.
+        /// Returns null when there is no common box; the new box keeps the parent's box, cell size
+        /// and isVoxel, so its indices line up with the parent grid.
         /// </summary>
         private GridBoundingBox genericNewBoundary(OcT2.BBox CommonBox, double toSub)
         {
@@ -260,7 +262,7 @@ namespace tOposCore.Model.VoxelGrid
                                         (int)((CommonBox.Max.Y - bBox.Min.Y - toSub) / size),
                                         (int)((CommonBox.Max.Z - bBox.Min.Z - toSub) / size));
 
-                return new GridBoundingBox(min, max, CommonBox, size);
+                return new GridBoundingBox(min, max, bBox, size, isVoxel);
             }
             else
                 return null;
