@@ -42,8 +42,9 @@ __device__ void elementDeflection(const float* deflection, const int* nodeIdPerE
     }
 }
 
-// Stress at the element centres, where each derivative is 0.125 times the corner's sign on that axis.
-extern "C" __global__ void StressAtElementCenters(float* stress, const float* deflection, const int* nodeIdPerElem, int E)
+// Stress at the element centres, where each derivative is 0.125 times the corner's sign on that axis, scaled by
+// the element's density (the share of material that carries it).
+extern "C" __global__ void StressAtElementCenters(float* stress, const float* deflection, const int* nodeIdPerElem, const float* density, int E)
 {
     int ele = blockIdx.x * blockDim.x + threadIdx.x;
     if (ele >= E) return;
@@ -57,6 +58,7 @@ extern "C" __global__ void StressAtElementCenters(float* stress, const float* de
         dN[3 * i + 2] = (i & 4) ? 0.125f : -0.125f;
     }
     stressOf(dN, u, stress + 6 * ele);
+    for (int k = 0; k < 6; k++) stress[6 * ele + k] *= density[ele];
 }
 
 // Stress at the nodes: the mean over the node's adjacent elements of each element's stress at that corner.

@@ -467,14 +467,15 @@ namespace tOposCore
 
                     // Only this exact "NVIDIA" string counts as a match here and in
                     // isManufacurereProblem.
-                    data[0] = obj.GetPropertyValue("AdapterCompatibility").ToString();
-                    data[1] = obj.GetPropertyValue("VideoProcessor").ToString();
+                    // A property the adapter leaves unset reads as an empty string.
+                    data[0] = Convert.ToString(obj.GetPropertyValue("AdapterCompatibility"));
+                    data[1] = Convert.ToString(obj.GetPropertyValue("VideoProcessor"));
                     // WMI reports the driver as a four-part Windows version. The last five digits
-                    // become the familiar NVIDIA number. Example: "23.21.13.8813" gives
-                    // Substring(7) = "3.8813", Remove(1,1) = "38813", and Insert(3,".") =
-                    // "388.13". This assumes the same layout and length on every adapter,
-                    // including non-NVIDIA ones.
-                    data[2] = obj.GetPropertyValue("DriverVersion").ToString().Substring(7).Remove(1, 1).Insert(3, ".");
+                    // become the familiar NVIDIA number. Example: "23.21.13.8813" gives the
+                    // digits "2321138813", whose last five "38813" read "388.13". A version of
+                    // fewer than five digits, as on a basic or virtual adapter, is kept as it is.
+                    string driver = Convert.ToString(obj.GetPropertyValue("DriverVersion")).Replace(".", "");
+                    data[2] = driver.Length >= 5 ? driver.Substring(driver.Length - 5).Insert(3, ".") : driver;
 
                     systemDeviceData.Add(data);
                     
@@ -931,7 +932,7 @@ namespace tOposCore
             setLinearGridSize(stressElementCenter, model.Elements.Count);
 
             stressElementCenter.Run(stress.DevicePointer, model.Nodes.d_Deflection.DevicePointer, model.Elements.Geometry.d_NodeIdPerElement.DevicePointer,
-                model.Elements.Count);
+                model.Elements.d_Density.DevicePointer, model.Elements.Count);
 
             // The cast copies to the host before the device buffer is released.
             var ret = (float[])stress;
@@ -958,7 +959,7 @@ namespace tOposCore
             stressElementCenter.SetConstantVariable("constitutivMatrix", model.Mat.ConstitutiveMatrixElementsSingle);
 
             setLinearGridSize(stressElementCenter, model.Elements.Count);
-            stressElementCenter.Run(stress.DevicePointer, model.Nodes.d_Deflection.DevicePointer, model.Elements.Geometry.d_NodeIdPerElement.DevicePointer, model.Elements.Count);
+            stressElementCenter.Run(stress.DevicePointer, model.Nodes.d_Deflection.DevicePointer, model.Elements.Geometry.d_NodeIdPerElement.DevicePointer, model.Elements.d_Density.DevicePointer, model.Elements.Count);
             setLinearGridSize(principalStress, model.Elements.Count);
             principalStress.Run(stress.DevicePointer, eigenvec.DevicePointer, eigenval.DevicePointer, model.Elements.Count);
 

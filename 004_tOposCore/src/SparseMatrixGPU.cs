@@ -103,14 +103,16 @@ namespace tOposCore
 
         /// <summary>
         /// Replaces all three device arrays from the host matrix. The previous device buffers are
-        /// not disposed here.
+        /// disposed first.
         /// </summary>
         public void UpdateData(SparseMatrix<T> A)
         {
+            this.Dispose();
             this.RowPtr = A.RowPtr;
             this.NNZ = A.NNZ;
             this.Val = A.Val;
             this.ColInd = A.ColInd;
+            disposed = false;
         }
 
         public uint GetDeviceMemory()

@@ -38,7 +38,7 @@ public class GpuKernelTests
     [InlineData("OC_x64.ptx", "FixedDensities", "pppi")]
     [InlineData("VecVecSub_x64.ptx", "VecVecSub", "fppp")]
     [InlineData("VecVecSub_x64.ptx", "VecVecMult", "fppp")]
-    [InlineData("Stress_x64.ptx", "StressAtElementCenters", "pppi")]
+    [InlineData("Stress_x64.ptx", "StressAtElementCenters", "ppppi")]
     [InlineData("Stress_x64.ptx", "StressAtNodes", "ppppii")]
     [InlineData("Stress_x64.ptx", "eigenVectorEngine", "pppi")]
     [InlineData("Filters_x64.ptx", "LinearFilter", "ppfpppi")]

@@ -104,6 +104,9 @@ namespace tOposCore.Model
         {
              Perf.StartMeasuring();
              Perf.AddSeparator("Model Subdivision");
+             // Device data is released before the grid is replaced, since Geometry reads the
+             // current grid.
+             elements.Dispose(); nodes.Dispose();
              float[] oldDensity = grid.Subdivide(elements, threshold);                                              Perf.AddEvent("New, denser grid creation");
              CreateMaterial(boundDomain.Poisson, boundDomain.Young); CoreGPU.InitalizeSolverKernels(this);
              elements = new ElementsGPU(grid, boundaryProperties);
@@ -126,6 +129,8 @@ namespace tOposCore.Model
         {
             Perf.StartMeasuring();
             Perf.AddSeparator("Model Subdivision");
+            // Released before the grid is replaced, as above.
+            elements.Dispose(); nodes.Dispose();
             grid.SubdivideWoDens(elements, threshold);                                              Perf.AddEvent("New, denser grid creation");
             CreateMaterial(boundDomain.Poisson, boundDomain.Young); CoreGPU.InitalizeSolverKernels(this);
             elements = new ElementsGPU(grid, boundaryProperties);
@@ -171,8 +176,9 @@ namespace tOposCore.Model
             {
                 if (Nodes.d_Deflection == null || Nodes.Deflection == null) { throw new ArgumentNullException("Deflection", "Cannot reset null model variable."); }
                 Nodes.Deflection = new float[Nodes.Dofs];
-                // Unlike compliance and sensitivity below, the old device deflection is not
-                // disposed before being replaced.
+                // As compliance and sensitivity below, the old device deflection is disposed
+                // before being replaced.
+                Nodes.d_Deflection.Dispose();
                 Nodes.d_Deflection = new CudaDeviceVariable<float>((SizeT)Nodes.Dofs);
                 Nodes.d_Deflection.Memset(0);
             }
@@ -211,17 +217,17 @@ namespace tOposCore.Model
         }
         public override List<double> PhysicalDensity()
         {
-            return elements.PhysicalDensity.AsParallel().Select(x => { return (double)x; }).ToList();
+            return elements.PhysicalDensity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
         }
         public override List<double> Density(ModelSubtype subType)
         {
             switch (subType)
             {
-                case ModelSubtype.Element: return elements.Density.AsParallel().Select(x => { return (double)x; }).ToList();
+                case ModelSubtype.Element: return elements.Density.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
                 case ModelSubtype.Node: 
                     {
                         this.ComputeNodeDensities(true);
-                        return nodes.Density.AsParallel().Select(x => { return (double)x; }).ToList();
+                        return nodes.Density.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
                     }
             }
             throw new NotImplementedException();
@@ -238,8 +244,8 @@ namespace tOposCore.Model
 
         public override List<Vector3d> Deflection(ModelSubtype type)
         {
-            if (type == ModelSubtype.Element) { return Elements.GetDeflection().AsParallel().ToList(); }
-            else return Nodes.GetDeflection().AsParallel().ToList();
+            if (type == ModelSubtype.Element) { return Elements.GetDeflection().AsParallel().AsOrdered().ToList(); }
+            else return Nodes.GetDeflection().AsParallel().AsOrdered().ToList();
         }
         public override Vector3d Deflection(ModelSubtype type, int localId)
         {
@@ -252,7 +258,7 @@ namespace tOposCore.Model
         }
         public override List<Vector3d> Load()
         {
-            return Nodes.GetLoad().AsParallel().ToList();
+            return Nodes.GetLoad().AsParallel().AsOrdered().ToList();
         }
         public override Vector3d Load(int localId)
         {
@@ -264,11 +270,11 @@ namespace tOposCore.Model
         /// </summary>
         public override List<double> Compliance()
         {
-            return elements.Compliance.AsParallel().Select(x => { return (double)x; }).ToList();
+            return elements.Compliance.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
         }
         public override List<double> Sensitivity()
         {
-            return elements.Sensitivity.AsParallel().Select(x => { return (double)x; }).ToList();
+            return elements.Sensitivity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
         }
 #endregion
     }

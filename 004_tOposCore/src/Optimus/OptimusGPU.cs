@@ -271,7 +271,7 @@ namespace tOposCore.Optimus
                         this.qFactor = Math.Min(this.qFactor* this.parameters.GrayScaleFactor, 2);
                     }
 
-                    if (this.OptIter % this.parameters.HeavisideStep == 0f && this.parameters.IsHeavisideNone)
+                    if (this.OptIter % this.parameters.HeavisideStep == 0f && !this.parameters.IsHeavisideNone)
                     {
                         this.betaFactor += this.betaFactor;
                     }
@@ -314,8 +314,8 @@ namespace tOposCore.Optimus
                     OC.Update(this.model, (float)this.TargetVolume, (float)qFactor, this.parameters.DensityFilterType, (float)this.parameters.GetCurrentDensityFilterRadius(this.OptIter), densityFilterMatrix);
                     iterPerf.AddEvent("Densities update");
 
-                    // Applied once after the OC update, with betaFactor doubled only while the
-                    // type is None, so here it keeps its reset value of 1.
+                    // Applied once after the OC update, with betaFactor doubled on every
+                    // HeavisideStep-th iteration above.
                     if (this.parameters.HeavisideType == HeavisideProjection.Up)
                     {
                         CoreGPU.Filter.DensityHeavisideUpSelfFilter(this.model, betaFactor);

@@ -147,7 +147,7 @@ namespace tOposCore.Model.Data
                         currentMesh.Vertices.CombineIdentical(true, true);
                         currentMesh.Weld(0.001);
                         currentMesh.VertexColors.CreateMonotoneMesh(Color.FromArgb(255 - colorShade, 255 - colorShade, 255 - colorShade));
-                        tempBox.FaceNormals.ComputeFaceNormals();
+                        currentMesh.FaceNormals.ComputeFaceNormals();
                         tempMesh[i] = currentMesh;
                     }
                 }
