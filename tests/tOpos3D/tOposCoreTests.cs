@@ -128,6 +128,15 @@ public class tOposCoreTests
         Assert.Equal(0.4 * 54, model.Elements.PhysicalDensity.Sum(), 1);
         Assert.NotEqual(model.Elements.Density, model.Elements.PhysicalDensity);
         Assert.All(model.Elements.Density, r => Assert.InRange(r, 0.3, 0.7));
+
+        // A range start above 0: unfiltered up to it, filtered from it on.
+        model = Block();
+        optimus = OptimusBase.Create(model);
+        parameters.IterationRange = new Interval(1, 3);
+        optimus.Setup(SolverType.PreAssembly, new SolverParameters(), parameters);
+        optimus.Optimise();
+        Assert.Equal(0.4 * 54, model.Elements.PhysicalDensity.Sum(), 1);
+        Assert.NotEqual(model.Elements.Density, model.Elements.PhysicalDensity);
     }
 
     [Theory]
@@ -172,6 +181,7 @@ public class tOposCoreTests
         var solver = SolverBase.Create(model);
         solver.Setup(SolverType.PreAssembly, new SolverParameters(5000, 1e-12));
         solver.Solve();
+        model.Elements.ComputeElementDeflection();
         model.Elements.ComputeElementDeflection();
         List<Vector3d> deflection = model.Deflection(ModelSubtype.Element);
         Assert.Equal(model.Elements.Count, deflection.Count);

@@ -245,8 +245,9 @@ namespace tOposCore.Optimus
                         this.betaFactor += this.betaFactor;
                     }
 
-                    // The density filter matrix must bee recreated when the filter radius is continuous.
-                    if (!this.parameters.IsNoneDensityFilter && this.parameters.IsDensityContinuation)
+                    // The density filter matrix must bee recreated when the filter radius is continuous, and built
+                    // when a range start above 0 left it unbuilt at Setup.
+                    if (!this.parameters.IsNoneDensityFilter && (this.parameters.IsDensityContinuation || densityFilterMatrix == null))
                     {
                         if (this.OptIter > this.parameters.IterationRange.T0)
                         {
@@ -260,8 +261,9 @@ namespace tOposCore.Optimus
                     {
                         if (this.OptIter > this.parameters.IterationRange.T0)
                         {
-                            // The sensitivity filter matrix must bee recreated when the filter radius is continuous.
-                            if (this.parameters.IsSensitivityContinuation)
+                            // The sensitivity filter matrix must bee recreated when the filter radius is continuous, and
+                            // built when a range start above 0 left it unbuilt at Setup.
+                            if (this.parameters.IsSensitivityContinuation || sensitivityFilterMatrix == null)
                             {
                                 resetSensitivityMatrix(this.parameters, iterPerf);
                             }
@@ -351,9 +353,10 @@ namespace tOposCore.Optimus
                     });
 
                     // Filtering.
-                    if (densFilterTyp != FilteringType.None)
+                    if (densFilterTyp != FilteringType.None && relationMatrix != null)
                     {
-                        // Filtered densities are written into PhysicalDensity.
+                        // Filtered densities are written into PhysicalDensity; before the range
+                        // start there is no matrix yet and the candidates are copied.
                         CoreCPU.Filter.Weighted(densFilterTyp, model, model.Elements.PhysicalDensity, NewDens, relationMatrix, filterRadius);
                     }
                     // Compute candidate dens.

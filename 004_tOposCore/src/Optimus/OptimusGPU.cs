@@ -276,8 +276,9 @@ namespace tOposCore.Optimus
                         this.betaFactor += this.betaFactor;
                     }
 
-                    // The density filter matrix must bee recreated when the filter radius is continuous.
-                    if (!this.parameters.IsNoneDensityFilter && this.parameters.IsDensityContinuation)
+                    // The density filter matrix must bee recreated when the filter radius is continuous, and built
+                    // when a range start above 0 left it unbuilt at Setup.
+                    if (!this.parameters.IsNoneDensityFilter && (this.parameters.IsDensityContinuation || densityFilterMatrix == null))
                     {
                         if (this.OptIter > this.parameters.IterationRange.T0)
                         {
@@ -291,8 +292,9 @@ namespace tOposCore.Optimus
                     {
                         if (this.OptIter > this.parameters.IterationRange.T0)
                         {
-                            // The sensitivity filter matrix must bee recreated when the filter radius is continuous.
-                            if (this.parameters.IsSensitivityContinuation)
+                            // The sensitivity filter matrix must bee recreated when the filter radius is continuous, and
+                            // built when a range start above 0 left it unbuilt at Setup.
+                            if (this.parameters.IsSensitivityContinuation || sensitivityFilterMatrix == null)
                             {
                                 resetSensitivityMatrix(this.parameters, true, iterPerf); 
                             }
@@ -369,11 +371,11 @@ namespace tOposCore.Optimus
                     CoreGPU.OptimalityCriteriaUpdate(model, newDens, MinDens, MidLim, 0.2F, q);
 
                     // Filtering.
-                    if (densFilterTyp != FilteringType.None)
+                    if (densFilterTyp != FilteringType.None && relationMatrix != null)
                     {
-                        // Filtered result goes to d_PhysicalDensity; without a filter the raw
-                        // candidates are copied so the volume check always sees the current
-                        // candidates.
+                        // Filtered result goes to d_PhysicalDensity; without a filter, or before
+                        // the range start builds its matrix, the raw candidates are copied so the
+                        // volume check always sees the current candidates.
                         CoreGPU.Filter.Weighted(densFilterTyp, model, model.Elements.d_PhysicalDensity, newDens, relationMatrix, filterRadius);
                     }
                     else

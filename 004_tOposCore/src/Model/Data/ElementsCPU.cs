@@ -111,7 +111,7 @@ namespace tOposCore.Model.Data
                 sum /= 8.0;
 
                 // Stored as float, so the double average loses precision here.
-                this.AddDeflection(sum, i);
+                this.SetDeflection(sum, i);
             });
         }
 

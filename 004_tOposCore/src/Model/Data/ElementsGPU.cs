@@ -89,7 +89,7 @@ namespace tOposCore.Model.Data
         }
 
         /// <summary>
-        /// Adds the eight-corner mean to each cell's float deflection; repeated calls sum.
+        /// Sets each cell's float deflection to the eight-corner mean, so a repeated call gives the same.
         /// </summary>
         public void ComputeElementDeflection()
         {
@@ -102,7 +102,7 @@ namespace tOposCore.Model.Data
                 }
                 sum /= 8.0;
 
-                this.AddDeflection(sum, i);
+                this.SetDeflection(sum, i);
             });
         }
 
