@@ -55,6 +55,7 @@ namespace tOpos
             // DeviceProperties. Both match only while the dictionary keys run 0, 1, 2... in order.
             DeviceChoise[CurrentDeviceId] = true;
             component.Message = "AutoMode" + Environment.NewLine + CoreGPU.DeviceProperties[CurrentDeviceId].DeviceName;
+            component.Reset();
             component.ExpireSolution(true);
         }
 
@@ -63,15 +64,14 @@ namespace tOpos
         /// </summary>
         public void SetCurrentGpu(object sender, EventArgs e)
         {
-            // The menu item's text is matched against device names, so the first device and any
-            // later one sharing the same name both get ticked. CurrentDeviceId ends on the last
-            // match.
+            // The menu item's tag holds its device id, so cards sharing the same name are told
+            // apart and only the chosen one gets ticked.
             AutoMode = false;
             ToolStripDropDownItem item = sender as ToolStripDropDownItem;
             int counter = 0;
             foreach (KeyValuePair<int, CudaDeviceProperties> kvp in CoreGPU.DeviceProperties)
             {
-                if (kvp.Value.DeviceName == item.Text)
+                if (kvp.Key == (int)item.Tag)
                 {
                     CurrentDeviceId = kvp.Key;
                     DeviceChoise[counter] = true;

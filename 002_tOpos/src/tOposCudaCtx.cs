@@ -140,7 +140,7 @@ namespace tOpos
             {
                 // The counter pairs each menu entry with DeviceChoise in dictionary enumeration
                 // order, the same order SetCurrentGpu uses.
-                Menu_AppendItem(menu, kvp.Value.DeviceName, Switcher.SetCurrentGpu, true, Switcher.DeviceChoise[counter]);
+                Menu_AppendItem(menu, kvp.Value.DeviceName, Switcher.SetCurrentGpu, true, Switcher.DeviceChoise[counter]).Tag = kvp.Key;
                 counter++;
             } //End of foreach
             Menu_AppendSeparator(menu);

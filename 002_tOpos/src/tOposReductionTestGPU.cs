@@ -70,27 +70,33 @@ namespace tOpos
                     for (int j = 0; j < vecLength; j++) hVec[j] = num;
 
                 CudaDeviceVariable<float> dVec = new CudaDeviceVariable<float>(hVec.Length);
-                dVec.CopyToDevice(hVec);
-                
-                perfData.Add("Iteration :" + i + " Array Size :" + vecLength);
-                
-                // Threads and Blocks are paired by index. Blocks must be at least as long as
-                // Threads, or blocks[j] throws.
-                for (int j = 0; j < threads.Count; j++)
+                try
                 {
-                    stopwatch.Restart();
-                    sumData.Add(CoreGPU.ReductionGPU(dVec, threads[j], blocks[j]));
-                    // The time is read after this call, so it includes all queued kernel work
-                    // rather than just the launch.
-                    CoreGPU.Ctx.Synchronize();
-                    double time = stopwatch.Elapsed.TotalMilliseconds;
-                    perfData.Add("GPU t:" + threads[j] + " B:" + blocks[j] + " Time:" + time);
-                    perfTime.Add(time);
-                } //end of for
+                    dVec.CopyToDevice(hVec);
+                
+                    perfData.Add("Iteration :" + i + " Array Size :" + vecLength);
+                
+                    // Threads and Blocks are paired by index. Blocks must be at least as long as
+                    // Threads, or blocks[j] throws; the device buffer is freed either way.
+                    for (int j = 0; j < threads.Count; j++)
+                    {
+                        stopwatch.Restart();
+                        sumData.Add(CoreGPU.ReductionGPU(dVec, threads[j], blocks[j]));
+                        // The time is read after this call, so it includes all queued kernel work
+                        // rather than just the launch.
+                        CoreGPU.Ctx.Synchronize();
+                        double time = stopwatch.Elapsed.TotalMilliseconds;
+                        perfData.Add("GPU t:" + threads[j] + " B:" + blocks[j] + " Time:" + time);
+                        perfTime.Add(time);
+                    } //end of for
 
-                stopwatch.Stop();
-                stopwatch.Reset();
-                dVec.Dispose();
+                    stopwatch.Stop();
+                    stopwatch.Reset();
+                }
+                finally
+                {
+                    dVec.Dispose();
+                }
             } //end of for
 
             DA.SetDataList(0, perfData);

@@ -118,6 +118,9 @@ O.R <- RUN
         Assert.Equal(new[] { "Mesh 1 is not added as load, because is open. Only closed meshes can be used." },
             d.Get<GH_Component>("VL").RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         Assert.Equal(1, ((tOposCore.Model.Parameters.VolumeLoad)Out(d, "VL", 0).Single()).Count);
+        d = TestHost.Run("VL = Volume Load\nVL.LM = quad(0,0,0, 1,0,0, 1,1,0, 0,1,0)\nVL.LV = vec(0,0,-1)");
+        Assert.Equal(new[] { "Mesh 0 is not added as load, because is open. Only closed meshes can be used." },
+            d.Get<GH_Component>("VL").RuntimeMessages(GH_RuntimeMessageLevel.Warning));
     }
 
     [Fact]
@@ -148,6 +151,36 @@ AP.T = 0.0000000001
         Assert.Equal("MatrixFree", d.Get<GH_Component>("C").Message);
         Assert.Equal(1, Deflection(d, "NC", tip).Z / z, 6);
         Assert.Equal(0.5, Deflection(d, "ND", tip).Z / z, 6);
+    }
+
+    [Fact]
+    public void AnalyserSkipsAnInputThatIsNoModel()
+    {
+        var d = TestHost.Run(Beam + "A = Analyser\nA.M <- M\nA.M <- R");
+        Assert.Single(Out(d, "A", 0));
+    }
+
+    [Fact]
+    public void OptimiserParametersKeepEachVolumeFraction()
+    {
+        var d = TestHost.Run("OP = Optimius Parameters\nOP.V = 0.2 0.3");
+        Assert.Equal(new[] { 0.2, 0.3 }, Out<tOposCore.Optimus.OptiParameters>(d, "OP", 0).Select(p => p.VolumeFraction));
+    }
+
+    [Fact]
+    public void OptiParameterMaintenanceKeepsTheRadiusInput()
+    {
+        var op = TestHost.Run("OP = Optimius Parameters").Get<GH_Component>("OP");
+        ((IGH_VariableParameterComponent)op).VariableParameterMaintenance();
+        Assert.Equal(new[] { "I", "V", "P", "C", "Sr" }, op.Params.Input.Select(p => p.NickName));
+    }
+
+    [Fact]
+    public void OptimusOnAnOptimisedModelBuildsItsEngine()
+    {
+        var d = TestHost.Run(Optimiser + "RUN2 = toggle false\nO2 = Optimus\nO2.M <- O\nO2.Rs <- RS\nO2.R <- RUN2");
+        Assert.Empty(d.Get<GH_Component>("O2").RuntimeMessages(GH_RuntimeMessageLevel.Error));
+        Assert.Same(Model(d, "O"), Model(d, "O2"));
     }
 
     [Fact]
@@ -199,6 +232,13 @@ AP.T = 0.0000000001
     }
 
     [Fact]
+    public void SubdivideBeforeASolveDoesNothing()
+    {
+        var d = TestHost.Run("I = Iso Mesh\nmenu I Subdivide\nV = Voxel Mesh\nmenu V Subdivide\nO = Optimus\nmenu O Subdivide");
+        Assert.Empty(Out(d, "V", 0));
+    }
+
+    [Fact]
     public void ElementAndNodeDataReadTheSolvedModel()
     {
         var d = TestHost.Run(Beam + "A = Analyser\nA.M <- M\nE = Element Data\nE.M <- A\nN = Node Data\nN.M <- A");
@@ -209,6 +249,13 @@ AP.T = 0.0000000001
         Assert.Equal(1, compliance.Sum() / (-1000 * Deflection(d, "N", new Point3d(20, 2, 4)).Z), 2);
         Assert.Equal(525, Out(d, "N", 1).Count);
         Assert.Equal(Vector3d.Zero, Deflection(d, "N", new Point3d(0, 2, 2)));
+    }
+
+    [Fact]
+    public void DensityModeMenuSolvesElementDataAgain()
+    {
+        var d = TestHost.Run(Optimiser + "menu OP Density Filters > Linear\nE = Element Data\nE.M <- O\nsolve\nmenu E Physical Densities");
+        Assert.Equal(Model(d, "O").Elements.PhysicalDensity, Out<double>(d, "E", 1));
     }
 
     [Fact]

@@ -66,8 +66,8 @@ namespace tOpos.Model
             DA.GetDataTree<GH_Number>(1, out FixedDens);
             DA.GetDataTree<GH_Mesh>(2, out VoidMesh);
 
-            // Fixed meshes need at least one density; without one the whole fixed group is skipped
-            // and an error is raised, even when void meshes are present.
+            // Fixed meshes need at least one density; when only one of the two is given the whole
+            // fixed group is skipped and an error is raised.
             if (FixedMesh.DataCount > 0 && FixedDens.DataCount > 0)
             {
                 somethingOut = true;
@@ -90,7 +90,7 @@ namespace tOpos.Model
                     }
                 }
             }
-            else
+            else if (FixedMesh.DataCount > 0 || FixedDens.DataCount > 0)
             {
                 AddRuntimeMessage(GH_RuntimeMessageLevel.Error, "No mesh for provided density or provide at least one Density parameter for mesh");
             }

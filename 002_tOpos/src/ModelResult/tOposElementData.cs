@@ -22,10 +22,6 @@ namespace tOpos.ModelResult
     /// </summary>
     public class tOposElementData: GH_Component
     {
-        /// <summary>
-        /// A failed GetData leaves the previous model in place, and a null model is not checked
-        /// before use below.
-        /// </summary>
         tOposCore.Model.ModelBase model;
 
         /// <summary>
@@ -60,7 +56,7 @@ namespace tOpos.ModelResult
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            DA.GetData(0, ref model);
+            if (!DA.GetData(0, ref model)) return;
 
             DA.SetDataList(0, model.Location(tOposCore.Model.ModelSubtype.Element));
             // The two checks below are exclusive, so output 1 is always set exactly once.
@@ -93,8 +89,8 @@ namespace tOpos.ModelResult
 
         private void densitySwitcher(Object Sender, EventArgs e)
         {
-            // Nothing is expired here, so output 1 keeps the old mode until the next recompute.
             asPhysicalDensity = !asPhysicalDensity;
+            this.ExpireSolution(true);
         }
 
         public override bool Write(GH_IO.Serialization.GH_IWriter writer)

@@ -50,9 +50,7 @@ namespace tOpos.ModelResult
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            // A failed GetData leaves the previous model in place, and a null model is not checked
-            // before use below.
-            DA.GetData(0, ref model);
+            if (!DA.GetData(0, ref model)) return;
 
             GH_Structure<GH_Vector> vectree = new GH_Structure<GH_Vector>();
             GH_Structure<GH_Point> lptree = new GH_Structure<GH_Point>();

@@ -22,10 +22,6 @@ namespace tOpos.ModelResult
     /// </summary>
     public class tOposNodeData : GH_Component
     {
-        /// <summary>
-        /// A failed GetData leaves the previous model in place, and a null model is not checked
-        /// before use below.
-        /// </summary>
         tOposCore.Model.ModelBase model;
 
         public tOposNodeData()
@@ -52,7 +48,7 @@ namespace tOpos.ModelResult
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            DA.GetData(0, ref model);
+            if (!DA.GetData(0, ref model)) return;
 
             // All three outputs use ModelSubtype.Node, so item i of each list describes the same
             // node.

@@ -48,7 +48,7 @@ namespace tOpos.Optimus
             // give real deflection and larger values exaggerate it.
             double deflectionFactor = 0;
 
-            DA.GetData<ModelBase>(0, ref this.model);
+            if (!DA.GetData<ModelBase>(0, ref this.model)) return;
             DA.GetData<double>(1, ref this.threshold);
             DA.GetData<double>(2, ref deflectionFactor);
 
@@ -58,7 +58,7 @@ namespace tOpos.Optimus
         protected override void AppendAdditionalComponentMenuItems(System.Windows.Forms.ToolStripDropDown menu)
         {
             base.AppendAdditionalComponentMenuItems(menu);
-            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, true);
+            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, this.model != null);
         }
         /// <summary>
         /// Refines the shared model in place and marks it ready for optimisation, then expires the

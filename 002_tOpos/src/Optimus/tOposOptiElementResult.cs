@@ -49,7 +49,7 @@ namespace tOpos.Optimus
         protected override void SolveInstance(IGH_DataAccess DA)
         {
 
-            DA.GetData<ModelBase>(0, ref this.model);
+            if (!DA.GetData<ModelBase>(0, ref this.model)) return;
             DA.GetData<double>(1, ref this.threshold);
             if (this.asOneMeshMode)
             {
@@ -80,7 +80,7 @@ namespace tOpos.Optimus
 
             Menu_AppendSeparator(menu);
 
-            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, true);
+            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, this.model != null);
         }
 
         private void DensitySwitcher(Object Sender, EventArgs e)

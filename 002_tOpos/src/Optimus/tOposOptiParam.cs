@@ -136,10 +136,6 @@ namespace tOpos.Optimus
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            // Earlier outputs are cleared before each solve, so a failed read does not leave stale
-            // data on the output.
-            ClearData();
-            
             Interval I = new Interval();
             DA.GetData<Interval>(0, ref I);
             
@@ -189,9 +185,9 @@ namespace tOpos.Optimus
             oParam.SetBasicParams(I, P, V);
             oParam.Change = C;             
 
-            // The same oParam instance is output on every solve. Menu changes made later modify
-            // that object in place.
-            DA.SetData(0, oParam);
+            // Each solve outputs a copy of oParam, so the output of an earlier iteration keeps its
+            // own values. Menu changes modify oParam and expire the solution.
+            DA.SetData(0, new tOposCore.Optimus.OptiParameters(oParam));
         }
         /// <summary>
         /// This builds the text shown under the component. It lists the two filter types and
@@ -519,9 +515,6 @@ namespace tOpos.Optimus
         /// </summary>
         void IGH_VariableParameterComponent.VariableParameterMaintenance()
         {
-            Params.UnregisterInputParameter(sensRadiusParam, true);
-            Params.UnregisterInputParameter(densRadiusParam, true);
-
             // Nicknames are fixed (MutableNickName is false), which keeps this nickname matching
             // reliable.
             for (int i = 4; i < Params.Input.Count; i++)

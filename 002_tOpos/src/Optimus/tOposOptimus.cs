@@ -69,12 +69,13 @@ namespace tOpos.Optimus
         protected override void SolveInstance(IGH_DataAccess DA)
         {
             //getting input and changing state
-            DA.GetData<ModelBase>(0, ref this.model);
+            if (!DA.GetData<ModelBase>(0, ref this.model)) return;
 
             // A Refined model has a new element layout, so the old engine is disposed to free its
             // resources and a new one is created. Status is set to Subdivided so this rebuild
-            // happens only once per refinement.
-            if (this.model.Status == ModelStatus.Refined)
+            // happens only once per refinement. A component without an engine yet builds one for
+            // whatever model it gets.
+            if (this.model.Status == ModelStatus.Refined || this.optimus == null)
             {
                 if (this.optimus != null)
                 {
@@ -151,12 +152,12 @@ namespace tOpos.Optimus
                 if (this.PreviewModeToggle)
                 {
                     // In live preview each solution does one step. While that step returns true,
-                    // the component expires itself to schedule the next step, so the canvas
+                    // the next solution is scheduled and expires the component, so the canvas
                     // redraws between iterations. When it returns false, the Run toggle is
                     // switched off.
                     if (this.optimus.OptimiseWithPreview())
                     {
-                        this.ExpireSolution(true);
+                        this.OnPingDocument().ScheduleSolution(1, doc => this.ExpireSolution(false));
                     }
                     else
                     {
@@ -207,8 +208,8 @@ namespace tOpos.Optimus
             Menu_AppendItem(menu, "PreAssemble Solver", MenuPreAssembleMode, true, SolverTypeExtension.IsPreAssembleSolver(this.sType));
             Menu_AppendItem(menu, "MatrixFree Solver", MenuMatrixFreeMode, true, SolverTypeExtension.IsMatrixFreeSolver(this.sType));
             Menu_AppendSeparator(menu);
-            Menu_AppendItem(menu, "Smooth", MenuSmooth, true);
-            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, true);
+            Menu_AppendItem(menu, "Smooth", MenuSmooth, this.optimus != null);
+            Menu_AppendItem(menu, "Subdivide", MenuSubdivide, this.optimus != null);
         }
         /// <summary>
         /// Applies a cone filter with value 2, then copies the densities back to the host, so the
@@ -306,7 +307,7 @@ namespace tOpos.Optimus
 
         /// <summary>
         /// Releases the engine's resources when the component is deleted. It is null if the
-        /// component never solved a Refined model.
+        /// component never solved a model.
         /// </summary>
         public override void RemovedFromDocument(GH_Document document)
         {

@@ -51,15 +51,15 @@ namespace tOpos.Solver
 
         protected override void SolveInstance(IGH_DataAccess DA)
         {
-            DA.GetData(0, ref model);
-            // When the optional parameters are missing, the sParam left from the constructor or
-            // the last solve is reused.
-            DA.GetData(1, ref sParam);
+            if (!DA.GetData(0, ref model)) return;
+            // When the optional parameters are missing, the default parameters are used.
+            if (!DA.GetData(1, ref sParam)) sParam = new SolverParameters();
             // Variables are reset before each solve, so results never build on the previous run.
             // The solver is also recreated for every solve.
             model.ResetVariables(true, false);
-            // The previous solver is replaced without being disposed. Only the last one is
-            // disposed when the component is removed.
+            // The previous solver is disposed before it is replaced; the last one is disposed
+            // when the component is removed.
+            if (solver != null) solver.Dispose();
             solver = SolverBase.Create(model);
             solver.Setup(solverType, sParam);
             solver.Solve();

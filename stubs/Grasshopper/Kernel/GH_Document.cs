@@ -16,6 +16,7 @@ namespace Grasshopper.Kernel
     {
         readonly List<IGH_DocumentObject> m_objects = new List<IGH_DocumentObject>();
         bool m_solving, m_anotherPass;
+        GH_ScheduleDelegate m_scheduled;
         public const int MaxPasses = 100000;
 
         public GH_Document() { DocumentIdField = Guid.NewGuid(); }
@@ -30,6 +31,7 @@ namespace Grasshopper.Kernel
         public bool IsSolving => m_solving;
 
         public delegate void SolutionEndEventHandler(object sender, GH_SolutionEventArgs e);
+        public delegate void GH_ScheduleDelegate(GH_Document doc);
         public event SolutionEndEventHandler SolutionEnd;
 
         public bool AddObject(IGH_DocumentObject obj, bool update)
@@ -87,6 +89,16 @@ namespace Grasshopper.Kernel
                 SolutionTime = watch.Elapsed;
             }
             SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this, SolutionTime));
+            var scheduled = m_scheduled;
+            m_scheduled = null;
+            if (scheduled != null) { scheduled(this); NewSolution(false); }
+        }
+
+        /// <summary>Runs the callback when the current solution has ended (at once, without the delay), then solves again.</summary>
+        public void ScheduleSolution(int delay, GH_ScheduleDelegate callback)
+        {
+            m_scheduled += callback;
+            if (!m_solving) NewSolution(false);
         }
 
         void Solve(IGH_ActiveObject obj, HashSet<IGH_ActiveObject> visiting)

@@ -62,8 +62,7 @@ namespace tOpos.Model.Loading
                 {
                     if (vectors.Count - 1 < i)
                     {
-                        // Multiplying by 1000 turns kN/m3 into N/m3. The open-mesh warning is
-                        // raised only on this path, where the last vector is reused.
+                        // Multiplying by 1000 turns kN/m3 into N/m3. Here the last vector is reused.
                         if (!(vol.AddLoad(meshes[i].Value, vectors[vectors.Count - 1].Value * 1000)))
                         {
                             AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mesh " + i + " is not added as load, because is open. Only closed meshes can be used.");
@@ -71,9 +70,10 @@ namespace tOpos.Model.Loading
                     }
                     else
                     {
-                        // The result of AddLoad is ignored here, so a mesh rejected on this path
-                        // is dropped without a warning.
-                        vol.AddLoad(meshes[i].Value, vectors[i].Value * 1000);
+                        if (!(vol.AddLoad(meshes[i].Value, vectors[i].Value * 1000)))
+                        {
+                            AddRuntimeMessage(GH_RuntimeMessageLevel.Warning, "Mesh " + i + " is not added as load, because is open. Only closed meshes can be used.");
+                        }
                     }
                 }
                 
