@@ -160,7 +160,7 @@ public class OrthoTopOptKernel1mat
         SetFilterMat();
 
         // set initial material properties
-        nactive = nelx * nely; // accounts for "void" elements, so overall compliance is comparable
+        nactive = ndes; // accounts for "void" elements, so overall compliance is comparable
         for (int i = 0; i < ndes; i++)
         {
             rho[i] = volfrac;
@@ -204,7 +204,8 @@ public class OrthoTopOptKernel1mat
         int loop = 0;
 
         // Start resumes without resetting, so the reported time adds up over repeated Optimizer
-        // calls.
+        // calls. An abort message of an earlier run is cleared.
+        E = String.Empty;
         DB_TotalTime.Start();
 
         // Stops once no density moves by more than 0.01 in one iteration, or after 500 iterations.

@@ -164,7 +164,7 @@ public class OrthoTopOptKernel2mat
         SetFilterMat();
 
         // Count active elements
-        nactive = nelx * nely;
+        nactive = ndes;
         //Set initial design in rho
         for (int i = 0; i < ndes; ++i)
         {
@@ -174,8 +174,8 @@ public class OrthoTopOptKernel2mat
             // theta
             theta[i] = 0.0;
             passive[i] = passiveIn[i];
-            // nactive starts from the element count and drops by one for each passive entry. OC
-            // uses it as the denominator of the volume constraint.
+            // nactive starts from the design element count and drops by one for each passive
+            // entry. OC uses it as the denominator of the volume constraint.
             if (passive[i] > 0)
             {
                 nactive--;
@@ -210,6 +210,8 @@ public class OrthoTopOptKernel2mat
         // direction.
         double f0val = 1e12, f1val = 1e11, f1valold = 1e10;
         int countsign = 0, loop = 0;
+        // An abort message of an earlier run is cleared.
+        E = String.Empty;
         DB_TotalTime.Start();
         while (change > 0.01 && loop < 1000)
         {
@@ -1147,9 +1149,9 @@ public class OrthoTopOptKernel2mat
         for (int i = 0; i < (nex * nd) * (ney * nd); ++i)
         {
             rho1Out.Add(rho[i]);
-            rho2Out.Add(rho[nex * ney + i]);
+            rho2Out.Add(rho[ndes + i]);
             // The third output is the larger of the two phase densities for each cell.
-            rho3Out.Add(Math.Max(rho[i], rho[nex * ney + i]));
+            rho3Out.Add(Math.Max(rho[i], rho[ndes + i]));
         }
     }
 }

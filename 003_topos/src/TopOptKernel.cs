@@ -142,7 +142,9 @@ public class TopOptKernel
 		{
 			double change = 1.0;
 			int loop = 0;
-			// Start resumes without a reset, so the reported time adds up across calls.
+			// Start resumes without a reset, so the reported time adds up across calls. An abort
+			// message of an earlier run is cleared.
+			E = string.Empty;
 			DB_TotalTime.Start();
 			// The loop stops once no cell changes by more than 0.01, or after 5000 iterations.
 			while (change > (double)0.01 && loop < 5000)

@@ -83,6 +83,32 @@ T = toggle true
     }
 
     [Fact]
+    public void DesignSpaceOfOnePartAcrossKeepsItsCellsOnTheOutline()
+    {
+        var ds = (DesignSpace)Out(TestHost.Run("D = Design Space\nD.G = rect(0,0,10,1)"), "D", 0).Single();
+        Assert.Equal(10, ds.fe.Count);
+        Assert.All(ds.fe, p => Assert.Equal(0, p.Y));
+        Assert.All(ds.passive, p => Assert.Equal(0, p));
+    }
+
+    [Fact]
+    public void DesignSpaceCanBeDiscretisedAgain()
+    {
+        var outline = new PolylineCurve(new[] { new Point3d(0, 0, 0), new Point3d(4, 0, 0), new Point3d(4, 2, 0), new Point3d(0, 2, 0), new Point3d(0, 0, 0) });
+        var ns = new NonRecDesignSpace();
+        ns.Init(outline, new List<Curve>(), new List<Curve>());
+        var spaces = new List<DesignSpace>();
+        var shown = new List<Point3d>();
+        for (int i = 0; i < 2; i++)
+        {
+            ns.designS();
+            ns.GetDesignSpace(spaces, shown);
+        }
+        Assert.All(spaces, s => Assert.Equal((15, 8, 8), (s.nodes.Count, s.fe.Count, s.passive.Length)));
+        Assert.Equal(2 * 15, shown.Count);
+    }
+
+    [Fact]
     public void ForceLineGivesALoadAtEveryUnitAlongTheLine()
     {
         var f = Out(TestHost.Run("F = Force Line\nF.Line = line(24,3,0,24,5,0)\nF.Dir = vec(0,-1,0)"), "F", 0).Cast<Vector4>();
@@ -97,6 +123,19 @@ T = toggle true
         Assert.Equal(18, s.Count);
         Assert.Equal(new[] { 0.0, 1 }, s.Take(2).Select(v => v.z));
         Assert.Equal((0.0, 8.0), (s[17].x, s[17].y));
+    }
+
+    [Fact]
+    public void ForceAndSupportLinesTakeShortAndClosedCurves()
+    {
+        // A curve shorter than half a unit gives its two ends; a closed one its start once.
+        var d = TestHost.Run("F = Force Line\nF.Line = line(24,4,0,24,4.3,0) rect(2,2,4,4)\nF.Dir = vec(0,-1,0)\n"
+            + "S = Support Line\nS.Line = line(0,4,0,0,4.3,0) rect(2,2,4,4)\nS.1 = false");
+        var f = Out(d, "F", 0).Cast<Vector4>().ToList();
+        var s = Out(d, "S", 0).Cast<Vector4>().ToList();
+        Assert.Equal(new[] { 4.0, 4.3 }, f.Take(2).Select(v => v.y));
+        Assert.Equal(2 + 8, f.Count);
+        Assert.Equal(2 * (2 + 8), s.Count);
     }
 
     [Fact]
@@ -133,6 +172,22 @@ T = toggle true
         AssertVolume(Densities(d, 2), 0, 0.2);
         var g = (Geometry_Settings)Out(d, "O", 3).Single();
         Assert.Equal((3, 12), (g.s.Count, g.b.Count));
+    }
+
+    [Fact]
+    public void TenCom2MatReadsThePhase2DensitiesOfASubdividedGrid()
+    {
+        // A 4 x 2 grid, each element split in 2 x 2 design cells, the last one a passive void.
+        int ndes = 4 * 2 * 2 * 2;
+        var passive = new int[ndes];
+        passive[ndes - 1] = 2;
+        var kernel = new OrthoTopOptKernel2mat();
+        kernel.Init(4, 2, 0.4, 0.2, 1.5, 3, 20, 2, new[] { new Vector4(4, 1, 0, -1) }, new[] { new Vector4(0, 0, 0, 0), new Vector4(0, 0, 1, 0) }, passive);
+        var rho1 = new List<double>();
+        var rho2 = new List<double>();
+        kernel.GetDesign(rho1, rho2, new List<double>(), new List<string>());
+        Assert.Equal(Enumerable.Repeat(0.4, ndes - 1).Append(0), rho1);
+        Assert.Equal(Enumerable.Repeat(0.2, ndes - 1).Append(0), rho2);
     }
 
     [Fact]

@@ -89,8 +89,8 @@ namespace Topos5
             double x0 = c0.X;
             double y0 = c0.Y;
             // With ndopt at 1 the spacing is nex/(nx-1), so nx elements span the full width from
-            // c0 to the far edge; nx of 1 divides by zero, giving infinite spacing.
-            double dx=this.nex/(nx*ndopt-1); double dy = this.ney/(ny*ndopt-1);
+            // c0 to the far edge; a single part sits at c0.
+            double dx=this.nex/Math.Max(nx*ndopt-1, 1); double dy = this.ney/Math.Max(ny*ndopt-1, 1);
             for(double j = 0; j < nx*ndopt; j ++)
                 for(double k = 0; k < ny*ndopt; k ++)
             {
@@ -100,6 +100,8 @@ namespace Topos5
         }
         public void designS()
         {
+            // Each call starts from new lists, so design spaces handed out before keep theirs.
+            P = new List<Point3d>(); FE = new List<Point3d>(); PtRep = new List<Point3d>();
             // Only corners 0 to 2 of the world-XY box of the outline are read, and the minimum and
             // maximum X and Y are taken from them to rebuild the rectangle.
             Rhino.Geometry.Box bx = new Rhino.Geometry.Box(Rhino.Geometry.Plane.WorldXY, this.cv);

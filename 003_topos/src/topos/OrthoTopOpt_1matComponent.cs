@@ -39,7 +39,8 @@ namespace topos
         {
             DesignSpace domain = default(DesignSpace);
 
-            DA.GetData(0, ref domain);
+            if (!DA.GetData(0, ref domain))
+                return;
 
             List<Point3d> pts = domain.nodes;
             Point3d A = pts[0];
@@ -153,7 +154,7 @@ namespace topos
             bool run = false;
             DA.GetData(5, ref run);
             // Without Run the density and geometry lists stay empty, yet an empty settings object
-            // is still output, so downstream contour components would index empty lists.
+            // is still output, and the contour components then give no outlines.
             if (run)
             {
                 TFM.Optimizer();

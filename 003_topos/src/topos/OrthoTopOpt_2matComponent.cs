@@ -40,7 +40,8 @@ namespace topos
         {
             DesignSpace domain = default(DesignSpace);
 
-            DA.GetData(0, ref domain);
+            if (!DA.GetData(0, ref domain))
+                return;
 
             List<Point3d> pts = domain.nodes;
             Point3d A = pts[0];
@@ -154,8 +155,8 @@ namespace topos
 
             bool run = false;
             DA.GetData(5, ref run);
-            // Without Run the lists stay empty, so the contour component reading s[1], s[2] and
-            // breps 4 to 11 would fail.
+            // Without Run the lists stay empty, and the contour component reading s[1], s[2] and
+            // breps 4 to 11 then gives no outlines.
             if (run)
             {
                 TFM.Optimizer();

@@ -38,6 +38,8 @@ namespace topos
             Geometry_Settings geometry = default(Geometry_Settings);
 
             if (!DA.GetData(0, ref geometry)) { return; }
+            // Without Run the optimizer outputs no surfaces, and then there is nothing to outline.
+            if (geometry.s.Count == 0) { return; }
             // s[1] and s[2] hold the first and second material surfaces, matching the order in
             // which the two-material optimizer adds its geometry after the void set at s[0].
             NurbsSurface shape1 = geometry.s[1];

@@ -47,7 +47,8 @@ namespace topos
         {
 
             DesignSpace _DS = default(DesignSpace);
-            DA.GetData(0, ref _DS);
+            if (!DA.GetData(0, ref _DS))
+                return;
 
             // The first and last nodes are taken as opposite corners of the grid. The element
             // counts come from their rounded difference, which assumes unit node spacing. For

@@ -37,6 +37,8 @@ namespace topos
             Geometry_Settings geometry = default(Geometry_Settings);
 
             if (!DA.GetData(0, ref geometry)) { return; }
+            // Without Run the optimizer outputs no surfaces, and then there is nothing to outline.
+            if (geometry.s.Count == 0) { return; }
             // Reads only s[0] and b[0..3], so the settings must come from the one-material
             // optimizer; fewer than four breps throws in the loop.
             NurbsSurface shape = geometry.s[0];

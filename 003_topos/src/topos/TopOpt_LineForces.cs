@@ -45,16 +45,16 @@ namespace topos
             List<Curve> _lines = new List<Curve>();
             List<Vector3d> _dir = new List<Vector3d>();
 
+            // The preview list is reset here and not every call, because SolveInstance runs once
+            // per branch. Resetting each time would keep only the last branch's arrows.
+            if(DA.Iteration == 0)
+                L = new List<Line>();
+
             if (!DA.GetDataList(0, _lines))
                 return;
 
             if (!DA.GetDataList(1, _dir))
                 return;
-
-            // The preview list is reset here and not every call, because SolveInstance runs once
-            // per branch. Resetting each time would keep only the last branch's arrows.
-            if(DA.Iteration == 0)
-                L = new List<Line>();
 
             int _n = _lines.Count;
             int _m = _dir.Count;
@@ -71,13 +71,13 @@ namespace topos
             for (int i = 0; i < _n; i++)
             {
                 // One segment per unit of length, rounded to the nearest integer. A 4.6 long curve
-                // gives 5 segments and 6 points, ends included. A curve shorter than 0.5 rounds to
-                // 0 segments.
-                int _k = Convert.ToInt32(_lines[i].GetLength());
+                // gives 5 segments and 6 points, ends included. A curve shorter than 0.5 still gets
+                // 1 segment; a closed curve gives one point less, its end being its start.
+                int _k = Math.Max(1, Convert.ToInt32(_lines[i].GetLength()));
                 var _pts = new double[_k + 1];
                 _pts = _lines[i].DivideByCount(_k, true);
 
-                for (int j = 0; j < _k + 1; j++)
+                for (int j = 0; j < _pts.Length; j++)
                 {
                     Point3d _p = new Point3d(_lines[i].PointAt(_pts[j]));
                     _forces.Add(new Vector4(_p.X, _p.Y, _dir[i].X, _dir[i].Y));

@@ -101,13 +101,13 @@ namespace topos
 
             for (int i = 0; i < _np; i++)
             {
-                // Rounded curve length sets the segment count. The result is k+1 points, including
-                // both ends.
-                int _k = Convert.ToInt32(_lines[i].GetLength());
+                // Rounded curve length sets the segment count, at least 1. The result is k+1
+                // points, including both ends, or k on a closed curve.
+                int _k = Math.Max(1, Convert.ToInt32(_lines[i].GetLength()));
                 var _pts = new double[_k + 1];
                 _pts = _lines[i].DivideByCount(_k, true);
                 
-                for (int j = 0; j < _k + 1; j++)
+                for (int j = 0; j < _pts.Length; j++)
                 {
                     // _isfix is false once x has been fixed. Its name reads the other way round.
                     // It only picks the label.

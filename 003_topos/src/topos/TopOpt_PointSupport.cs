@@ -50,6 +50,14 @@ namespace topos
             List<bool> _dy = new List<bool>();
             List<double> _d = new List<double>(); 
 
+            // Reset comes before the inputs are read, so an early return on iteration 0 leaves no
+            // preview of the previous solution.
+            if (DA.Iteration == 0)
+            {
+                L = new List<Polyline>();
+                T = new List<string>();
+            }
+
             if (!DA.GetDataList(0, _Pts))
                 return;
             if (!DA.GetDataList(1, _dx))
@@ -58,14 +66,6 @@ namespace topos
                 return;
             if (!DA.GetDataList(3, _d))
                 return;
-
-            // Reset comes after the inputs are read. If an early return happens on iteration 0,
-            // the previous solution's preview stays.
-            if (DA.Iteration == 0)
-            {
-                L = new List<Polyline>();
-                T = new List<string>();
-            }
 
             int _np = _Pts.Count;
             int _nx = _dx.Count;
