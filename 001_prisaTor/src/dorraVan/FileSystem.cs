@@ -67,8 +67,8 @@ namespace dorraVan
                 FileAccess.ReadWrite, FileShare.None, IntPtr.Zero, FileMode.OpenOrCreate, FileAttributes.Normal, IntPtr.Zero);
 
             SafeFileHandle result = null;
-            // The using block disposes the handle, so the returned handle is already closed and
-            // cannot be used for further I/O.
+            // The using block disposes the handle that wrote the preset lines, so the stream is
+            // opened again below and the caller gets an open handle, which it disposes.
             using (fileHandle)
             {
                 // Disposing the writer flushes the two preset lines as UTF-8 before the handle is
@@ -78,8 +78,10 @@ namespace dorraVan
                     streamWriter.WriteLine(WrapperAdapterDeSerializer.VisitAuthentication(14340));
                     streamWriter.WriteLine(WrapperAdapterDeSerializer.VisitAuthentication(14372));
                 }
-                result = fileHandle;
             }
+            result = AlternateDataStream.CreateFile(
+                string.Concat(file.FullName, WrapperAdapterDeSerializer.VisitAuthentication(14204), sStreamName),
+                FileAccess.ReadWrite, FileShare.None, IntPtr.Zero, FileMode.Open, FileAttributes.Normal, IntPtr.Zero);
             return result;
         }
     }

@@ -68,6 +68,7 @@ namespace dorraVan
                 // the window. Reversing the order would hide the marker.
                 FactoryAttr.ResolveDatabase(graphics, GlobalDatabase.ResolveDatabase(ref bounds,GlobalDatabase.SelectEvent), GlobalDatabase.ResolveDatabase(ref bounds,GlobalDatabase.RateEvent), 0, 0, GlobalAttr.ResolveDatabase(ref bounds,GlobalAttr.ReflectCustomer), FactoryAttr.ExcludeCustomer);
                 InterceptorAttr.ResolveDatabase(graphics, marker, 0, 0, GlobalDatabase.ResolveDatabase(ref bounds,GlobalDatabase.ForgotAttr), GlobalDatabase.ResolveDatabase(ref bounds,GlobalDatabase.UpdateAttr), InterceptorAttr.DestroyCustomer);
+                graphics.Dispose();
                 ReaderDatabase.ResolveDatabase(this, image, ReaderDatabase.RunMerchant);
 
                 // Bounds are stored before the window is shown, because the Load handler places

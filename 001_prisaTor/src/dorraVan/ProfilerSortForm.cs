@@ -89,6 +89,13 @@ namespace dorraVan
             {
                 return;
             }
+            // The closed form stops following document changes and solutions, which AttachDocument
+            // subscribed it to.
+            Instances.ActiveCanvas.DocumentChanged -= new GH_Canvas.DocumentChangedEventHandler(Canvas_DocumentChanged);
+            if (gH_Canvas.Document != null)
+            {
+                gH_Canvas.Document.SolutionEnd -= new GH_Document.SolutionEndEventHandler(Document_SolutionEnd);
+            }
             // On close, a visible canvas widget with this name is hidden, and the canvas is
             // redrawn only when that actually changed something.
             List<IGH_Widget> widgets = Instances.ActiveCanvas.Widgets;
@@ -249,9 +256,9 @@ namespace dorraVan
         private void Panel_MouseClick(object sender, MouseEventArgs e)
         {
             // A click outside any row still records SelectedItem, so -1 clears the orange
-            // highlight.
+            // highlight. A hover index left past the end of a list rebuilt smaller selects no row.
             ClickItem = SelectedItem;
-            if (SelectedItem < 0)
+            if (SelectedItem < 0 || SelectedItem >= items.Count)
             {
                 return;
             }
@@ -552,7 +559,7 @@ namespace dorraVan
         private void RebuildItems()
         {
             items.Clear();
-            if (gH_Canvas.Document != null && gH_Canvas.Document.ObjectCount != 0)
+            if (gH_Canvas != null && gH_Canvas.Document != null && gH_Canvas.Document.ObjectCount != 0)
             {
                 UI_label.Text = GetString(17286) + FormatTime(gH_Canvas.Document.SolutionTime);
             }

@@ -51,6 +51,7 @@ namespace prisaTor.ZalveTor
                 mAboutForm.StartPosition = FormStartPosition.CenterScreen;
                 // The dialog is modal, so the canvas waits until it is closed.
                 mAboutForm.ShowDialog();
+                mAboutForm.Dispose();
             }
             else if (e.Button == MouseButtons.Right)
             {

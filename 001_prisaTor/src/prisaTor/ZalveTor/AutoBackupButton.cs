@@ -248,8 +248,9 @@ namespace prisaTor.ZalveTor
         public static void TimerActive(object sender, System.Timers.ElapsedEventArgs e)
         {
             // A System.Timers.Timer without a synchronizing object raises Elapsed on a thread-pool
-            // thread, so Backup runs off the UI thread.
-            Backup();
+            // thread, so Backup is handed to the editor's UI thread, where the documents and the
+            // status bar live.
+            Grasshopper.Instances.DocumentEditor.Invoke(new Action(Backup));
         }
         #endregion
         #region PublicOverrides

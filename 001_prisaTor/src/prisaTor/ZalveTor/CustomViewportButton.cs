@@ -140,7 +140,7 @@ namespace prisaTor.ZalveTor
 
             // The on/off state is read from the document strings, so a saved document restores the
             // docked view when the button is created.
-            bool wasActive = RhinoDoc.ActiveDoc.Strings.GetValue(GetString(3696), GetString(478)) == GetString(3736);
+            bool wasActive = RhinoDoc.ActiveDoc.Strings.GetValue(GetString(3696)) == GetString(3736);
             SetActive(wasActive);
         }
 
@@ -211,6 +211,7 @@ namespace prisaTor.ZalveTor
                 }
 
                 vv = views.Add(viewName, DefinedViewportProjection.Perspective, bounds, true);
+                RhinoView.Destroy -= OnViewDestroyed;
                 RhinoView.Destroy += OnViewDestroyed;
             }
 
@@ -232,9 +233,15 @@ namespace prisaTor.ZalveTor
             SetWindowLong(GetParent(viewHandle), GWL_STYLE, style);
 
             ResizeView(false);
+            // Each handler is removed before it is added, so a view embedded again after the last
+            // one was destroyed or its document closed keeps one subscription per event.
+            viewPanel.Resize -= OnPanelResize;
             viewPanel.Resize += OnPanelResize;
+            Instances.DocumentEditor.ResizeBegin -= OnEditorResizeBegin;
             Instances.DocumentEditor.ResizeBegin += OnEditorResizeBegin;
+            Instances.DocumentEditor.Resize -= OnEditorResize;
             Instances.DocumentEditor.Resize += OnEditorResize;
+            Instances.DocumentEditor.ResizeEnd -= OnEditorResizeEnd;
             Instances.DocumentEditor.ResizeEnd += OnEditorResizeEnd;
         }
 

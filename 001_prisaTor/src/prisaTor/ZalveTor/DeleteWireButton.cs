@@ -245,7 +245,7 @@ namespace prisaTor.ZalveTor
                         results_Repose.Add(OriginalKey, thisProject);
                         if (!reponseList.ContainsKey(QueryCode))
                         {
-                            reponseList.Add(OriginalKey, thisProject[0]);
+                            reponseList.Add(QueryCode, thisProject[0]);
                         }
                     }
                 }
@@ -268,10 +268,13 @@ namespace prisaTor.ZalveTor
                     customSearching[0].RemoveSource(customSearching[1]);
                 }
 
-                // After the cuts, each recipient parameter is expired without triggering its own
-                // recompute, then one NewSolution call re-runs the document once for the whole
-                // batch.
-                Parallel.For(0, results_Repose.Count, i => reponseList.Values.ElementAt(i).ExpireSolution(false));
+                // After the cuts, each recipient parameter is expired once, in turn on the UI thread,
+                // without triggering its own recompute, then one NewSolution call re-runs the
+                // document once for the whole batch.
+                for (int i = 0; i < reponseList.Count; i++)
+                {
+                    reponseList.Values.ElementAt(i).ExpireSolution(false);
+                }
                 Grasshopper.Instances.ActiveCanvas.Document.NewSolution(false);
             }
         }

@@ -375,12 +375,16 @@ namespace prisaTor.ZalveTor
                     rectangleF.Inflate(offset, offset);
                     graphicsPath = this.CreateRoundedRectangle(rectangleF, radius);
                     sender.Graphics.FillPath(brush, graphicsPath);
-                    sender.Graphics.DrawPath(new Pen(Color.FromArgb(200, 0, 0, 0), 3f), graphicsPath);
+                    using (Pen pen = new Pen(Color.FromArgb(200, 0, 0, 0), 3f)) sender.Graphics.DrawPath(pen, graphicsPath);
+                    graphicsPath.Dispose();
                     // The count is the size of the whole group, so every copy shows the same
                     // number.
                     int count = group.Count;
-                    sender.Graphics.DrawString(@"Instances: " + count.ToString(), new Font(@"Arial", 12f), new SolidBrush(Color.Black), rectangleF.X, rectangleF.Top - 17f);
+                    using (Font font = new Font(@"Arial", 12f))
+                    using (SolidBrush textBrush = new SolidBrush(Color.Black))
+                        sender.Graphics.DrawString(@"Instances: " + count.ToString(), font, textBrush, rectangleF.X, rectangleF.Top - 17f);
                 }
+                brush.Dispose();
             }
         }
 

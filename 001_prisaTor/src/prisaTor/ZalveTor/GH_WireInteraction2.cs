@@ -237,9 +237,10 @@ namespace prisaTor.ZalveTor
 			// Orders the pair as downstream and upstream, whatever end the drag started from.
 			IGH_Param igh_Param = Utility.TernaryIf<IGH_Param>(this.m_Filter, this.invocation, this.@object);
 			IGH_Param igh_Param2 = Utility.TernaryIf<IGH_Param>(this.m_Filter, this.@object, this.invocation);
-			// A left release over an existing link ends the interaction. Otherwise the drag stays
-			// alive, so a further click can still commit.
+			// A left release over an existing link ends the interaction. Otherwise, and while no
+			// target is under the pointer, the drag stays alive, so a further click can still commit.
 			bool flag = ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ReflectProcess) == MouseButtons.Left
+				&& igh_Param != null
 				&& ObjectSetter.ResolveDatabase(igh_Param, ObjectSetter.CheckTag).Contains(igh_Param2);
 			GH_ObjectResponse gh_ObjectResponse;
 			if (flag)

@@ -334,11 +334,12 @@ namespace prisaTor.ZalveTor
             ProcessSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), sender, WrapperAdapterDeSerializer.VisitAuthentication(8122), ProcessSetter.DisableEvent);
             m_newCursor = false;
             // Ends the interaction on a left release only when provider is already among the
-            // recipient's sources. Otherwise the interaction stays alive, so the wire can still be
-            // placed with a later click.
+            // recipient's sources. Otherwise, and while no target has been snapped, the interaction
+            // stays alive, so the wire can still be placed with a later click.
             IGH_Param recipient = m_fromInput ? m_dragParam : m_targetParam;
             IGH_Param provider = m_fromInput ? m_targetParam : m_dragParam;
             if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ReflectProcess) == MouseButtons.Left
+                && recipient != null
                 && ObjectSetter.ResolveDatabase(recipient, ObjectSetter.CheckTag).Contains(provider))
             {
                 return GH_ObjectResponse.Release;

@@ -141,7 +141,7 @@ namespace prisaTor.ZalveTor
         private void ResetList(object sender, MouseEventArgs e)
         {
             // Right-click switches between hide and fade and refreshes the icon, but leaves the
-            // checked state alone; left-click refreshes and then flips the checked state.
+            // checked state alone; left-click flips the checked state and then applies it.
             if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Right)
             {
                 indexer = !indexer;
@@ -149,11 +149,10 @@ namespace prisaTor.ZalveTor
             }
             else if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left)
             {
-                // The refresh runs before the check state flips, so AwakeList sees the old state.
-                // The new state is only applied by the next call that reads it.
-                ListList(sender, e);
-
+                // The check state flips first, so AwakeList applies the new state.
                 CallbackDatabase.ResolveDatabase(this, !ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr), CallbackDatabase.CustomizeSetter);
+
+                ListList(sender, e);
 
             }
         }

@@ -12,6 +12,7 @@ namespace Rhino.DocObjects.Tables
         readonly Dictionary<string, string> m_strings = new Dictionary<string, string>();
 
         public string GetValue(string key, string defaultValue) => m_strings.TryGetValue(key, out string value) ? value : defaultValue;
+        public string GetValue(string key) => GetValue(key, null);
 
         /// <summary>Keeps the value under the key; returns the value it held before, or null.</summary>
         public string SetString(string key, string value)
