@@ -17,7 +17,6 @@ using Grasshopper.Kernel.Parameters;
 using Grasshopper.GUI.Gradient;
 using System.Drawing.Drawing2D;
 
-using System.Threading.Tasks;
 using GH_IO.Serialization;
 using GH_IO.Types;
 using Grasshopper;
@@ -271,9 +270,9 @@ namespace prisaTor.ZalveTor
                 // After the cuts, each recipient parameter is expired once, in turn on the UI thread,
                 // without triggering its own recompute, then one NewSolution call re-runs the
                 // document once for the whole batch.
-                for (int i = 0; i < reponseList.Count; i++)
+                foreach (var recipient in reponseList.Values)
                 {
-                    reponseList.Values.ElementAt(i).ExpireSolution(false);
+                    recipient.ExpireSolution(false);
                 }
                 Grasshopper.Instances.ActiveCanvas.Document.NewSolution(false);
             }
