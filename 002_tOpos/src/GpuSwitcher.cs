@@ -42,9 +42,10 @@ namespace tOpos
         }
 
         /// <summary>
-        /// Attached to event - Set initial state and expire solver to recalculate
+        /// Attached to event - Set initial state and expire solver to recalculate. The user's switch from
+        /// the menu also resets the context onto the auto-selected card.
         /// </summary>
-        public void SetAutoMode()
+        public void SetAutoMode(bool resetContext = false)
         {
             // A fresh array clears any earlier manual choice before marking the best device, so
             // only one entry is ever true.
@@ -55,7 +56,7 @@ namespace tOpos
             // DeviceProperties. Both match only while the dictionary keys run 0, 1, 2... in order.
             DeviceChoise[CurrentDeviceId] = true;
             component.Message = "AutoMode" + Environment.NewLine + CoreGPU.DeviceProperties[CurrentDeviceId].DeviceName;
-            component.Reset();
+            if (resetContext) component.Reset();
             component.ExpireSolution(true);
         }
 

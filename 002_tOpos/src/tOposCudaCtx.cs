@@ -133,7 +133,7 @@ namespace tOpos
         protected override void AppendAdditionalComponentMenuItems(ToolStripDropDown menu)
         {
             base.AppendAdditionalComponentMenuItems(menu);
-            Menu_AppendItem(menu, "Auto Mode", (s, e) => Switcher.SetAutoMode(), true, Switcher.AutoMode);
+            Menu_AppendItem(menu, "Auto Mode", (s, e) => Switcher.SetAutoMode(true), CoreGPU.GetBestCompatibleDeviceId() >= 0, Switcher.AutoMode);
             Menu_AppendSeparator(menu);
             int counter = 0;
             foreach (KeyValuePair<int, CudaDeviceProperties> kvp in CoreGPU.DeviceProperties)

@@ -32,7 +32,8 @@ public class GpuNoDeviceTests
     [Fact]
     public void CudaCtxWarnsThatNoCudaDeviceIsInstalled()
     {
-        var definition = Run("C = CudaCtx\nsolve");
+        // Auto Mode has no card to choose, so its menu item does nothing.
+        var definition = Run("C = CudaCtx\nmenu C Auto Mode\nsolve");
 
         Assert.Equal(new[] { "No CUDA Device installed" }, definition.Get<GH_Component>("C").RuntimeMessages(GH_RuntimeMessageLevel.Warning));
         Assert.Equal(1, PopUps);

@@ -94,8 +94,8 @@ namespace tOposCore.Model.Data
         }
 
         /// <summary>
-        /// Adds the mean of the eight corner node deflections to each cell; it adds rather than
-        /// assigns, so existing values in Deflection are kept and summed.
+        /// Sets each cell's deflection to the mean of its eight corner node deflections, so a
+        /// repeated call gives the same.
         /// </summary>
         public void ComputeElementDeflection()
         {
