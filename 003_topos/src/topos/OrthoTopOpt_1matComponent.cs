@@ -61,21 +61,21 @@ namespace topos
 
             for (int i = 0; i < nFload; i++)
             {
-                Point3d load_robot = new Point3d(load_s[i].x, load_s[i].y, 0);
+                Point3d load_point = new Point3d(load_s[i].x, load_s[i].y, 0);
                 // Only nodes closer than 1.0 are accepted, so a load with no node within that
                 // distance falls back to the first node.
                 double distance_fload = 1.0;
-                Point3d clossest_point_fload = pts[0];
+                Point3d closest_point_fload = pts[0];
 
                 for (int j = 0; j < pts.Count; j++)
                 {
-                    if (load_robot.DistanceTo(pts[j]) < distance_fload)
+                    if (load_point.DistanceTo(pts[j]) < distance_fload)
                     {
-                        clossest_point_fload = pts[j];
-                        distance_fload = load_robot.DistanceTo(pts[j]);
+                        closest_point_fload = pts[j];
+                        distance_fload = load_point.DistanceTo(pts[j]);
                     }
                 }
-                Floads.Add(clossest_point_fload);
+                Floads.Add(closest_point_fload);
             }
             Vector4[] fload = new Vector4[nFload];
             // Load positions are stored relative to corner A, so the kernel sees grid coordinates
@@ -91,21 +91,21 @@ namespace topos
             int nsups = sup_s.Count;
             for(int i=0; i<nsups; i++)
             {
-                Point3d sup_robot = new Point3d(sup_s[i].x, sup_s[i].y, 0);
+                Point3d sup_point = new Point3d(sup_s[i].x, sup_s[i].y, 0);
                 // Supports use the same nearest-node search with the 1.0 limit and the same
                 // fallback to the first node.
                 double distance_sup = 1.0;
-                Point3d clossest_point_sup = pts[0];
+                Point3d closest_point_sup = pts[0];
 
                 for(int j=0;j<pts.Count;j++)
                 {
-                    if(sup_robot.DistanceTo(pts[j]) < distance_sup)
+                    if(sup_point.DistanceTo(pts[j]) < distance_sup)
                     {
-                        clossest_point_sup = pts[j];
-                        distance_sup = sup_robot.DistanceTo(pts[j]);
+                        closest_point_sup = pts[j];
+                        distance_sup = sup_point.DistanceTo(pts[j]);
                     }
                 }
-                supports.Add(clossest_point_sup);
+                supports.Add(closest_point_sup);
             }
             Vector4[] sups = new Vector4[nsups];
             for (int i = 0; i < nsups; i++)
@@ -119,9 +119,9 @@ namespace topos
             double p = settings.p;
             double v = settings.v;
             double r = settings.r;
-            // The neighbourhood size is fixed at 1 and passed both to the kernel and to the
+            // The subdivision of each element is fixed at 1 and passed both to the kernel and to the
             // geometry builder so that the two agree.
-            int kneigbor = 1;
+            int ndopt = 1;
             double ratio = 0.0;
             DA.GetData(4, ref ratio);
             int[] passive = domain.passive;
@@ -129,13 +129,13 @@ namespace topos
             OrthoTopOptKernel1mat TFM = new OrthoTopOptKernel1mat();
             TFM.Init(
               nelm_x, nelm_y,                               // discretizied design space
-              v, r, p, ratio, kneigbor,
+              v, r, p, ratio, ndopt,
               fload,                                        // load
               sups,                                         // supports
               passive);
             List<double> density = new List<double>();
 
-            List<Point3d> force = domain.fe;
+            List<Point3d> fe = domain.fe;
 
             Topos_Geometry topos = new Topos_Geometry();
 
@@ -161,7 +161,7 @@ namespace topos
                 TFM.GetDesign(density, strCS);
                 // The geometry is built from the density just read from the kernel, so GetDesign
                 // must come before Init.
-                topos.Init(Dx, Dy, kneigbor, density, force);
+                topos.Init(Dx, Dy, ndopt, density, fe);
                 topos.build_geometry();
                 topos.get_geometry(srs, closed);
             }

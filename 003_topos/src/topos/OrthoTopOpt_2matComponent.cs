@@ -60,21 +60,21 @@ namespace topos
 
             for (int i = 0; i < nFload; i++)
             {
-                Point3d load_robot = new Point3d(load_s[i].x, load_s[i].y, 0);
+                Point3d load_point = new Point3d(load_s[i].x, load_s[i].y, 0);
                 // A load farther than 1.0 from every node stays at the first node instead of
                 // raising an error.
                 double distance_fload = 1.0;
-                Point3d clossest_point_fload = pts[0];
+                Point3d closest_point_fload = pts[0];
 
                 for (int j = 0; j < pts.Count; j++)
                 {
-                    if (load_robot.DistanceTo(pts[j]) < distance_fload)
+                    if (load_point.DistanceTo(pts[j]) < distance_fload)
                     {
-                        clossest_point_fload = pts[j];
-                        distance_fload = load_robot.DistanceTo(pts[j]);
+                        closest_point_fload = pts[j];
+                        distance_fload = load_point.DistanceTo(pts[j]);
                     }
                 }
-                Floads.Add(clossest_point_fload);
+                Floads.Add(closest_point_fload);
             }
             Vector4[] fload = new Vector4[nFload];
             // Load positions are shifted by corner A so the kernel works in grid coordinates from
@@ -90,20 +90,20 @@ namespace topos
             int nsups = sup_s.Count;
             for (int i = 0; i < nsups; i++)
             {
-                Point3d sup_robot = new Point3d(sup_s[i].x, sup_s[i].y, 0);
+                Point3d sup_point = new Point3d(sup_s[i].x, sup_s[i].y, 0);
                 // Supports use the same 1.0 limit and the same fallback to the first node.
                 double distance_sup = 1.0;
-                Point3d clossest_point_sup = pts[0];
+                Point3d closest_point_sup = pts[0];
 
                 for (int j = 0; j < pts.Count; j++)
                 {
-                    if (sup_robot.DistanceTo(pts[j]) < distance_sup)
+                    if (sup_point.DistanceTo(pts[j]) < distance_sup)
                     {
-                        clossest_point_sup = pts[j];
-                        distance_sup = sup_robot.DistanceTo(pts[j]);
+                        closest_point_sup = pts[j];
+                        distance_sup = sup_point.DistanceTo(pts[j]);
                     }
                 }
-                supports.Add(clossest_point_sup);
+                supports.Add(closest_point_sup);
             }
             Vector4[] sups = new Vector4[nsups];
             for (int i = 0; i < nsups; i++)
@@ -119,19 +119,17 @@ namespace topos
             // w is passed to the kernel after v and is used only by the two-material kernel.
             double w = settings.w;
             double r = settings.r;
-            int kneigbor = 1;
+            int ndopt = 1;
             double ratio = 0.0;
             DA.GetData(4, ref ratio);
-            // The array is replaced on the next line, so passive always ends up as domain.passive.
-            int[] passive = new int[nelm_x * nelm_y];
-            passive = domain.passive; // different here comparing with desgin space!
+            int[] passive = domain.passive;
             Plane plane = Plane.WorldXY;
             plane.Origin = A;
             Rectangle3d rec = new Rectangle3d(plane, A, Z);
             OrthoTopOptKernel2mat TFM = new OrthoTopOptKernel2mat();
             TFM.Init(
               nelm_x, nelm_y,                               // discretizied design space
-              v, w, r, p, ratio, kneigbor,
+              v, w, r, p, ratio, ndopt,
               fload,                                        // load
               sups,                                         // supports
               passive);
@@ -139,7 +137,7 @@ namespace topos
             List<double> density_2mat = new List<double>();
             List<double> density_void = new List<double>();
 
-            List<Point3d> force = domain.fe;
+            List<Point3d> fe = domain.fe;
 
             List<NurbsSurface> srs = new List<NurbsSurface>();
             // The corners are given in reverse order, which sets the orientation of the flat
@@ -164,13 +162,13 @@ namespace topos
                 // The order void, material 1, material 2 fixes the layout of srs and closed: void
                 // at s[0] with breps 0 to 3, then s[1] with 4 to 7, then s[2] with 8 to 11. The
                 // contour components depend on this layout.
-                topos.Init(Dx, Dy, kneigbor, density_void, force);
+                topos.Init(Dx, Dy, ndopt, density_void, fe);
                 topos.build_geometry();
                 topos.get_geometry(srs, closed);
-                topos_1mU.Init(Dx, Dy, kneigbor, density_1mat, force);
+                topos_1mU.Init(Dx, Dy, ndopt, density_1mat, fe);
                 topos_1mU.build_geometry();
                 topos_1mU.get_geometry(srs, closed);
-                topos_2mU.Init(Dx, Dy, kneigbor, density_2mat, force);
+                topos_2mU.Init(Dx, Dy, ndopt, density_2mat, fe);
                 topos_2mU.build_geometry();
                 topos_2mU.get_geometry(srs, closed);
             }

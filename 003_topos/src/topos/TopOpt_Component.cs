@@ -121,15 +121,14 @@ namespace topos
             DA.GetData(3, ref _TS);
             double _p = _TS.p;
             double _v = _TS.v;
-            double _vv = _TS.r;
+            double _r = _TS.r;
 
             // Passed to both the kernel and the geometry builder. It has a fixed value of 1.
-            int _loop = 1;
-            int[] _pass = new int[_nx * _ny];
-            _pass = _DS.passive;
+            int _ndopt = 1;
+            int[] _pass = _DS.passive;
 
             TopOptKernel engine = new TopOptKernel();
-            engine.Init(_nx, _ny, _v, _vv, _p, _loop, _F, _Supp, _pass);
+            engine.Init(_nx, _ny, _v, _r, _p, _ndopt, _F, _Supp, _pass);
 
             bool _opt = false;
             DA.GetData(4, ref _opt);
@@ -155,7 +154,7 @@ namespace topos
             {
                 engine.Optimizer();
                 engine.GetDesign(_xyz, _out);
-                _topos.Init(_nelx, _nely, _loop, _xyz, _fe);
+                _topos.Init(_nelx, _nely, _ndopt, _xyz, _fe);
                 _topos.build_geometry();
                 _topos.get_geometry(_ns, _breps);
             }
