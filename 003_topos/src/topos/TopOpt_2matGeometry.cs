@@ -54,10 +54,8 @@ namespace topos
             List<Curve> clc2 = new List<Curve>();
             List<Curve> glc1 = new List<Curve>();
             List<Curve> glc2 = new List<Curve>();
-            // These arrays are replaced by the out arguments of each intersection call, so their
-            // initial size has no effect.
-            Curve[] ic=new Curve[100];
-            Point3d[] ip= new Point3d[100];
+            Curve[] ic;
+            Point3d[] ip;
 
             //Closed Material 1
             Vector3d NM = new Vector3d(0, 0,-filter);

@@ -79,7 +79,7 @@ namespace topos
         public override void DrawViewportWires(IGH_PreviewArgs args)
         {
             base.DrawViewportWires(args);
-            if (!(PtRep == null))
+            if (PtRep != null)
                 for (int i = 0; i < PtRep.Count; i++)
                     args.Display.DrawPoint(PtRep[i], Rhino.Display.PointStyle.Simple, 2, Color.DarkRed);
 

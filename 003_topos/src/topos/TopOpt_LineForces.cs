@@ -74,8 +74,7 @@ namespace topos
                 // gives 5 segments and 6 points, ends included. A curve shorter than 0.5 still gets
                 // 1 segment; a closed curve gives one point less, its end being its start.
                 int _k = Math.Max(1, Convert.ToInt32(_lines[i].GetLength()));
-                var _pts = new double[_k + 1];
-                _pts = _lines[i].DivideByCount(_k, true);
+                var _pts = _lines[i].DivideByCount(_k, true);
 
                 for (int j = 0; j < _pts.Length; j++)
                 {
@@ -117,7 +116,7 @@ namespace topos
         public override void DrawViewportMeshes(IGH_PreviewArgs args) 
         {
             base.DrawViewportMeshes(args);
-            if (!(L == null))
+            if (L != null)
                 for (int i = 0; i < L.Count; i++)
                     args.Display.DrawArrow(L[i], Color.DarkRed);
         }

@@ -93,7 +93,7 @@ namespace topos
                     _dy.Add(_dy[i - 1]);
 
             List<Vector4> _supports = new List<Vector4>();
-            bool _isfix = true;
+            bool _xfree = true;
             // The triangle legs go 0.35 down-right and down-left from the point. This draws a
             // small support glyph below it.
             Vector3d _vRight = new Vector3d(0.35, -0.35, 0);
@@ -104,14 +104,12 @@ namespace topos
                 // Rounded curve length sets the segment count, at least 1. The result is k+1
                 // points, including both ends, or k on a closed curve.
                 int _k = Math.Max(1, Convert.ToInt32(_lines[i].GetLength()));
-                var _pts = new double[_k + 1];
-                _pts = _lines[i].DivideByCount(_k, true);
+                var _pts = _lines[i].DivideByCount(_k, true);
                 
                 for (int j = 0; j < _pts.Length; j++)
                 {
-                    // _isfix is false once x has been fixed. Its name reads the other way round.
-                    // It only picks the label.
-                    _isfix = true;
+                    // _xfree turns false once x has been fixed. It only picks the label.
+                    _xfree = true;
                     Point3d  _p = new Point3d(_lines[i].PointAt(_pts[j]));
 
                     List<Point3d> _pt = new List<Point3d>(4);
@@ -128,14 +126,14 @@ namespace topos
                     if (!_dx[i])
                     {
                         _supports.Add(new Vector4(_p.X, _p.Y, 0, _d[i]));
-                        _isfix = false;
+                        _xfree = false;
                     }
                     // Exactly one label is added per point in every branch, which keeps T aligned
                     // with L. A point that is free in both directions still gets the label "x".
                     if (!_dy[i])
                     {
                         _supports.Add(new Vector4(_p.X, _p.Y, 1, _d[i]));
-                        if(!_isfix)
+                        if(!_xfree)
                             T.Add("x,y");
                         else
                             T.Add("y");
@@ -172,7 +170,7 @@ namespace topos
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
             base.DrawViewportMeshes(args);
-            if (!(L == null))
+            if (L != null)
                 for (int i = 0; i < L.Count; i++)
                 {
                     args.Display.DrawPolyline(L[i], Color.DarkRed, 1);

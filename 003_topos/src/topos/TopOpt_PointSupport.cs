@@ -88,14 +88,14 @@ namespace topos
 
             // The capacity is only a hint. The list may hold up to two entries per point.
             List<Vector4> S = new List<Vector4>(_np);
-            bool _isfix = true;
+            bool _xfree = true;
             // Offsets for the support glyph: a triangle hanging 0.35 below each point.
             Vector3d _vRight = new Vector3d(0.35, -0.35, 0);
             Vector3d _vLeft = new Vector3d(-0.35, -0.35, 0);
 
             for (int i = 0; i < _np; i++)
             {
-                _isfix = true;
+                _xfree = true;
 
                 List<Point3d> _MyPts = new List<Point3d>(4);
                 _MyPts.Add(_Pts[i]);
@@ -112,14 +112,14 @@ namespace topos
                 if (!_dx[i])
                 {
                     S.Add(new Vector4(_Pts[i].X, _Pts[i].Y, 0, _d[i]));
-                    _isfix = false;
+                    _xfree = false;
                 }
                 // Each branch adds exactly one label, so T and L stay the same length for the
                 // Draw2dText lookup.
                 if (!_dy[i])
                 {
                     S.Add(new Vector4(_Pts[i].X, _Pts[i].Y, 1, _d[i]));
-                    if (!_isfix)
+                    if (!_xfree)
                         T.Add("x,y");
                     else
                         T.Add("y");
@@ -171,7 +171,7 @@ namespace topos
         public override void DrawViewportMeshes(IGH_PreviewArgs args)
         {
             base.DrawViewportMeshes(args);
-            if (!(L == null))
+            if (L != null)
                 for (int i = 0; i < L.Count; i++)
                 {
                     args.Display.DrawPolyline(L[i], Color.DarkRed, 1);
