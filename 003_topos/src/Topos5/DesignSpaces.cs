@@ -105,9 +105,8 @@ namespace Topos5
             // Only corners 0 to 2 of the world-XY box of the outline are read, and the minimum and
             // maximum X and Y are taken from them to rebuild the rectangle.
             Rhino.Geometry.Box bx = new Rhino.Geometry.Box(Rhino.Geometry.Plane.WorldXY, this.cv);
-            Rhino.Geometry.Point3d[] pxs = new Point3d[4];
-            pxs = bx.GetCorners(); //Necessary to get the bounding box
-            Point3d pxs0 = pxs[0]; Point3d pxs1 = pxs[1]; Point3d pxs2 = pxs[2]; Point3d pxs3 = pxs[3];
+            Rhino.Geometry.Point3d[] pxs = bx.GetCorners(); //Necessary to get the bounding box
+            Point3d pxs0 = pxs[0]; Point3d pxs1 = pxs[1]; Point3d pxs2 = pxs[2];
             double xts0 = pxs0.X; double yts0 = pxs0.Y;
             double xp = 0, yp = 0;
             if (xts0.CompareTo(pxs1.X) == 0)
@@ -183,7 +182,7 @@ namespace Topos5
         private void Passive()
         {
             Curve cz=null;
-            bool inDesign = false;
+            bool inPassive = false;
             for(int i = 0; i < FE.Count; i ++)
             {
                 // Code 2 means outside the outline or inside a void, 1 means inside or on a solid,
@@ -191,7 +190,7 @@ namespace Topos5
                 if (cv.Contains(FE[i]) == PointContainment.Outside) pass[i] = 2;
                 else
                 {
-                    inDesign = false;
+                    inPassive = false;
                     for(int j = 0; j < passiveV.Count; j ++)
                     {
                         cz = passiveV[j];
@@ -200,7 +199,7 @@ namespace Topos5
                             if(cz.Contains(FE[i])==PointContainment.Inside)
                             {
                                 pass[i] = 2;
-                                inDesign = true;
+                                inPassive = true;
                             }
                            
                         }
@@ -219,18 +218,18 @@ namespace Topos5
                             if (cz.Contains(FE[i]) == PointContainment.Inside || cz.Contains(FE[i]) == PointContainment.Coincident)
                             {
                                 pass[i] = 1;
-                                inDesign = true;
+                                inPassive = true;
                             }
                         }
                       
                     }
-                    if(!inDesign) pass[i] = 0;
+                    if(!inPassive) pass[i] = 0;
                 }
                 // Nodes that share an index with an element are tested in this loop, and the rest
                 // are tested in the loop after it; open void curves are skipped.
                 if (cv.Contains(P[i])!= PointContainment.Outside)
                 {
-                    inDesign = false;
+                    inPassive = false;
                     for (int j=0; j < passiveV.Count; j ++)
                     {
                         cz = passiveV[j];
@@ -239,12 +238,12 @@ namespace Topos5
                             if (cz.Contains(P[i]) == PointContainment.Inside)
                             {
                                 
-                                inDesign = true;
+                                inPassive = true;
                             }
                         }
                         
                     }
-                    if (!inDesign) PtRep.Add(P[i]);
+                    if (!inPassive) PtRep.Add(P[i]);
                 }
                     
             }
@@ -254,7 +253,7 @@ namespace Topos5
             {
                 if (cv.Contains(P[i]) != PointContainment.Outside)
                 {
-                    inDesign = false;
+                    inPassive = false;
                     for (int j = 0; j < passiveV.Count; j ++ )
                     {
                         cz = passiveV[j];
@@ -262,12 +261,12 @@ namespace Topos5
                         {
                             if (cz.Contains(P[i]) == PointContainment.Inside)
                             {
-                                inDesign = true;
+                                inPassive = true;
                             }
                         }
                         
                     }
-                    if (!inDesign) PtRep.Add(P[i]);
+                    if (!inPassive) PtRep.Add(P[i]);
                 }
             }
         }
