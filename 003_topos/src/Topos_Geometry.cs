@@ -18,7 +18,7 @@ public class Topos_Geometry {
     private List<Point3d> points = new List<Point3d>();
     private List<Point3d> p_list = new List<Point3d>();
     private double nx, ny, ndopt;
-    private List<double> rhho;
+    private List<double> rho;
     private int el;
     private NurbsSurface s;
     private int niy, nix;
@@ -26,9 +26,9 @@ public class Topos_Geometry {
     public void Init(double nelx, double nely, int Ndopt, List<double> Rho, List<Point3d> Points) {
         // Grid counts are kept both as doubles and as ints; ndopt scales them into the control
         // point counts used for the surface.
-        nx = nelx; nix = Convert.ToInt32(nx); ny = nely; niy = Convert.ToInt32(ny); ndopt = Convert.ToDouble(Ndopt);
-        rhho = new List<double>();
-        rhho.AddRange(Rho);
+        nx = nelx; nix = Convert.ToInt32(nx); ny = nely; niy = Convert.ToInt32(ny); ndopt = Ndopt;
+        rho = new List<double>();
+        rho.AddRange(Rho);
         points.AddRange(Points);
     }
 
@@ -36,9 +36,7 @@ public class Topos_Geometry {
         // Each point keeps its X and Y and takes its density as height, so Rho needs at least as
         // many entries as Points.
         for (int ii = 0; ii < el; ii++) {
-            double a, b;
-            a = points[ii].X; b = points[ii].Y;
-            p_list.Add(new Point3d(a, b, rhho[ii]));
+            p_list.Add(new Point3d(points[ii].X, points[ii].Y, rho[ii]));
         }
     }
 
@@ -76,7 +74,7 @@ public class Topos_Geometry {
         s.Translate(0, 0, 1);
 
         NurbsCurve[] cur_list = new NurbsCurve[2];
-        Brep[] x1 = new Brep[1];
+        Brep[] x1;
 
         // Assumes the single-face Brep gives exactly four edge curves, in the same order for the
         // top and the shifted copy.
