@@ -94,8 +94,8 @@ public class TopOptKernel
 
 			 
 			// Emin keeps densities above zero for the division in Optimizer.
-			Emin = (double)0.001;
-			Emax = (double)1.0;
+			Emin = 0.001;
+			Emax = 1.0;
 
 
 			rho = new double[ndes];
@@ -147,7 +147,7 @@ public class TopOptKernel
 			E = string.Empty;
 			DB_TotalTime.Start();
 			// The loop stops once no cell changes by more than 0.01, or after 5000 iterations.
-			while (change > (double)0.01 && loop < 5000)
+			while (change > 0.01 && loop < 5000)
 			{
 				loop++;
 
@@ -222,7 +222,7 @@ public class TopOptKernel
 								// Passive cells get their density forced back every iteration, so
 								// the division by rho in Optimizer never sees zero and GetDesign
 								// reports 0.001 or 1 for them.
-								rho[i * nd + p + (j * nd + q) * ney * nd] = 0.001;
+								rho[i * nd + p + (j * nd + q) * ney * nd] = Emin;
 							}
 							else if ((passive[i * nd + p + (j * nd + q) * ney * nd] == 1))
 							{
@@ -286,20 +286,20 @@ public class TopOptKernel
 
 		private void OC()
 		{
-			double l1 = 0.0, l2 = (double)1e9;
+			double l1 = 0.0, l2 = 1e9;
 			double move = 0.2;
 
 			// This bisects on the multiplier until the relative gap drops below 0.1%.
 			while ((l2 - l1) / (l1 + l2) > 0.001)
 			{
 				double lmid = 0.5 * (l2 + l1);
-				double lmidSq = 1.0 / lmid;
+				double linv = 1.0 / lmid;
 
 				g = 0.0;
 				for (int i = 0; i < ndes; ++i)
 				{
 					if (passive[i] == 0)
-						rhonew[i] = Max(Emin, Max(rho[i] - move, Min(Emax, Min(rho[i] + move, rho[i] * Math.Sqrt(-df[i] * lmidSq)))));
+						rhonew[i] = Max(Emin, Max(rho[i] - move, Min(Emax, Min(rho[i] + move, rho[i] * Math.Sqrt(-df[i] * linv)))));
 					else if (passive[i] == 2)
 						rhonew[i] = Emin;
 					else if (passive[i] == 1)
@@ -336,10 +336,10 @@ public class TopOptKernel
 			// The compiler cannot see that d and tmp overlap, so tmp must be assigned before it is
 			// read below, even though the value is overwritten.
 			u.tmp = 0;
-			double xhalf = (double)0.5 * z;
+			double xhalf = 0.5 * z;
 			u.d = z;
 			u.tmp = 0x5fe6ec85e7de30daL - (u.tmp >> 1);
-			u.d = u.d * ((double)1.5 - xhalf * u.d * u.d);
+			u.d = u.d * (1.5 - xhalf * u.d * u.d);
 			return u.d * z;
 		}
 
@@ -497,18 +497,18 @@ public class TopOptKernel
 			{
 				// Sub-cells split the natural square [-1,1]² into nnd×nnd parts, and x, y is the
 				// centre of the first. For nnd = 2 the centres are -0.5 and 0.5.
-				double nx = 2D / nnd;
-				double ny = 2D / nnd;
-				double x = -1.0 + nx / 2.0;
-				double y = -1.0 + ny / 2.0;
+				double dx = 2D / nnd;
+				double dy = 2D / nnd;
+				double x = -1.0 + dx / 2.0;
+				double y = -1.0 + dy / 2.0;
 				double[,] ke = new double[8, 8];
 
 				int count = 0;
 				for (int i = 0; i < nnd; ++i)
 					for (int j = 0; j < nnd; ++j)
 					{
-						double x1 = x + j * nx;
-						double x2 = y + i * ny;
+						double x1 = x + j * dx;
+						double x2 = y + i * dy;
 
 						double B1 = 3.0 / 32.0 * k;
 						double B2 = k * x2;
