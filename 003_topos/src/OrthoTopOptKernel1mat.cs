@@ -343,12 +343,11 @@ public class OrthoTopOptKernel1mat
         D[1, 0] = p * nu * Ey / Ex; D[1, 1] = p * Ey / Ex; D[1, 2] = 0;
         D[2, 0] = 0; D[2, 1] = 0; D[2, 2] = p * (1 - nu * nu * Ey / Ex) / 2 / (1 + nu);
 
-        // c holds the sine and d the cosine, so s2 is sin^2 and c2 is cos^2.
-        double c = Math.Sin(theta);
-        double d = Math.Cos(theta);
-        double s2 = c * c;
-        double c2 = d * d;
-        double cs = d * c;
+        double s = Math.Sin(theta);
+        double c = Math.Cos(theta);
+        double s2 = s * s;
+        double c2 = c * c;
+        double cs = c * s;
 
         Mt[0, 0] = c2; Mt[0, 1] = s2; Mt[0, 2] = cs;
         Mt[1, 0] = s2; Mt[1, 1] = c2; Mt[1, 2] = -cs;
@@ -600,7 +599,7 @@ public class OrthoTopOptKernel1mat
         double[,] S1 = new double[3, 3];
         double[,] Dgl = new double[3, 3];
 
-        double Ex1, c, d, c2, s2, cs;
+        double Ex1, s, c, c2, s2, cs;
 
         Ex1 = 1 - nu * nu * Ey / Ex;
         D[0, 0] = Ex / Ex1;
@@ -613,11 +612,11 @@ public class OrthoTopOptKernel1mat
         D[2, 1] = 0;
         D[2, 2] = Ex / Ex1 * (1 - Ey / Ex * nu * nu) / 2 / (1 + nu);
 
-        c = Math.Sin(theta);
-        d = Math.Cos(theta);
-        s2 = c * c;
-        c2 = d * d;
-        cs = d * c;
+        s = Math.Sin(theta);
+        c = Math.Cos(theta);
+        s2 = s * s;
+        c2 = c * c;
+        cs = c * s;
 
         S[0, 0] = c2; S[0, 1] = s2; S[0, 2] = cs;
         S[1, 0] = s2; S[1, 1] = c2; S[1, 2] = -cs;
@@ -673,11 +672,11 @@ public class OrthoTopOptKernel1mat
             for (int j = 0; j < 3; j++)
                 B3[i, j] = dD[i, j] * dExdx + dS[i, j] * dEydx;
 
-        double c = Math.Sin(theta);
-        double d = Math.Cos(theta);
-        double s2 = c * c;
-        double c2 = d * d;
-        double cs = d * c;
+        double s = Math.Sin(theta);
+        double c = Math.Cos(theta);
+        double s2 = s * s;
+        double c2 = c * c;
+        double cs = c * s;
 
         S[0, 0] = c2; S[0, 1] = s2; S[0, 2] = cs;
         S[1, 0] = s2; S[1, 1] = c2; S[1, 2] = -cs;
@@ -822,7 +821,7 @@ public class OrthoTopOptKernel1mat
                     {
                         int e2 = (k) * (nelyh) + l;
                         // pg 244 of notes
-                        double sumVal = Max(0, rmin - Math.Sqrt((double)((i - k) * (i - k) + (j - l) * (j - l))));
+                        double sumVal = Max(0, rmin - Math.Sqrt((i - k) * (i - k) + (j - l) * (j - l)));
                         // connect H1 with it's neighbors pg 250 number of element neighbor system... 
                         H1.AddValue(e1, e2, sumVal);
                     }

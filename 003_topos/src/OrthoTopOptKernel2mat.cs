@@ -320,7 +320,7 @@ public class OrthoTopOptKernel2mat
     /// </summary>
     private void AlignMaterial()
     {
-        double E1, E3, nux, angle, pass;
+        double E1, E3, Ex, angle, pass;
         //Loop through element
         for (int ex = 0; ex < nex; ex++)
         {
@@ -329,21 +329,21 @@ public class OrthoTopOptKernel2mat
                 E1 = Math.Pow(rho[ey + ex * ney], penal);
                 E3 = Math.Pow(rho[ndes + ey + ex * ney], penal);
                 angle = theta[ey + ex * ney];
-                // Same moduli blend as in Assemble. nux plays the role of Ex here.
-                nux = Emin + (Emax - Emin) * E1 + ((Emax / ratio) - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
+                // Same moduli blend as in Assemble.
+                Ex = Emin + (Emax - Emin) * E1 + ((Emax / ratio) - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
                 double Ey = Emin + ((Emax / ratio) - Emin) * E1 + (Emax - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
                 pass = 0;
                 if (passive[ey + ex * ney] > 0)
                 {
                     if (passive[ey + ex * ney] < 2)
                     {
-                        nux = Emax;
+                        Ex = Emax;
                         Ey = Emax;
                         pass = 1;
                     }
                     else
                     {
-                        nux = Emin;
+                        Ex = Emin;
                         Ey = Emin;
                         pass = 2;
                     }
@@ -363,7 +363,7 @@ public class OrthoTopOptKernel2mat
                     }
                 }
                 // Calculate the new thetha for the element
-                theta[ey + ex * ney] = AlignAngle(nux, Ey, nu, angle, (int)pass, xp);
+                theta[ey + ex * ney] = AlignAngle(Ex, Ey, nu, angle, (int)pass, xp);
 
             }
         }
@@ -374,7 +374,7 @@ public class OrthoTopOptKernel2mat
     /// </summary>
     private double AlignAngle(double Ex, double Ey, double nu, double theta, int pass, double[] ee)
     {
-        double tarjet = 0.0;
+        double target = 0.0;
         // Calculate Nuxy and Nuyx
         double Nuxy = nu * Ex;
         double Nuyx = Ey / Ex * Nuxy;
@@ -449,12 +449,12 @@ public class OrthoTopOptKernel2mat
         }
 
         // So now calculate the theta for alignment
-        tarjet = 0.5 * Math.Atan2(2 * eeTran[2], (eeTran[0] - eeTran[1])) + Math.PI * 0.5;
+        target = 0.5 * Math.Atan2(2 * eeTran[2], (eeTran[0] - eeTran[1])) + Math.PI * 0.5;
 
         // 0.5·atan2(2τxy, σx − σy) is a principal stress direction, and adding π/2 turns it to the
         // other one. The result lies in (0, π]. Zero stress gives atan2(0, 0) = 0, so the angle is
         // π/2. Example: σx = 1, σy = 0, τ = 0 also gives π/2.
-        return tarjet;
+        return target;
     }
 
     /// <summary>
@@ -463,7 +463,7 @@ public class OrthoTopOptKernel2mat
     /// </summary>
     private void OrthoSens()
     {
-        double E1, E3, pen, pen3, nux, FE, FE3;
+        double E1, E3, pen, pen3, Ex, FE, FE3;
 
         for (int ex = 0; ex < nex; ex++)
         {
@@ -476,11 +476,11 @@ public class OrthoTopOptKernel2mat
                 E1 = Math.Pow(rho[ey + ex * ney], penal);
                 E3 = Math.Pow(rho[ndes + ey + ex * ney], penal);
                 double angle = theta[ey + ex * ney];
-                nux = Emin + (Emax - Emin) * E1 + ((Emax / ratio) - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
+                Ex = Emin + (Emax - Emin) * E1 + ((Emax / ratio) - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
                 double Ey = Emin + ((Emax / ratio) - Emin) * E1 + (Emax - Emin) * E3 + (Emin - (Emax / ratio)) * E1 * E3;
                 // Nuxy and Nuyx
-                double Nux = nu * nux;
-                double Nuy = Ey / nux * Nux;
+                double Nux = nu * Ex;
+                double Nuy = Ey / Ex * Nux;
                 // Compliance sensitivity (SIMP)
                 // The sensitivity of paramater E1
                 pen = penal * Math.Pow(rho[ey + ex * ney], penal - 1);
@@ -494,8 +494,8 @@ public class OrthoTopOptKernel2mat
                 double dNux = nu * FE;
                 double dNux3 = nu * FE3;
                 // Nuxy and Nuyx
-                double dNuy = 1.0 / nux * Nux * dEy + Ey / nux * dNux - Ey * Nux / nux / nux * FE;
-                double dNuy3 = 1.0 / nux * Nux * dEy3 + Ey / nux * dNux3 - Ey * Nux / nux / nux * FE3;
+                double dNuy = 1.0 / Ex * Nux * dEy + Ey / Ex * dNux - Ey * Nux / Ex / Ex * FE;
+                double dNuy3 = 1.0 / Ex * Nux * dEy3 + Ey / Ex * dNux3 - Ey * Nux / Ex / Ex * FE3;
 
                 // Zero derivatives give passive elements a zero sensitivity, so their filtered
                 // contribution to neighbours is also zero.
@@ -512,11 +512,11 @@ public class OrthoTopOptKernel2mat
                 }
 
                 // Energy
-                double[,] dFDt = dDglobal(nux, Ey, Nux, Nuy, FE, dEy, dNux, dNuy, angle);
+                double[,] dFDt = dDglobal(Ex, Ey, Nux, Nuy, FE, dEy, dNux, dNuy, angle);
                 // The same Ex, Ey, Nux, Nuy and angle as in Assemble are used, so the derivative
                 // matches the stiffness that was solved.
                 double[,] deKidt = KEortho(dFDt);
-                double[,] dF3Dt = dDglobal(nux, Ey, Nux, Nuy, FE3, dEy3, dNux3, dNuy3, angle);
+                double[,] dF3Dt = dDglobal(Ex, Ey, Nux, Nuy, FE3, dEy3, dNux3, dNuy3, angle);
                 double[,] deKidt3 = KEortho(dF3Dt);
 
                 //Sum the energy and diferentiated stifness
@@ -642,12 +642,12 @@ public class OrthoTopOptKernel2mat
         for (int i = 0; i < forces.Length; i++)
         {
             // Node no. to reduced matrix no.
-            int dummy1 = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y));
-            int dummy2 = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y)) + 1;
-            F[dummy1] += forces[i].z;
-            F[dummy2] += forces[i].w;
-            tmp[dummy1] += forces[i].z;
-            tmp[dummy2] += forces[i].w;
+            int xDof = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y));
+            int yDof = 2 * ((int)Math.Round(forces[i].x) * ny + (int)Math.Round(forces[i].y)) + 1;
+            F[xDof] += forces[i].z;
+            F[yDof] += forces[i].w;
+            tmp[xDof] += forces[i].z;
+            tmp[yDof] += forces[i].w;
         }
 
         // Supports -> Fixed boundry condition
@@ -656,8 +656,8 @@ public class OrthoTopOptKernel2mat
         for (int i = 0; i < supports.Length; i++)
         {
             //Derive reduced force matrix no. and add support index
-            int dummy = 2 * ((int)Math.Round(supports[i].x) * ny + (int)Math.Round(supports[i].y)) + (int)supports[i].z;
-            sup[i] = dummy;
+            int indexBC = 2 * ((int)Math.Round(supports[i].x) * ny + (int)Math.Round(supports[i].y)) + (int)supports[i].z;
+            sup[i] = indexBC;
         }
 
         // Assemble global stiffness matrix
@@ -1146,7 +1146,7 @@ public class OrthoTopOptKernel2mat
         // Before Optimizer has run, S is still null, so a null entry is added.
         if (E != String.Empty) St.Add(E);
         else St.Add(S);
-        for (int i = 0; i < (nex * nd) * (ney * nd); ++i)
+        for (int i = 0; i < ndes; ++i)
         {
             rho1Out.Add(rho[i]);
             rho2Out.Add(rho[ndes + i]);
