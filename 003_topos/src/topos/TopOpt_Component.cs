@@ -135,7 +135,7 @@ namespace topos
 
             List<Point3d> _fe = _DS.fe;
 
-            List<double> _xyz = new List<double>();
+            List<double> _rho = new List<double>();
 
             Topos_Geometry _topos = new Topos_Geometry();
 
@@ -153,8 +153,8 @@ namespace topos
             if (_opt)
             {
                 engine.Optimizer();
-                engine.GetDesign(_xyz, _out);
-                _topos.Init(_nelx, _nely, _ndopt, _xyz, _fe);
+                engine.GetDesign(_rho, _out);
+                _topos.Init(_nelx, _nely, _ndopt, _rho, _fe);
                 _topos.build_geometry();
                 _topos.get_geometry(_ns, _breps);
             }
@@ -164,7 +164,7 @@ namespace topos
 
   
             DA.SetDataList(0, _out);
-            DA.SetDataList(1, _xyz);
+            DA.SetDataList(1, _rho);
             DA.SetData(2, geom_s);
            
         }
