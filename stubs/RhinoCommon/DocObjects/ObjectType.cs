@@ -1,4 +1,4 @@
-// Stand-in for the Rhino host (RhinoCommon): the Rhino.DocObjects namespace, which 003's components import without using a type of it.
+// Stand-in for the Rhino host (RhinoCommon): the Rhino.DocObjects namespace, which 002's and 003's components import without using a type of it.
 namespace Rhino.DocObjects
 {
     /// <summary>The kinds of document objects.</summary>
