@@ -7,15 +7,15 @@ using tOposCore;
 namespace tOpos
 {
     /// <summary>
-    /// Holds which graphics card the context component uses. Exactly one entry of DeviceChoise is
+    /// Holds which graphics card the context component uses. Exactly one entry of DeviceChoice is
     /// meant to be set at a time, and it mirrors CurrentDeviceId for the menu checkmarks.
     /// </summary>
     public class GpuSwitcher
     {
         /// <summary>
-        /// Choice array for gpu. Single GPU ussage only. If Auto Mode chosen, best GPU will be selected
+        /// Choice array for gpu. Single GPU usage only. If Auto Mode chosen, best GPU will be selected
         /// </summary>
-        public bool[] DeviceChoise;
+        public bool[] DeviceChoice;
         public int CurrentDeviceId;
         public bool AutoMode;
         tOposCudaCtx component;
@@ -24,7 +24,7 @@ namespace tOpos
         {
             // This constructor leaves component null, so SetAutoMode and SetCurrentGpu would throw
             // on component if called on an instance built this way.
-            DeviceChoise = new bool[CoreGPU.DeviceCount];
+            DeviceChoice = new bool[CoreGPU.DeviceCount];
             AutoMode = true;
             CurrentDeviceId = CoreGPU.GetBestCompatibleDeviceId();
         }
@@ -35,7 +35,7 @@ namespace tOpos
         /// </summary>
         public GpuSwitcher(tOposCudaCtx _component)
         {
-            DeviceChoise = new bool[CoreGPU.DeviceCount];
+            DeviceChoice = new bool[CoreGPU.DeviceCount];
             component = _component;
             AutoMode = true;
             CurrentDeviceId = CoreGPU.GetBestCompatibleDeviceId();
@@ -49,12 +49,12 @@ namespace tOpos
         {
             // A fresh array clears any earlier manual choice before marking the best device, so
             // only one entry is ever true.
-            DeviceChoise = new bool[CoreGPU.DeviceCount];
+            DeviceChoice = new bool[CoreGPU.DeviceCount];
             AutoMode = true;
             CurrentDeviceId = CoreGPU.GetBestCompatibleDeviceId();
-            // This indexes DeviceChoise by device id, while SetCurrentGpu indexes by position in
+            // This indexes DeviceChoice by device id, while SetCurrentGpu indexes by position in
             // DeviceProperties. Both match only while the dictionary keys run 0, 1, 2... in order.
-            DeviceChoise[CurrentDeviceId] = true;
+            DeviceChoice[CurrentDeviceId] = true;
             component.Message = "AutoMode" + Environment.NewLine + CoreGPU.DeviceProperties[CurrentDeviceId].DeviceName;
             if (resetContext) component.Reset();
             component.ExpireSolution(true);
@@ -75,11 +75,11 @@ namespace tOpos
                 if (kvp.Key == (int)item.Tag)
                 {
                     CurrentDeviceId = kvp.Key;
-                    DeviceChoise[counter] = true;
+                    DeviceChoice[counter] = true;
                 }
                 else
                 {
-                    DeviceChoise[counter] = false;
+                    DeviceChoice[counter] = false;
                 }
                 counter++;
             } //End of foreach

@@ -138,9 +138,9 @@ namespace tOpos
             int counter = 0;
             foreach (KeyValuePair<int, CudaDeviceProperties> kvp in CoreGPU.DeviceProperties)
             {
-                // The counter pairs each menu entry with DeviceChoise in dictionary enumeration
+                // The counter pairs each menu entry with DeviceChoice in dictionary enumeration
                 // order, the same order SetCurrentGpu uses.
-                Menu_AppendItem(menu, kvp.Value.DeviceName, Switcher.SetCurrentGpu, true, Switcher.DeviceChoise[counter]).Tag = kvp.Key;
+                Menu_AppendItem(menu, kvp.Value.DeviceName, Switcher.SetCurrentGpu, true, Switcher.DeviceChoice[counter]).Tag = kvp.Key;
                 counter++;
             } //End of foreach
             Menu_AppendSeparator(menu);
