@@ -56,7 +56,7 @@ namespace tOpos.Model.Loading
             }
             else
             {
-                tOposCore.Model.Parameters.PointLoad lin = new tOposCore.Model.Parameters.PointLoad();
+                tOposCore.Model.Parameters.PointLoad pointLoad = new tOposCore.Model.Parameters.PointLoad();
 
                 for (int i = 0; i < points.Count; i++)
                 {
@@ -66,15 +66,15 @@ namespace tOpos.Model.Loading
                     {
                         // Multiplying by 1000 turns the kN input into N, so a 5 kN load is stored
                         // as 5000.
-                        lin.AddLoad(points[i].Value, vectors[vectors.Count - 1].Value *1000);
+                        pointLoad.AddLoad(points[i].Value, vectors[vectors.Count - 1].Value *1000);
                     }
                     else
                     {
-                        lin.AddLoad(points[i].Value, vectors[i].Value *1000);
+                        pointLoad.AddLoad(points[i].Value, vectors[i].Value *1000);
                     }
                 }
 
-                DA.SetData(0, lin);
+                DA.SetData(0, pointLoad);
             }
         }
 
