@@ -47,10 +47,10 @@ namespace tOpos.Model.Loading
             DA.GetDataTree<GH_Number>(1, out valuesTree);
 
             var meshes = meshTree.FlattenData();
-            var vectors = valuesTree.FlattenData();
+            var values = valuesTree.FlattenData();
 
             // If either input is empty there is no output at all, and no message is raised.
-            if (meshes.Count == 0 || vectors.Count == 0)
+            if (meshes.Count == 0 || values.Count == 0)
             {
                 return;
             }
@@ -61,14 +61,14 @@ namespace tOpos.Model.Loading
                 for (int i = 0; i < meshes.Count; i++)
                 {
                     // Surplus meshes reuse the last value, so a single value loads every mesh.
-                    if (vectors.Count - 1 < i)
+                    if (values.Count - 1 < i)
                     {
                         // Multiplying by 1000 turns kN/m2 into N/m2, so 1.5 is stored as 1500.
-                        surf.AddLoad(meshes[i].Value, vectors[vectors.Count - 1].Value * 1000);
+                        surf.AddLoad(meshes[i].Value, values[values.Count - 1].Value * 1000);
                     }
                     else
                     {
-                        surf.AddLoad(meshes[i].Value, vectors[i].Value * 1000);
+                        surf.AddLoad(meshes[i].Value, values[i].Value * 1000);
                     }
                 }
 
