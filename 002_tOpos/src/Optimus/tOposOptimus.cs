@@ -25,7 +25,7 @@ namespace tOpos.Optimus
         private bool reset;
         private bool run;
 
-        private double subFactor;
+        private double subThreshold;
 
         private ModelBase model;
         private OptimusBase optimus;
@@ -113,7 +113,7 @@ namespace tOpos.Optimus
                 this.oParam = new OptiParameters();
             }
 
-            DA.GetData<double>(3, ref this.subFactor);
+            DA.GetData<double>(3, ref this.subThreshold);
 
             // Initiating runs Setup without ResetVariables, so the densities a fresh or subdivided
             // model already holds are kept.
@@ -225,7 +225,7 @@ namespace tOpos.Optimus
         {
             // Subdivides with the threshold and the current volume fraction. The engine is then
             // rebuilt immediately because its setup belongs to the old mesh.
-            this.model.Subdivide(subFactor, this.oParam.VolumeFraction);
+            this.model.Subdivide(subThreshold, this.oParam.VolumeFraction);
             this.optimus.Dispose();
             this.optimus = OptimusBase.Create(this.model);
             this.optimus.Setup(this.sType, this.sParam, this.oParam);
