@@ -273,15 +273,15 @@ namespace tOpos.Optimus
         /// </summary>
         private void switchRunToggle(bool toggleState)
         {
-            foreach (IGH_Param graph in this.Params.Input[5].Sources)
+            foreach (IGH_Param source in this.Params.Input[5].Sources)
             {
-                Grasshopper.Kernel.Special.GH_BooleanToggle temp = graph as Grasshopper.Kernel.Special.GH_BooleanToggle;
-                if (temp == null)
+                Grasshopper.Kernel.Special.GH_BooleanToggle toggle = source as Grasshopper.Kernel.Special.GH_BooleanToggle;
+                if (toggle == null)
                 {
                     continue;
                 }
-                temp.Value = toggleState;
-                temp.ExpireSolution(true);
+                toggle.Value = toggleState;
+                toggle.ExpireSolution(true);
             }
 
             if (toggleState)
