@@ -115,9 +115,9 @@ namespace tOpos.Optimus
             // value was shown most recently.
             this.model.Subdivide(this.threshold);
             this.model.IsReadyForOptimisation = true;
-            foreach (IGH_Param sources in this.Params.Input[0].Sources)
+            foreach (IGH_Param source in this.Params.Input[0].Sources)
             {
-                sources.ExpireSolution(true);
+                source.ExpireSolution(true);
             }
             this.ExpireSolution(true);
         }
