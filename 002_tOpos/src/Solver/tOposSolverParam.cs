@@ -44,8 +44,7 @@ namespace tOpos.Solver
             DA.GetData(0, ref maxIter);
             DA.GetData(1, ref tol);
             // No range check is done, so zero or negative values reach the solver as they are.
-            SolverParameters sol = new SolverParameters(maxIter, tol);
-            DA.SetData(0, sol);
+            DA.SetData(0, new SolverParameters(maxIter, tol));
         }
 
         protected override System.Drawing.Bitmap Icon
