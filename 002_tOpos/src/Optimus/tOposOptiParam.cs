@@ -148,8 +148,8 @@ namespace tOpos.Optimus
             double C = 0;
             DA.GetData<double>(3, ref C);
             
-            Interval R1 = new Interval();
-            Interval R2 = new Interval();
+            Interval sensRadius = new Interval();
+            Interval densRadius = new Interval();
             double Gfactor = 0;
             double Gstart = 0;
             double Hstep = 0;
@@ -164,13 +164,13 @@ namespace tOpos.Optimus
                 {
                     // The value is read by parameter name rather than index, so the lookup still
                     // works whichever optional inputs come before it.
-                    DA.GetData<Interval>("Sensitivity Filter Radius", ref R1);
-                    oParam.SensitivityFilterRadiusRange = R1;
+                    DA.GetData<Interval>("Sensitivity Filter Radius", ref sensRadius);
+                    oParam.SensitivityFilterRadiusRange = sensRadius;
                 }
                 if (Params.Input[i].NickName == "Dr")
                 {
-                    DA.GetData<Interval>("Density Filter Radius", ref R2);
-                    oParam.DensityFilterRadiusRange = R2;
+                    DA.GetData<Interval>("Density Filter Radius", ref densRadius);
+                    oParam.DensityFilterRadiusRange = densRadius;
                 }
                 else if (Params.Input[i].NickName == "Gf" && DA.GetData<double>("Gray Scale Filter Factor", ref Gfactor))
                     oParam.GrayScaleFactor = Gfactor;
