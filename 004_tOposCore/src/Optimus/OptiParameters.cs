@@ -353,7 +353,7 @@ namespace tOposCore.Optimus
         {
             // Maps the iteration from the iteration range onto the penalisation range, e.g.
             // iteration 5 of 0 to 10 on 2 to 3 gives 2.5, assuming Map interpolates linearly.
-            return Utilitis.Map(iter, this.iterationRange, this.penalizationRange);
+            return Utility.Map(iter, this.iterationRange, this.penalizationRange);
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace tOposCore.Optimus
         public double GetCurrentDensityFilterRadius(int iter)
         {
             // On a singleton range this is a constant radius for every iteration.
-            return Utilitis.Map(iter, this.iterationRange, this.densityFilterRadiusRange);
+            return Utility.Map(iter, this.iterationRange, this.densityFilterRadiusRange);
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace tOposCore.Optimus
         /// </summary>
         public double GetCurrentSensitivityFilterRadius(int iter)
         {
-            return Utilitis.Map(iter, this.iterationRange, this.sensitivityFilterRadiusRange);
+            return Utility.Map(iter, this.iterationRange, this.sensitivityFilterRadiusRange);
         }
 
         /// <remarks/>

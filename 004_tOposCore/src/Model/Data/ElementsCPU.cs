@@ -134,16 +134,16 @@ namespace tOposCore.Model.Data
                     var elInterval = new Interval(-Geometry.HalfSize, Geometry.HalfSize);
                     var bx = new Box(new Plane(Geometry.GetLocation(i, VoxelId.Local), Vector3d.ZAxis),
                         elInterval, elInterval, elInterval);
-                    var colorShade = Utilitis.DoubleToColor(currentDensity[i]);
+                    var colorShade = Utility.DoubleToColor(currentDensity[i]);
                     var tempBox = Mesh.CreateFromBox(bx, 1, 1, 1);
                     var boxMeshes = tempBox.ExplodeAtUnweldedEdges();
                     var globalId = Geometry.GetGlobalId(i);
                     var currentMesh = new Mesh();
                     // The face order from ExplodeAtUnweldedEdges is assumed to match
-                    // Utilitis.boxPattern entry by entry.
+                    // Utility.boxPattern entry by entry.
                     for (int j = 0; j < 6; j++)
                     {
-                        var neighbourId = Geometry.GetNeighbourId(globalId, Utilitis.boxPattern[j]);
+                        var neighbourId = Geometry.GetNeighbourId(globalId, Utility.boxPattern[j]);
 
                         if (Geometry.IsActive(neighbourId))
                         {
@@ -193,7 +193,7 @@ namespace tOposCore.Model.Data
                     var elInterval = new Interval(-Geometry.HalfSize, Geometry.HalfSize);
                     var bx = new Box(new Plane(Geometry.GetLocation(i, VoxelId.Local), Vector3d.ZAxis),
                         elInterval, elInterval, elInterval);
-                    var colorShade = Utilitis.DoubleToColor(currentDensity[i]);
+                    var colorShade = Utility.DoubleToColor(currentDensity[i]);
                     var tempMesh = Mesh.CreateFromBox(bx, 1, 1, 1);
                     tempMesh.Vertices.CombineIdentical(true, true);
                     tempMesh.FaceNormals.ComputeFaceNormals();

@@ -385,7 +385,7 @@ namespace tOposCore.Model.Parameters
 
                 Parallel.For(0, lLine.Length, i =>
                 {
-                    lLine[i] = new Line(this.loadLines[i].From, this.loadLines[i].Direction, Utilitis.Map(this.loadLines[i].Length, startDomain, endDomain));
+                    lLine[i] = new Line(this.loadLines[i].From, this.loadLines[i].Direction, Utility.Map(this.loadLines[i].Length, startDomain, endDomain));
                 });
 
                 return lLine;

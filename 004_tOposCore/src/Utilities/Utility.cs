@@ -4,7 +4,7 @@ using tOposCore.Model.VoxelGrid;
 
 namespace tOposCore.Utilities
 {
-  public static class Utilitis
+  public static class Utility
   {
     #region Mapping
 
