@@ -344,19 +344,19 @@ namespace tOposCore
                 // The filter radius is converted from element units to length by the grid element
                 // size. For example, radius 1.5 with size 2 gives 3.
                 float filterVal = radius * grid.SizeFloat;
-                float[] baseVecohe = new float[targetVector.Length];
+                float[] baseVector = new float[targetVector.Length];
                 // A copy is taken because the filter writes into targetVector while other rows are
                 // still reading neighbour values. Filtering in place would mix old and new values.
-                targetVector.CopyTo(baseVecohe, 0);
+                targetVector.CopyTo(baseVector, 0);
                 switch (filterType)
                 {
                     case FilteringType.Linear:
-                        linear(targetVector, baseVecohe, filterVal, grid.RelationMatrix(radius), targetVector.Length);
+                        linear(targetVector, baseVector, filterVal, grid.RelationMatrix(radius), targetVector.Length);
                         break;
                     case FilteringType.Gaussian:
                         // The Gaussian variant uses a third of the radius as its width parameter.
                         // The weights then fall to exp(-4.5), about 0.011, at the filter radius.
-                        gaussian(targetVector, baseVecohe, filterVal / 3, grid.RelationMatrix(radius),targetVector.Length);
+                        gaussian(targetVector, baseVector, filterVal / 3, grid.RelationMatrix(radius),targetVector.Length);
                         break;
                 }
             }
@@ -394,15 +394,15 @@ namespace tOposCore
             public static void WeightedSelf(FilteringType filterType,ModelCPU model,double[] targetVector, double radius)
             {
                 double filterVal = radius * model.Elements.Geometry.SizeDouble;
-                double[] baseVecohe = new double[model.Elements.Count];
-                targetVector.CopyTo(baseVecohe, 0);
+                double[] baseVector = new double[model.Elements.Count];
+                targetVector.CopyTo(baseVector, 0);
                 switch (filterType)
                 {
                     case FilteringType.Linear:
-                        linear(targetVector, baseVecohe, filterVal, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
+                        linear(targetVector, baseVector, filterVal, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
                         break;
                     case FilteringType.Gaussian:
-                        gaussian(targetVector, baseVecohe, filterVal / 3, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
+                        gaussian(targetVector, baseVector, filterVal / 3, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
                         break;
                 }
             }
@@ -420,16 +420,16 @@ namespace tOposCore
                     return;
 
                 double filterVal = radius * model.Elements.Geometry.SizeDouble;
-                double[] baseVecohe = new double[model.Elements.Count];
-                targetVector.CopyTo(baseVecohe, 0);
+                double[] baseVector = new double[model.Elements.Count];
+                targetVector.CopyTo(baseVector, 0);
 
                 switch (filterType)
                 {
                     case FilteringType.Linear:
-                        linear(targetVector, baseVecohe, filterVal, H, model.Elements.Count);
+                        linear(targetVector, baseVector, filterVal, H, model.Elements.Count);
                         break;
                     case FilteringType.Gaussian:
-                        gaussian(targetVector, baseVecohe, filterVal / 3, H, model.Elements.Count);
+                        gaussian(targetVector, baseVector, filterVal / 3, H, model.Elements.Count);
                         break;
                 }
             }
@@ -491,15 +491,15 @@ namespace tOposCore
             public static void AdditionalyWeightedSelf(FilteringType filterType, ModelCPU model, double[] targetVector, double[] additionalVector, double radius)
             {
                 double filterVal = radius * model.Elements.Geometry.SizeDouble;
-                double[] baseVecohe = new double[model.Elements.Count];
-                targetVector.CopyTo(baseVecohe, 0);
+                double[] baseVector = new double[model.Elements.Count];
+                targetVector.CopyTo(baseVector, 0);
                 switch (filterType)
                 {
                     case FilteringType.Linear:
-                        weightedLinear(targetVector, baseVecohe, additionalVector, filterVal, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
+                        weightedLinear(targetVector, baseVector, additionalVector, filterVal, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
                         break;
                     case FilteringType.Gaussian:
-                        weightedGaussian(targetVector, baseVecohe, additionalVector, filterVal / 3, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
+                        weightedGaussian(targetVector, baseVector, additionalVector, filterVal / 3, model.Elements.Geometry.RelationMatrix(radius), model.Elements.Count);
                         break;
                 }
             }
@@ -516,16 +516,16 @@ namespace tOposCore
                     return;
 
                 double filterVal = radius * model.Elements.Geometry.SizeDouble;
-                double[] baseVecohe = new double[model.Elements.Count];
-                targetVector.CopyTo(baseVecohe, 0);
+                double[] baseVector = new double[model.Elements.Count];
+                targetVector.CopyTo(baseVector, 0);
 
                 switch (filterType)
                 {
                     case FilteringType.Linear:
-                        weightedLinear(targetVector, baseVecohe, additionalVector, filterVal, H, model.Elements.Count);
+                        weightedLinear(targetVector, baseVector, additionalVector, filterVal, H, model.Elements.Count);
                         break;
                     case FilteringType.Gaussian:
-                        weightedGaussian(targetVector, baseVecohe, additionalVector, filterVal / 3, H, model.Elements.Count);
+                        weightedGaussian(targetVector, baseVector, additionalVector, filterVal / 3, H, model.Elements.Count);
                         break;
                 }
             }
