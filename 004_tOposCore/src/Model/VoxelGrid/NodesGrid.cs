@@ -74,8 +74,8 @@ namespace tOposCore.Model.VoxelGrid
             // overlap.
             Parallel.For(0, ActiveCount, nodeLocalId =>
             {
-                Vector3i dje = GetCoordinates(nodeLocalId, VoxelId.Local);
-                int nodeGlobalId = GetGlobalId(dje);
+                Vector3i nodeCoord = GetCoordinates(nodeLocalId, VoxelId.Local);
+                int nodeGlobalId = GetGlobalId(nodeCoord);
 
                 #region En caso de no ser un nodo para el sostén
                 if (!support[nodeLocalId])
@@ -87,7 +87,7 @@ namespace tOposCore.Model.VoxelGrid
                             {
                                 // Node (x,y,z) touches the elements at offsets 0 and -1 on each
                                 // axis, which gives 2x2x2 = 8 candidates.
-                                int elementGlobalId = elements.GetGlobalId(dje.X - k, dje.Y - j, dje.Z - i);
+                                int elementGlobalId = elements.GetGlobalId(nodeCoord.X - k, nodeCoord.Y - j, nodeCoord.Z - i);
 
                                 // convertir la tripleta i, j, k en un numero de 0 a 7 -> donde 0 es el mas lejano y 7 es el mas cercano
                                 int elementPlace = Grid.GetElementNegativePlace(k, j, i);
