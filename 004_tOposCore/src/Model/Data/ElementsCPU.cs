@@ -24,8 +24,8 @@ namespace tOposCore.Model.Data
         #endregion
 
         #region Constructors
-        public ElementsCPU(ModelGrid baseGrid, BoundaryProperties<double> voids)
-            : base(baseGrid, voids)
+        public ElementsCPU(ModelGrid baseGrid, BoundaryProperties<double> properties)
+            : base(baseGrid, properties)
         { }
         #endregion
 

@@ -15,7 +15,7 @@ namespace tOposCore.Model.Data
         public CudaDeviceVariable<T> d_Compliance { get; set; }
         public CudaDeviceVariable<T> d_Sensitivity { get; set; }
 
-        public ElementsDataGPU(ModelGrid baseGrid, BoundaryProperties<T> voids) : base(baseGrid, voids)
+        public ElementsDataGPU(ModelGrid baseGrid, BoundaryProperties<T> properties) : base(baseGrid, properties)
         {
             d_Density = new CudaDeviceVariable<T>(Count);
             d_PhysicalDensity = new CudaDeviceVariable<T>(Count);

@@ -21,8 +21,8 @@ namespace tOposCore.Model.Data
         #endregion
 
         #region Constructors
-        public ElementsGPU(ModelGrid baseGrid, BoundaryProperties<float> voids)
-            : base(baseGrid, voids)
+        public ElementsGPU(ModelGrid baseGrid, BoundaryProperties<float> properties)
+            : base(baseGrid, properties)
         {}
         #endregion
 
