@@ -266,10 +266,10 @@ namespace tOposCore.Model.Parameters
                 double facetArea = Math.Pow(baseModel.Grid.ElementGrid.SizeDouble, 2);
                 if (sLoad.Count > 0)
                 {
-                    double direction;
+                    double facetLoad;
                     for (int i = 0; i < sLoad.Count; i++)
                     {
-                        direction = sLoad.LoadValue[i] * facetArea;
+                        facetLoad = sLoad.LoadValue[i] * facetArea;
 
                         BoundingBox loadBBox = sLoad.LoadData[i].GetBoundingBox(false);
                         // Widening by half a cell keeps nodes beside the surface inside the search
@@ -285,11 +285,11 @@ namespace tOposCore.Model.Parameters
                                 MeshPoint meshClosest = sLoad.LoadData[i].ClosestMeshPoint(evaluatePoint, baseModel.Grid.ElementGrid.HalfSize);
                                 if (meshClosest != null)
                                 {
-                                    Vector3d vertexFacetArea = sLoad.LoadData[i].NormalAt(meshClosest);
-                                    vertexFacetArea.Unitize();
+                                    Vector3d normal = sLoad.LoadData[i].NormalAt(meshClosest);
+                                    normal.Unitize();
 
                                     loadNodeSet.Add(loadNodesId[j]);
-                                    loadVectors[loadNodesId[j]] += vertexFacetArea * direction;
+                                    loadVectors[loadNodesId[j]] += normal * facetLoad;
                                 }
                             }
                         }
