@@ -38,12 +38,12 @@ namespace tOposCore.Model.Parameters
         /// </summary>
         double[] k0 = new double[14];
 
-        public Hex(double nu, double volume)
+        public Hex(double nu, double halfSize)
         {
-            // Shared factor volume / ((1 + nu)(1 - 2nu)). It divides by zero at nu = -1 and at nu
-            // = 0.5, and it changes sign when nu is above 0.5. Example: nu = 0.3 and volume = 1
+            // Shared factor halfSize / ((1 + nu)(1 - 2nu)). It divides by zero at nu = -1 and at nu
+            // = 0.5, and it changes sign when nu is above 0.5. Example: nu = 0.3 and halfSize = 1
             // give 1 / (1.3 * 0.4) = 1.923.
-            var coefficient = 1D / ((nu + 1) * (1D - 2D * nu)) * volume;
+            var coefficient = 1D / ((nu + 1) * (1D - 2D * nu)) * halfSize;
 
             // k0[0] is the diagonal term. With nu = 0.3 it is -1.923 * (1.8 - 4) / 9 = 0.470,
             // which is positive, as a stiffness diagonal must be.
