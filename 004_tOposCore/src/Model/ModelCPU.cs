@@ -173,7 +173,7 @@ namespace tOposCore.Model
         }
         public override List<double> PhysicalDensity()
         {
-            return elements.PhysicalDensity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList();
+            return elements.PhysicalDensity.AsParallel().AsOrdered().ToList();
         }
         /// <summary>
         /// Node densities are computed fresh on every call, which also updates the boundary node
@@ -231,11 +231,11 @@ namespace tOposCore.Model
         public override List<double> Compliance()
         {
             // Returns null rather than an empty list when compliance has not been allocated.
-            return (elements.Compliance != null) ? elements.Compliance.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList() : null;
+            return (elements.Compliance != null) ? elements.Compliance.AsParallel().AsOrdered().ToList() : null;
         }
         public override List<double> Sensitivity()
         {
-            return (elements.Compliance != null) ? elements.Sensitivity.AsParallel().AsOrdered().Select(x => { return (double)x; }).ToList() : null;
+            return (elements.Compliance != null) ? elements.Sensitivity.AsParallel().AsOrdered().ToList() : null;
         }
 #endregion
     }
