@@ -68,12 +68,10 @@ namespace tOposCore
         /// </summary>
         public uint GetMemory()
         {
-            uint memory = 0;
             // Every array is counted at the size of T, so with T = double the int arrays ColInd
             // and RowPtr are counted at 8 bytes each instead of 4. The product is computed in int
             // and can overflow before the cast to uint.
-            memory = (uint)(Marshal.SizeOf(typeof(T)) * (Val.Length + ColInd.Length + RowPtr.Length));
-            return memory;
+            return (uint)(Marshal.SizeOf(typeof(T)) * (Val.Length + ColInd.Length + RowPtr.Length));
         }
     }
 }
