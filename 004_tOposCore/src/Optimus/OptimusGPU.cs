@@ -65,8 +65,7 @@ namespace tOposCore.Optimus
             {
                 sensitivityFilterMatrix.Dispose();
             }
-            SparseMatrix<float> sfM = model.Elements.Geometry.RelationMatrix((float)oParam.GetCurrentSensitivityFilterRadius(this.OptIter));
-            sensitivityFilterMatrix = new SparseMatrixGPU<float>(sfM);
+            sensitivityFilterMatrix = new SparseMatrixGPU<float>(model.Elements.Geometry.RelationMatrix((float)oParam.GetCurrentSensitivityFilterRadius(this.OptIter)));
             this.model.Perf.Memory.SensitivityFilterMemory = sensitivityFilterMatrix.GetDeviceMemory();
             perf.AddEvent("Sensitivity Filter data update");
         }
