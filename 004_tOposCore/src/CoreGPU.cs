@@ -693,8 +693,7 @@ namespace tOposCore
             var devVector = (CudaDeviceVariable<float>)vector;
             if (vector.Length > 40000)
             {
-                float result = 0;
-                result = ReductionGPU(devVector, 256, 128);
+                float result = ReductionGPU(devVector, 256, 128);
                 devVector.Dispose();
                 return result;
             }
