@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ManagedCuda;
-using ManagedCuda.BasicTypes;
 using Rhino.Geometry;
 using tOposCore.Model.VoxelGrid;
 using tOposCore.Model.Data;
@@ -179,7 +178,7 @@ namespace tOposCore.Model
                 // As compliance and sensitivity below, the old device deflection is disposed
                 // before being replaced.
                 Nodes.d_Deflection.Dispose();
-                Nodes.d_Deflection = new CudaDeviceVariable<float>((SizeT)Nodes.Dofs);
+                Nodes.d_Deflection = new CudaDeviceVariable<float>(Nodes.Dofs);
                 Nodes.d_Deflection.Memset(0);
             }
 
@@ -192,9 +191,9 @@ namespace tOposCore.Model
             // Old device buffers are disposed before reallocation, so device memory is not held by
             // the replaced objects.
             if (Elements.d_Compliance != null) { Elements.d_Compliance.Dispose(); }
-            Elements.Compliance = new float[Elements.Count]; Elements.d_Compliance = new CudaDeviceVariable<float>((SizeT)Elements.Count); Elements.d_Compliance.Memset(0);
+            Elements.Compliance = new float[Elements.Count]; Elements.d_Compliance = new CudaDeviceVariable<float>(Elements.Count); Elements.d_Compliance.Memset(0);
             if (Elements.d_Sensitivity != null) { Elements.d_Sensitivity.Dispose(); }
-            Elements.Sensitivity = new float[Elements.Count]; Elements.d_Sensitivity = new CudaDeviceVariable<float>((SizeT)Elements.Count); Elements.d_Sensitivity.Memset(0);
+            Elements.Sensitivity = new float[Elements.Count]; Elements.d_Sensitivity = new CudaDeviceVariable<float>(Elements.Count); Elements.d_Sensitivity.Memset(0);
         }
         /// <summary>
         /// Each flag copies device to host for its group. Densities copy both design and physical;
