@@ -206,7 +206,6 @@ namespace OcT2{
 		}
 		//Gets the common part of two boxes.
 		public static BBox CommonBox(BBox box1, BBox box2) {
-			BBox result = null;
 			// Returns null when the boxes do not overlap. Touching boxes give a result of zero
 			// thickness on the touching axis.
 			if (box1.BoxIntersection(box2)) {
@@ -220,7 +219,7 @@ namespace OcT2{
 					Math.Min(box2.Max.Z, box1.Max.Z));
 				return new BBox(newMin, newMax);
 			}
-			return result;
+			return null;
 		}
 		public static BBox CommonBox(BBox box1, BoundingBox box2) {
 			if (box1.BoxIntersection(box2)) {
