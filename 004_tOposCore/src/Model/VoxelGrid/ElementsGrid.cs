@@ -79,10 +79,10 @@ namespace tOposCore.Model.VoxelGrid
 
 
         /// <summary>
-        /// initializes the class from a BoundaryDomain and BoundaryConditions Class
+        /// initializes the class from a BoundaryDomain and BoundaryPropertiesBase Class
         /// </summary>
         /// <param name="domain">BoundaryDomain Parameters</param>
-        /// <param name="voids">BoundaryConditions Parameters</param>
+        /// <param name="voids">BoundaryPropertiesBase Parameters (its void meshes)</param>
         /// <param name="resolution">Resolution Parameters</param>
         public ElementsGrid(BoundaryDomain domain, BoundaryPropertiesBase voids, Resolution resolution)
             : base(domain, voids, resolution)
