@@ -1,4 +1,4 @@
-// The proxy classes that the obfuscator put between the code and the members it calls. Each class stands for one
+// The proxy classes that stand between the code and the members it calls. Each class stands for one
 // delegate signature. Each of its static fields is bound to the one member (and kind of call) that the field stood
 // for, as read from its call sites, and ResolveDatabase calls the field it is given with the arguments before it.
 using System;

@@ -8,7 +8,7 @@ namespace dorraVan.Containers {
             snap_threshold = 100;
         }
         /// <summary>
-        /// The obfuscator's hook run by static constructors; there is nothing to do.
+        /// The hook run by static constructors; there is nothing to do.
         /// </summary>
         public static void kLjw4iIsCLsZtxc4lksN0j() {
         }

@@ -1,7 +1,7 @@
 namespace dorraVan.Items
 {
     /// <summary>
-    /// The obfuscator's hook at the start of instance constructors.
+    /// The hook run at the start of instance constructors.
     /// </summary>
     internal static class PrinterWriterItem
     {

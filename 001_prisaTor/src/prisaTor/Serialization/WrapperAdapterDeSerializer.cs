@@ -3,7 +3,7 @@ using System.Globalization;
 namespace prisaTor.Serialization
 {
     /// <summary>
-    /// The obfuscator's string and start-up hooks. Hidden strings are kept as their ids: no table is
+    /// The hidden strings and the start-up hooks. Hidden strings are kept as their ids: no table is
     /// held and nothing is decoded.
     /// </summary>
     internal static class WrapperAdapterDeSerializer
