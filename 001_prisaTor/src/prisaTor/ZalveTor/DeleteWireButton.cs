@@ -215,7 +215,7 @@ namespace prisaTor.ZalveTor
             if (flag2)
             {
                 //Wire刪除功能
-                Dictionary<Curve, IGH_Param[]> results = CustumWireFunction.FindWireParam();
+                Dictionary<Curve, IGH_Param[]> results = CustomWireFunction.FindWireParam();
                 Curve[] wire_curve = results.Keys.ToArray();
 
                 for (int j = 0; j < results.Count; j++)

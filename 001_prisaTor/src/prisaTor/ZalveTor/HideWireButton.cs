@@ -237,7 +237,7 @@ namespace prisaTor.ZalveTor
 
             if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left && _Broadcaster)
             {
-                var dic_Curve_IGHParams = CustumWireFunction.FindWireParam();
+                var dic_Curve_IGHParams = CustomWireFunction.FindWireParam();
                 Curve[] curve_list = Enumerable.ToArray(dic_Curve_IGHParams.Keys);
 
                 for (int i = 0; i < InvokeDecorator(dic_Curve_IGHParams); i++)

@@ -128,7 +128,7 @@ namespace prisaTor.ZalveTor
                 try
                 {
                     string decodedStr = Visitor.FlushList(optionStr, WrapperAdapterDeSerializer.VisitAuthentication(10986));
-                    LoadeOptions(decodedStr);
+                    LoadOptions(decodedStr);
                 }
                 catch
                 {
@@ -160,7 +160,7 @@ namespace prisaTor.ZalveTor
             }
         }
 
-        public void LoadeOptions(string optionStr)
+        public void LoadOptions(string optionStr)
         {
             GH_LooseChunk ghLooseChunk = new GH_LooseChunk(WrapperAdapterDeSerializer.VisitAuthentication(11068));
             ghLooseChunk.Deserialize_Xml(optionStr);
@@ -197,7 +197,7 @@ namespace prisaTor.ZalveTor
         {
             GH_LooseChunk ghLooseChunk = new GH_LooseChunk(WrapperAdapterDeSerializer.VisitAuthentication(11068));
             ghLooseChunk.SetInt32(WrapperAdapterDeSerializer.VisitAuthentication(11106), count);
-            // Keys are written by index so LoadeOptions can read them back in the same order.
+            // Keys are written by index so LoadOptions can read them back in the same order.
             for (int i = 0; i < modesValues.Keys.Count; i++)
             {
                 string modeName = modesValues.Keys.ToList()[i];

@@ -7,7 +7,7 @@ using Rhino.Geometry;
 
 namespace prisaTor.ZalveTor
 {
-    internal static class CustumWireFunction
+    internal static class CustomWireFunction
     {
         /// <summary>
         /// Every wire of the active document as a curve in canvas coordinates on the world XY plane,
