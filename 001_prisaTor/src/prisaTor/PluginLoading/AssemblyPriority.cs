@@ -29,10 +29,10 @@ namespace prisaTor.PluginLoading
             try
             {
                 AppendButtonSettings();
-                // ResetTokenizer removes itself after the first canvas, so the strip is built only
-                // once, while CallTokenizer stays attached.
-                Instances.CanvasCreated += this.ResetTokenizer;
-                Instances.CanvasCreated += this.CallTokenizer;
+                // OnFirstCanvasCreated removes itself after the first canvas, so the strip is built
+                // only once, while HookTabSorting stays attached.
+                Instances.CanvasCreated += this.OnFirstCanvasCreated;
+                Instances.CanvasCreated += this.HookTabSorting;
             }
             catch (NullReferenceException)
             {
@@ -46,9 +46,9 @@ namespace prisaTor.PluginLoading
         /// This one-shot handler runs on the first canvas and builds the strip in the stored
         /// placement.
         /// </summary>
-        private void ResetTokenizer(GH_Canvas res)
+        private void OnFirstCanvasCreated(GH_Canvas res)
         {
-            Instances.CanvasCreated -= this.ResetTokenizer;
+            Instances.CanvasCreated -= this.OnFirstCanvasCreated;
             ShowToolButtons(res);
         }
 
@@ -212,11 +212,11 @@ namespace prisaTor.PluginLoading
                 ReponseDatabase.ResolveDatabase(button, new Padding(0), ReponseDatabase.CloneSetter);
             }
 
-            ProcessDatabase.ResolveDatabase(canvas, new EventHandler(ListTokenizer), ProcessDatabase.ComputeSetter);
-            ProcessDatabase.ResolveDatabase(canvas, new EventHandler(ListTokenizer), ProcessDatabase.PopSetter);
+            ProcessDatabase.ResolveDatabase(canvas, new EventHandler(OnCanvasResize), ProcessDatabase.ComputeSetter);
+            ProcessDatabase.ResolveDatabase(canvas, new EventHandler(OnCanvasResize), ProcessDatabase.PopSetter);
         }
 
-        static void ListTokenizer(object res, object reg)
+        static void OnCanvasResize(object res, object reg)
         {
             GH_Canvas canvas = (GH_Canvas)res;
             ChangeStripLocation(canvas);
@@ -296,13 +296,13 @@ namespace prisaTor.PluginLoading
         /// This handler is registered once for every canvas created, so each new canvas adds
         /// another pair of sort handlers.
         /// </summary>
-        private void CallTokenizer(GH_Canvas res)
+        private void HookTabSorting(GH_Canvas res)
         {
-            ProcessDatabase.ResolveDatabase(Instances.DocumentEditor, new EventHandler(CloneTokenizer), ProcessDatabase.UpdateSetter);
-            ProcessDatabase.ResolveDatabase(TabFunctions.GetGHRibbon(), new EventHandler(CloneTokenizer), ProcessDatabase.MapSetter);
+            ProcessDatabase.ResolveDatabase(Instances.DocumentEditor, new EventHandler(ResortTabs), ProcessDatabase.UpdateSetter);
+            ProcessDatabase.ResolveDatabase(TabFunctions.GetGHRibbon(), new EventHandler(ResortTabs), ProcessDatabase.MapSetter);
         }
 
-        void CloneTokenizer(object key, EventArgs result)
+        void ResortTabs(object key, EventArgs result)
         {
             SortRibbonTabs tabs;
             // The SortRibbonTabs button lives on the editor toolbar when there is no floating
@@ -322,8 +322,7 @@ namespace prisaTor.PluginLoading
             }
 
             // Nothing is sorted when the button cannot be found or is not a SortRibbonTabs.
-            bool testTabsIsNull = tabs != null;
-            if (testTabsIsNull)
+            if (tabs != null)
             {
                 // ElementAt throws if selectIndex is outside the range of modesValues.
                 TabFunctions.SortTabs(tabs.modesValues.Values.ElementAt(tabs.selectIndex));
