@@ -190,7 +190,7 @@ public class PrisaTorTests
             Instances.ActiveCanvas = new GH_Canvas();
             Instances.Settings.SetValue("8612", "478");
             var button = new HideWireButton();
-            typeof(HideWireButton).GetMethod("ResetList", Private).Invoke(button, new object[] { button, Left });
+            typeof(HideWireButton).GetMethod("OnButtonMouseDown", Private).Invoke(button, new object[] { button, Left });
             Assert.True(button.Checked);
             Assert.Equal("3736", Instances.Settings.GetValue("8612", ""));
         }

@@ -21,7 +21,7 @@ namespace prisaTor.ZalveTor
             FlushPrototype();
             SelectTokenizer();
             Load();
-            MouseDown += ReflectTokenizer;
+            MouseDown += OnButtonMouseDown;
         }
 
         private void SelectTokenizer()
@@ -41,7 +41,7 @@ namespace prisaTor.ZalveTor
         /// Acts only on a left-button press; other buttons fall through with no change and no undo
         /// record.
         /// </summary>
-        private void ReflectTokenizer(object value, MouseEventArgs ivk)
+        private void OnButtonMouseDown(object value, MouseEventArgs ivk)
         {
             if (ivk.Button != MouseButtons.Left)
                 return;

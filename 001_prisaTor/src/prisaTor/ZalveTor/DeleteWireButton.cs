@@ -44,7 +44,7 @@ namespace prisaTor.ZalveTor
         {
             RunTokenizer();
             Load();
-            MouseDown += VisitTokenizer;
+            MouseDown += OnButtonMouseDown;
         }
         void Load()
         {
@@ -121,7 +121,7 @@ namespace prisaTor.ZalveTor
         /// <summary>
         /// A left click flips the checked state and then applies the matching on or off setup.
         /// </summary>
-        void VisitTokenizer(object instance, MouseEventArgs vis)
+        void OnButtonMouseDown(object instance, MouseEventArgs vis)
         {
             bool flag = vis.Button == MouseButtons.Left;
             if (flag)

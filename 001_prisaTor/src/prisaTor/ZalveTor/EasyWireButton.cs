@@ -37,7 +37,7 @@ namespace prisaTor.ZalveTor
             _Product = 0;
             DefineTokenizer();
             Load();
-            StructDatabase.ResolveDatabase(this, new MouseEventHandler(CustomizeTokenizer), StructDatabase.CheckSetter);
+            StructDatabase.ResolveDatabase(this, new MouseEventHandler(OnButtonMouseDown), StructDatabase.CheckSetter);
         }
         
         private void DefineTokenizer()
@@ -88,7 +88,7 @@ namespace prisaTor.ZalveTor
             SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(OrderTokenizer), SetterSetter.AddEvent);
         }
         
-        private void CustomizeTokenizer(object asset, MouseEventArgs pred)
+        private void OnButtonMouseDown(object asset, MouseEventArgs pred)
         {
             // Only a left click toggles. The checked state is flipped first and read back after,
             // so LoginTokenizer gets the new value, not the old one.

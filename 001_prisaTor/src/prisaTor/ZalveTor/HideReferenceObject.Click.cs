@@ -7,7 +7,7 @@ namespace prisaTor.ZalveTor
         /// <summary>
         /// A left click toggles the button; any other button is ignored.
         /// </summary>
-        private void SearchTokenizer(object sender, MouseEventArgs e)
+        private void OnButtonMouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {

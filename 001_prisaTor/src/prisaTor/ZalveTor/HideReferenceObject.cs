@@ -22,7 +22,7 @@ namespace prisaTor.ZalveTor
             NewPrototype();
             FillTokenizer();
             Load();
-            MouseDown += SearchTokenizer;
+            MouseDown += OnButtonMouseDown;
         }
 
         private void FillTokenizer()

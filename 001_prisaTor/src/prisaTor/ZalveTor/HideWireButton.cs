@@ -38,7 +38,7 @@ namespace prisaTor.ZalveTor
             m_Importer = false;
             CheckList();
             Load();
-            StructDatabase.ResolveDatabase(this, ResetList, StructDatabase.CheckSetter);
+            StructDatabase.ResolveDatabase(this, OnButtonMouseDown, StructDatabase.CheckSetter);
         }
         #endregion
         private void CheckList()
@@ -138,7 +138,7 @@ namespace prisaTor.ZalveTor
         ////Mouse Interaction
         ////Process the Mouse Interaction
 
-        private void ResetList(object sender, MouseEventArgs e)
+        private void OnButtonMouseDown(object sender, MouseEventArgs e)
         {
             // Right-click switches between hide and fade and refreshes the icon, but leaves the
             // checked state alone; left-click flips the checked state and then applies it.

@@ -46,7 +46,7 @@ namespace prisaTor.ZalveTor
             this.m_Algo = new PaletteCoverHintForm();
             this.RateTokenizer();
             this.Load();
-            base.MouseDown += new MouseEventHandler(this.CalculateTokenizer);
+            base.MouseDown += new MouseEventHandler(this.OnButtonMouseDown);
         }
         private void RateTokenizer()
         {
@@ -107,7 +107,7 @@ namespace prisaTor.ZalveTor
             }
             Instances.ActiveCanvas.Refresh();
         }
-        private void CalculateTokenizer(object task, MouseEventArgs cfg)
+        private void OnButtonMouseDown(object task, MouseEventArgs cfg)
         {
             // Only the left button toggles; other mouse buttons are ignored.
             if (cfg.Button == MouseButtons.Left)

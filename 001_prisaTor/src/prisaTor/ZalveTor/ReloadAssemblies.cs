@@ -23,7 +23,7 @@ namespace prisaTor.ZalveTor
             EnableTokenizer();
             _Adapter = new PluginNameGetForm();
             Load();
-            MouseDown += InterruptTokenizer;
+            MouseDown += OnButtonMouseDown;
         }
         void EnableTokenizer()
         {
@@ -42,7 +42,7 @@ namespace prisaTor.ZalveTor
         /// Mouse handler. Left and right buttons take separate paths; any other button does
         /// nothing.
         /// </summary>
-        void InterruptTokenizer(object reference, MouseEventArgs attr)
+        void OnButtonMouseDown(object reference, MouseEventArgs attr)
         {
             if (attr.Button == MouseButtons.Left)
             {

@@ -36,7 +36,7 @@ namespace prisaTor.ZalveTor
             // button opens already matching the saved state.
             StopList();
             Load();
-            MouseDown += new MouseEventHandler(CompareList);
+            MouseDown += new MouseEventHandler(OnButtonMouseDown);
         }
 
         private void StopList()
@@ -79,7 +79,7 @@ namespace prisaTor.ZalveTor
             }
         }
 
-        private void CompareList(object sender, MouseEventArgs e)
+        private void OnButtonMouseDown(object sender, MouseEventArgs e)
         {
             if (e.Button == MouseButtons.Left)
             {
