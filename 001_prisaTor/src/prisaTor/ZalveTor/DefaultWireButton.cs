@@ -19,12 +19,12 @@ namespace prisaTor.ZalveTor
         public DefaultWireButton()
         {
             FlushPrototype();
-            SelectTokenizer();
+            InitializeButton();
             Load();
             MouseDown += OnButtonMouseDown;
         }
 
-        private void SelectTokenizer()
+        private void InitializeButton()
         {
             this.Text = (string)ConcatPrototype(798);
             this.ImageScaling = ToolStripItemImageScaling.SizeToFit;

@@ -42,14 +42,14 @@ namespace prisaTor.ZalveTor
 
         public DeleteWireButton()
         {
-            RunTokenizer();
+            InitializeButton();
             Load();
             MouseDown += OnButtonMouseDown;
         }
         void Load()
         {
         }
-        void RunTokenizer()
+        void InitializeButton()
         {
             creator = Grasshopper.Instances.ActiveCanvas;
             // 按钮文字

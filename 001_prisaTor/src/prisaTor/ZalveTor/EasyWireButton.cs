@@ -35,12 +35,12 @@ namespace prisaTor.ZalveTor
             PrinterWriterItem.CloneCallback();
             isActive = false;
             _Product = 0;
-            DefineTokenizer();
+            InitializeButton();
             Load();
             StructDatabase.ResolveDatabase(this, new MouseEventHandler(OnButtonMouseDown), StructDatabase.CheckSetter);
         }
         
-        private void DefineTokenizer()
+        private void InitializeButton()
         {
             // Off icon and off caption come first, so the button shows the off look even before
             // the saved state is applied.

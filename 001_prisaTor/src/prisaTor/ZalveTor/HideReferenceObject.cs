@@ -20,12 +20,12 @@ namespace prisaTor.ZalveTor
         public HideReferenceObject()
         {
             NewPrototype();
-            FillTokenizer();
+            InitializeButton();
             Load();
             MouseDown += OnButtonMouseDown;
         }
 
-        private void FillTokenizer()
+        private void InitializeButton()
         {
             this.Text = (string) EnablePrototype(748);
             this.ImageScaling = ToolStripItemImageScaling.SizeToFit;
@@ -66,7 +66,7 @@ namespace prisaTor.ZalveTor
         }
 
         /// <summary>
-        /// Returns the image resource as an object, and FillTokenizer casts it to Image.
+        /// Returns the image resource as an object, and InitializeButton casts it to Image.
         /// </summary>
         internal static object PublishPrototype()
         {

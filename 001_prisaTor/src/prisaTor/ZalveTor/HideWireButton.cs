@@ -36,12 +36,12 @@ namespace prisaTor.ZalveTor
             indexer = false;
             _Broadcaster = false;
             m_Importer = false;
-            CheckList();
+            InitializeButton();
             Load();
             StructDatabase.ResolveDatabase(this, OnButtonMouseDown, StructDatabase.CheckSetter);
         }
         #endregion
-        private void CheckList()
+        private void InitializeButton()
         {
             _Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
             DecoratorDatabase.ResolveDatabase(this, (string)RemoveDecorator(892), DecoratorDatabase.DeleteSetter);

@@ -44,11 +44,11 @@ namespace prisaTor.ZalveTor
         {
             NormalPalette.GetPrototype();
             this.m_Algo = new PaletteCoverHintForm();
-            this.RateTokenizer();
+            this.InitializeButton();
             this.Load();
             base.MouseDown += new MouseEventHandler(this.OnButtonMouseDown);
         }
-        private void RateTokenizer()
+        private void InitializeButton()
         {
             // This must run before ResolveTokenizer. Otherwise, when the saved state is on, the
             // grey scheme would be applied first and could be captured as the "original" colours
@@ -80,7 +80,7 @@ namespace prisaTor.ZalveTor
                 base.Text = (string)NormalPalette.SortPrototype(5658);
                 this.RegisterTokenizer();
                 base.Checked = true;
-                // The state is saved in the host settings, and RateTokenizer reads it back on the
+                // The state is saved in the host settings, and InitializeButton reads it back on the
                 // next load. The value written here must match the one compared there for the
                 // toggle to come back on.
                 Instances.Settings.SetValue((string)NormalPalette.SortPrototype(492), (string)NormalPalette.SortPrototype(3736));

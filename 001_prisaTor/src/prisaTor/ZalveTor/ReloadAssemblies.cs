@@ -20,12 +20,12 @@ namespace prisaTor.ZalveTor
         PluginNameGetForm _Adapter;
         public ReloadAssemblies()
         {
-            EnableTokenizer();
+            InitializeButton();
             _Adapter = new PluginNameGetForm();
             Load();
             MouseDown += OnButtonMouseDown;
         }
-        void EnableTokenizer()
+        void InitializeButton()
         {
             DecoratorDatabase.ResolveDatabase(this, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(668), DecoratorDatabase.DeleteSetter);
             this.ImageScaling = ToolStripItemImageScaling.SizeToFit;

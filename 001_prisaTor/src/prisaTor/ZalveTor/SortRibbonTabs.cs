@@ -34,12 +34,12 @@ namespace prisaTor.ZalveTor
             modesValues = new Dictionary<string, List<string>>();
             // Settings are read and the tabs sorted before the mouse handler is attached, so the
             // button opens already matching the saved state.
-            StopList();
+            InitializeButton();
             Load();
             MouseDown += new MouseEventHandler(OnButtonMouseDown);
         }
 
-        private void StopList()
+        private void InitializeButton()
         {
             Name = WrapperAdapterDeSerializer.VisitAuthentication(404);
             ImageScaling = ToolStripItemImageScaling.SizeToFit;
