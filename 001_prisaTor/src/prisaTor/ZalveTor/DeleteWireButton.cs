@@ -63,12 +63,11 @@ namespace prisaTor.ZalveTor
             // The toggle starts in whatever state the settings store holds, so the choice survives
             // between sessions.
             bool setup = Grasshopper.Instances.Settings.GetValue((string)ReflectDecorator(7132), (string)ReflectDecorator(478)) == (string)ReflectDecorator(3736);
-            ValidateTokenizer(setup);
+            SetActive(setup);
         }
-        void ValidateTokenizer(bool issetup)
+        void SetActive(bool active)
         {
-            bool setup = issetup;
-            if (setup)
+            if (active)
             {
                 this.Image = (Image)ExcludeDecorator();
                 ToolTipText = (string)ReflectDecorator(7168);
@@ -127,7 +126,7 @@ namespace prisaTor.ZalveTor
             if (flag)
             {
                 this.Checked = !this.Checked;
-                ValidateTokenizer(this.Checked);
+                SetActive(this.Checked);
             }
         }
 

@@ -51,22 +51,22 @@ namespace prisaTor.ZalveTor
             CallbackDatabase.ResolveDatabase(this, false, CallbackDatabase.CustomizeSetter);
             isActive = false;
             ReponseDatabase.ResolveDatabase(this, new Padding(1, 1, 1, 1), ReponseDatabase.InvokeSetter);
-            // The stored flag decides the starting state; LoginTokenizer then sets the icon,
+            // The stored flag decides the starting state; SetActive then sets the icon,
             // caption, isActive and the canvas handlers to match it.
             bool flag = WriterDatabase.ResolveDatabase(BaseDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), (string) EasyWireButton.ForgotDecorator(7796), (string) EasyWireButton.ForgotDecorator(478), BaseDatabase.AddSetter), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(3736), WriterDatabase.CountDatabase);
-            LoginTokenizer(flag);
+            SetActive(flag);
         }
         
         private void Load()
         {
         }
         
-        private void LoginTokenizer(bool wantvar1)
+        private void SetActive(bool active)
         {
             // On: on icon and caption, the state is saved as on, and the canvas mouse and key
             // handlers are passed to two selectors each. Off: off look, the state is saved as off,
             // and each handler is passed to one selector.
-            if (wantvar1)
+            if (active)
             {
                 ReaderDatabase.ResolveDatabase(this, (Image) EasyWireButton.CallDecorator(), ReaderDatabase.InitSetter);
                 DecoratorDatabase.ResolveDatabase(this, (string) EasyWireButton.ForgotDecorator(7828), DecoratorDatabase.OrderSetter);
@@ -91,11 +91,11 @@ namespace prisaTor.ZalveTor
         private void OnButtonMouseDown(object asset, MouseEventArgs pred)
         {
             // Only a left click toggles. The checked state is flipped first and read back after,
-            // so LoginTokenizer gets the new value, not the old one.
+            // so SetActive gets the new value, not the old one.
             if (ExceptionDatabase.ResolveDatabase(pred, ExceptionDatabase.ListSetter) == MouseButtons.Left)
             {
                 CallbackDatabase.ResolveDatabase(this, !ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr), CallbackDatabase.CustomizeSetter);
-                LoginTokenizer(ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr));
+                SetActive(ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr));
             }
         }
         

@@ -55,18 +55,18 @@ namespace prisaTor.ZalveTor
             ReponseDatabase.ResolveDatabase(this, new Padding(1, 1, 1, 1), ReponseDatabase.InvokeSetter);
 
             bool flag = WriterDatabase.ResolveDatabase(BaseDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), (string)RemoveDecorator(8612), (string)RemoveDecorator(478), BaseDatabase.AddSetter), (string)RemoveDecorator(3736), WriterDatabase.CountDatabase);
-            AwakeList(flag);
+            SetActive(flag);
         }
         private void Load()
         {
 
         }
-        private void AwakeList(bool containsinstance)
+        private void SetActive(bool active)
         {
             // indexer picks hide mode (true) or fade mode (false); it only changes the icon and
             // text here, while the handlers read it when they apply the change.
             bool onto = indexer;
-            if (containsinstance == false)
+            if (!active)
             {
                 if (onto)
                 {
@@ -145,20 +145,20 @@ namespace prisaTor.ZalveTor
             if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Right)
             {
                 indexer = !indexer;
-                ListList(sender, e);
+                ApplyCheckedState(sender, e);
             }
             else if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left)
             {
-                // The check state flips first, so AwakeList applies the new state.
+                // The check state flips first, so SetActive applies the new state.
                 CallbackDatabase.ResolveDatabase(this, !ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr), CallbackDatabase.CustomizeSetter);
 
-                ListList(sender, e);
+                ApplyCheckedState(sender, e);
 
             }
         }
-        private void ListList(object sender, MouseEventArgs e)
+        private void ApplyCheckedState(object sender, MouseEventArgs e)
         {
-            AwakeList(ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr));
+            SetActive(ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr));
         }
 
         private void CallList(object sender, KeyEventArgs e)

@@ -37,7 +37,7 @@ namespace prisaTor.ZalveTor
         }
         /// <summary>
         /// The order here matters. GetPrototype runs before anything that resolves strings, and the
-        /// first ResolveTokenizer call applies the saved state before the click handler is
+        /// first SetActive call applies the saved state before the click handler is
         /// attached.
         /// </summary>
         public NormalPalette()
@@ -50,7 +50,7 @@ namespace prisaTor.ZalveTor
         }
         private void InitializeButton()
         {
-            // This must run before ResolveTokenizer. Otherwise, when the saved state is on, the
+            // This must run before SetActive. Otherwise, when the saved state is on, the
             // grey scheme would be applied first and could be captured as the "original" colours
             // on a first run.
             this.WriteSetting();
@@ -60,7 +60,7 @@ namespace prisaTor.ZalveTor
             // The toggle starts on only when the stored value equals the expected "on" string. A
             // missing setting returns the default passed in, which leaves the toggle off.
             bool enabled = Instances.Settings.GetValue((string)NormalPalette.SortPrototype(492), (string)NormalPalette.SortPrototype(478)) == (string)prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(3736);
-            this.ResolveTokenizer(enabled);
+            this.SetActive(enabled);
         }
         private void Load()
         {
@@ -69,12 +69,12 @@ namespace prisaTor.ZalveTor
         /// true applies the grey scheme and hides the widget. false restores the backup and shows
         /// the widget again.
         /// </summary>
-        private void ResolveTokenizer(bool stripasset)
+        private void SetActive(bool active)
         {
             // FirstOrDefault returns null when no widget with this name is on the active canvas.
             // Both branches check for null before touching it.
             IGH_Widget iGH_Widget = Instances.ActiveCanvas.Widgets.Where(w => w.Name == (string)NormalPalette.SortPrototype(19200)).FirstOrDefault<IGH_Widget>();
-            if (stripasset)
+            if (active)
             {
                 base.Image = (Image)NormalPalette.LoginPrototype();
                 base.Text = (string)NormalPalette.SortPrototype(5658);
@@ -112,10 +112,10 @@ namespace prisaTor.ZalveTor
             // Only the left button toggles; other mouse buttons are ignored.
             if (cfg.Button == MouseButtons.Left)
             {
-                // Checked is flipped here and then set again inside ResolveTokenizer to the same
+                // Checked is flipped here and then set again inside SetActive to the same
                 // value, so the button state and the applied scheme never disagree.
                 base.Checked = !base.Checked;
-                this.ResolveTokenizer(base.Checked);
+                this.SetActive(base.Checked);
             }
         }
         private void RegisterTokenizer()

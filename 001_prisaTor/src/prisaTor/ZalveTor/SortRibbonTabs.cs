@@ -45,21 +45,21 @@ namespace prisaTor.ZalveTor
             ImageScaling = ToolStripItemImageScaling.SizeToFit;
             Margin = new Padding(1);
             bool readv = Instances.Settings.GetValue(WrapperAdapterDeSerializer.VisitAuthentication(10308), WrapperAdapterDeSerializer.VisitAuthentication(478)) == WrapperAdapterDeSerializer.VisitAuthentication(3736);
-            // The orderings must be loaded before DeleteList, because turning sorting on reads
+            // The orderings must be loaded before SetActive, because turning sorting on reads
             // modesValues at selectIndex.
             GetTabList();
-            DeleteList(readv);
+            SetActive(readv);
         }
 
         private void Load()
         {
         }
 
-        private void DeleteList(bool readv)
+        private void SetActive(bool active)
         {
             // Image, tooltip, tab order, Checked and the saved flag are always set together so the
             // button and settings never disagree.
-            if (readv)
+            if (active)
             {
                 Image = prisaTor_Res.prisaTor_SortRibbonTabsOn;
                 ToolTipText = WrapperAdapterDeSerializer.VisitAuthentication(10338);
@@ -86,7 +86,7 @@ namespace prisaTor.ZalveTor
                 // The check state is flipped by hand and then applied, since this handler drives
                 // the toggle rather than a click event.
                 Checked = !Checked;
-                DeleteList(Checked);
+                SetActive(Checked);
             }
             else if (e.Button == MouseButtons.Right)
             {
