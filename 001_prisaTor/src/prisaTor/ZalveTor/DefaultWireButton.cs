@@ -82,7 +82,7 @@ namespace prisaTor.ZalveTor
 
             // The record is built before any change, so each action holds the wire display from
             // before the reset and undo can bring it back.
-            document.UndoUtil.RecordEvent(CreateTokenizer((string)ConcatPrototype(4446), parameters));
+            document.UndoUtil.RecordEvent(CreateUndoRecord((string)ConcatPrototype(4446), parameters));
 
             // Parameters already at the default are skipped, though they can still be in the undo
             // record.
@@ -100,7 +100,7 @@ namespace prisaTor.ZalveTor
         /// Builds one undo record with one wire display action per parameter. An empty list gives
         /// an empty record.
         /// </summary>
-        private GH_UndoRecord CreateTokenizer(string first, IEnumerable<IGH_Param> ivk)
+        private GH_UndoRecord CreateUndoRecord(string first, IEnumerable<IGH_Param> ivk)
         {
             GH_UndoRecord record = new GH_UndoRecord(first);
             foreach (IGH_Param param in ivk)

@@ -79,20 +79,20 @@ namespace prisaTor.ZalveTor
 
                 // Each handler is removed before it is added, so turning the toggle on more than
                 // once never attaches it twice.
-                creator.CanvasPaintBackground -= UpdateTokenizer;
-                creator.CanvasPaintBackground += UpdateTokenizer;
+                creator.CanvasPaintBackground -= Canvas_PaintBackground;
+                creator.CanvasPaintBackground += Canvas_PaintBackground;
 
-                Grasshopper.Instances.ActiveCanvas.KeyDown -= MapTokenizer;
-                Grasshopper.Instances.ActiveCanvas.KeyDown += MapTokenizer;
-                Grasshopper.Instances.ActiveCanvas.KeyUp -= PrepareTokenizer;
-                Grasshopper.Instances.ActiveCanvas.KeyUp += PrepareTokenizer;
+                Grasshopper.Instances.ActiveCanvas.KeyDown -= Canvas_KeyDown;
+                Grasshopper.Instances.ActiveCanvas.KeyDown += Canvas_KeyDown;
+                Grasshopper.Instances.ActiveCanvas.KeyUp -= Canvas_KeyUp;
+                Grasshopper.Instances.ActiveCanvas.KeyUp += Canvas_KeyUp;
 
-                Grasshopper.Instances.ActiveCanvas.MouseUp -= SetupTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseUp += SetupTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseDown -= SetTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseDown += SetTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseMove -= QueryTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseMove += QueryTokenizer;
+                Grasshopper.Instances.ActiveCanvas.MouseUp -= Canvas_MouseUp;
+                Grasshopper.Instances.ActiveCanvas.MouseUp += Canvas_MouseUp;
+                Grasshopper.Instances.ActiveCanvas.MouseDown -= Canvas_MouseDown;
+                Grasshopper.Instances.ActiveCanvas.MouseDown += Canvas_MouseDown;
+                Grasshopper.Instances.ActiveCanvas.MouseMove -= Canvas_MouseMove;
+                Grasshopper.Instances.ActiveCanvas.MouseMove += Canvas_MouseMove;
             }
 
             else
@@ -106,13 +106,13 @@ namespace prisaTor.ZalveTor
                 Grasshopper.Instances.Settings.SetValue((string)ReflectDecorator(7132), (string)ReflectDecorator(478));
                 Grasshopper.Instances.CursorServer.ResetCursor(creator);
 
-                creator.CanvasPaintBackground -= UpdateTokenizer;
+                creator.CanvasPaintBackground -= Canvas_PaintBackground;
 
-                Grasshopper.Instances.ActiveCanvas.KeyDown -= MapTokenizer;
-                Grasshopper.Instances.ActiveCanvas.KeyUp -= PrepareTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseUp -= SetupTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseDown -= SetTokenizer;
-                Grasshopper.Instances.ActiveCanvas.MouseMove -= QueryTokenizer;
+                Grasshopper.Instances.ActiveCanvas.KeyDown -= Canvas_KeyDown;
+                Grasshopper.Instances.ActiveCanvas.KeyUp -= Canvas_KeyUp;
+                Grasshopper.Instances.ActiveCanvas.MouseUp -= Canvas_MouseUp;
+                Grasshopper.Instances.ActiveCanvas.MouseDown -= Canvas_MouseDown;
+                Grasshopper.Instances.ActiveCanvas.MouseMove -= Canvas_MouseMove;
             }
 
         }
@@ -132,7 +132,7 @@ namespace prisaTor.ZalveTor
 
 
 
-        void MapTokenizer(object v, KeyEventArgs pol)
+        void Canvas_KeyDown(object v, KeyEventArgs pol)
         {
             bool flag = this._Worker;
             if (flag)
@@ -152,7 +152,7 @@ namespace prisaTor.ZalveTor
         /// <summary>
         /// Any key release disarms the cut, even if Alt is still held down.
         /// </summary>
-        private void PrepareTokenizer(object setup, KeyEventArgs b)
+        private void Canvas_KeyUp(object setup, KeyEventArgs b)
         {
             bool flag = this._Worker;
             if (flag)
@@ -165,7 +165,7 @@ namespace prisaTor.ZalveTor
         /// Every mouse press clears the previous box, so a new drag always starts from an empty
         /// rectangle.
         /// </summary>
-        private void SetTokenizer(object init, MouseEventArgs caller)
+        private void Canvas_MouseDown(object init, MouseEventArgs caller)
         {
             this.m_Composer = Rectangle.Empty;
             this._Service = false;
@@ -188,7 +188,7 @@ namespace prisaTor.ZalveTor
             }
         }
 
-        private void SetupTokenizer(object last, MouseEventArgs visitor)
+        private void Canvas_MouseUp(object last, MouseEventArgs visitor)
         {
             bool flag = this._Worker;
             if (!flag)
@@ -281,7 +281,7 @@ namespace prisaTor.ZalveTor
         /// While the drag is active, the box is rebuilt on each move from the stored start point
         /// and the current canvas point.
         /// </summary>
-        private void QueryTokenizer(object first, MouseEventArgs cust)
+        private void Canvas_MouseMove(object first, MouseEventArgs cust)
         {
             GH_CanvasMouseEvent e = new GH_CanvasMouseEvent(this.creator.Viewport, cust);
             bool flag = this._Worker;
@@ -328,7 +328,7 @@ namespace prisaTor.ZalveTor
         /// Runs during the background paint, so the translucent red box is drawn underneath the
         /// components and wires.
         /// </summary>
-        private void UpdateTokenizer(GH_Canvas res)
+        private void Canvas_PaintBackground(GH_Canvas res)
         {
             // A zero-area box means no drag is in progress, so nothing is drawn.
             bool num = this.m_Composer.Width == 0 && this.m_Composer.Height == 0;
@@ -344,7 +344,7 @@ namespace prisaTor.ZalveTor
             }
         }
 
-        void ManageTokenizer(GH_Canvas setup)
+        void PaintBoxWithOutline(GH_Canvas setup)
         {
             bool flag2 = this.m_Composer.Width == 0 && this.m_Composer.Height == 0;
             if (!flag2)
@@ -376,7 +376,7 @@ namespace prisaTor.ZalveTor
         /// example a width of 100 with _Order 10 gives a = 7, a cell width of 12.5 and x offsets
         /// 6.25, 18.75 and so on.
         /// </summary>
-        List<PointF> DestroyTokenizer(Rectangle last)
+        List<PointF> CellCentres(Rectangle last)
         {
             int a, b;
             a = (int)Math.Floor(last.Width / (_Order * Math.Sqrt(2d)));

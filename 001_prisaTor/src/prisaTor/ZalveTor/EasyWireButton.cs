@@ -73,10 +73,10 @@ namespace prisaTor.ZalveTor
                 isActive = true;
                 CallbackDatabase.ResolveDatabase(this, true, CallbackDatabase.CustomizeSetter);
                 ClassDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(7796), (string) EasyWireButton.ForgotDecorator(3736), ClassDatabase.LogoutSetter);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(ForgotTokenizer), StructDatabase.InvokeEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(ForgotTokenizer), StructDatabase.CheckEvent);
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(OrderTokenizer), SetterSetter.AddEvent);
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(OrderTokenizer), SetterSetter.InsertEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(Canvas_MouseDown), StructDatabase.InvokeEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(Canvas_MouseDown), StructDatabase.CheckEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(Canvas_KeyDown), SetterSetter.AddEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(Canvas_KeyDown), SetterSetter.InsertEvent);
                 return;
             }
             ReaderDatabase.ResolveDatabase(this, (Image) EasyWireButton.StopDecorator(), ReaderDatabase.InitSetter);
@@ -84,8 +84,8 @@ namespace prisaTor.ZalveTor
             isActive = false;
             CallbackDatabase.ResolveDatabase(this, false, CallbackDatabase.CustomizeSetter);
             ClassDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), (string) EasyWireButton.ForgotDecorator(7796), (string) EasyWireButton.ForgotDecorator(478), ClassDatabase.LogoutSetter);
-            StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(ForgotTokenizer), StructDatabase.InvokeEvent);
-            SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(OrderTokenizer), SetterSetter.AddEvent);
+            StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new MouseEventHandler(Canvas_MouseDown), StructDatabase.InvokeEvent);
+            SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), new KeyEventHandler(Canvas_KeyDown), SetterSetter.AddEvent);
         }
         
         private void OnButtonMouseDown(object asset, MouseEventArgs pred)
@@ -99,18 +99,18 @@ namespace prisaTor.ZalveTor
             }
         }
         
-        private void ForgotTokenizer(object info, MouseEventArgs caller)
+        private void Canvas_MouseDown(object info, MouseEventArgs caller)
         {
             Grasshopper.GUI.Canvas.GH_Canvas gH_Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
             Grasshopper.GUI.GH_CanvasMouseEvent gH_CanvasMouseEvent = new GH_CanvasMouseEvent(TagSetter.ResolveDatabase(gH_Canvas, TagSetter.PushEvent), caller);
             // Canvas clicks do nothing while the button is off or for any button other than left.
             if (isActive && (ExceptionDatabase.ResolveDatabase(caller, ExceptionDatabase.ListSetter)) == MouseButtons.Left)
             {
-                StartTokenizer(gH_CanvasMouseEvent);
+                StartInteraction(gH_CanvasMouseEvent);
             }
         }
         
-        private void OrderTokenizer(object v, KeyEventArgs selection)
+        private void Canvas_KeyDown(object v, KeyEventArgs selection)
         {
             // Escape cancels a pending wire, so the next click on a parameter starts a new one.
             bool flag = (RefSetter.ResolveDatabase(selection, RefSetter.RevertEvent) == Keys.Escape);
@@ -125,7 +125,7 @@ namespace prisaTor.ZalveTor
         /// and starts a wire. A second click on a parameter sets it back to 0 and starts nothing. A
         /// click on a widget or on empty canvas also sets it to 0.
         /// </summary>
-        private void StartTokenizer(GH_CanvasMouseEvent config)
+        private void StartInteraction(GH_CanvasMouseEvent config)
         {
             MouseButtons mouseButtons = ExceptionDatabase.ResolveDatabase(config, ExceptionDatabase.ReflectProcess);
             GH_Canvas gH_Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
@@ -173,7 +173,7 @@ namespace prisaTor.ZalveTor
             }
             // A hit on a canvas widget takes priority over box selection. The click resets the
             // pending wire and stops here.
-            if (AssetTokenizer(SetterDatabase.ResolveDatabase(config, SetterDatabase.ComputeProcess)) >= 0)
+            if (FindWidgetAt(SetterDatabase.ResolveDatabase(config, SetterDatabase.ComputeProcess)) >= 0)
             {
                 _Product = 0;
                 return;
@@ -205,7 +205,7 @@ namespace prisaTor.ZalveTor
         /// Returns the index of the matching widget, or -1 if none matches. The loop runs from the
         /// last widget to the first, so when widgets overlap the one later in the list wins.
         /// </summary>
-        private int AssetTokenizer(Point def)
+        private int FindWidgetAt(Point def)
         {
             GH_Canvas gH_Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
             int result = -1;
@@ -229,7 +229,7 @@ namespace prisaTor.ZalveTor
         /// Example: task (0,0), first (3,4) gives 25, second (6,8) gives 100, so the result is
         /// true. Equal distances return false.
         /// </summary>
-        internal static bool InvokeTokenizer(PointF task, object pol)
+        internal static bool IsNearerInputGrip(PointF task, object pol)
         {
             bool result;
             if (!ManagerDatabase.ResolveDatabase(pol, ManagerDatabase.UpdateProcess))
@@ -254,7 +254,7 @@ namespace prisaTor.ZalveTor
             return result;
         }
         
-        private void RevertTokenizer()
+        private void UpdateCursor()
         {
             GH_Canvas gH_Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
             // Alt alone ends the method here. Each branch below needs an exact modifier set, so
@@ -341,7 +341,7 @@ namespace prisaTor.ZalveTor
 
         internal static bool CreateDecorator(PointF task, object b)
         {
-            return InvokeTokenizer(task, b);
+            return IsNearerInputGrip(task, b);
         }
 
         internal static int UpdateDecorator(object b)

@@ -87,14 +87,14 @@ namespace prisaTor.ZalveTor
 
                 // The paint handler is always removed first; in the on branch it is then added
                 // once more, so repeated toggles never attach it twice.
-                ViewDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(IncludeList));
+                ViewDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(Canvas_PaintBackground));
                 // In the off branch the handlers are only removed, so a handler left attached from
                 // an earlier on state is taken away.
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CallList, SetterSetter.AddEvent);
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CloneList, SetterSetter.DeleteEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), PostList, StructDatabase.InitEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CalcList, StructDatabase.InvokeEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), InterruptList, StructDatabase.ListEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyDown, SetterSetter.AddEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyUp, SetterSetter.DeleteEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseUp, StructDatabase.InitEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseDown, StructDatabase.InvokeEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseMove, StructDatabase.ListEvent);
             }
             else
             {
@@ -112,27 +112,27 @@ namespace prisaTor.ZalveTor
                 CallbackDatabase.ResolveDatabase(this, true, CallbackDatabase.CustomizeSetter);
                 ClassDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(8612), (string)RemoveDecorator(3736), ClassDatabase.LogoutSetter);
 
-                // Removing before adding keeps exactly one IncludeList subscription, however many
-                // times this runs while already on.
-                ViewDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(IncludeList));
-                InitDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(IncludeList));
+                // Removing before adding keeps exactly one Canvas_PaintBackground subscription,
+                // however many times this runs while already on.
+                ViewDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(Canvas_PaintBackground));
+                InitDecorator(_Canvas, new GH_Canvas.CanvasPaintBackgroundEventHandler(Canvas_PaintBackground));
 
                 // Each handler is removed and then added again, so calling this twice while on
                 // still leaves one subscription per event.
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CallList, SetterSetter.AddEvent);
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CallList, SetterSetter.InsertEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyDown, SetterSetter.AddEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyDown, SetterSetter.InsertEvent);
 
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CloneList, SetterSetter.DeleteEvent);
-                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CloneList, SetterSetter.ViewEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyUp, SetterSetter.DeleteEvent);
+                SetterSetter.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_KeyUp, SetterSetter.ViewEvent);
 
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), PostList, StructDatabase.InitEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), PostList, StructDatabase.OrderEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseUp, StructDatabase.InitEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseUp, StructDatabase.OrderEvent);
 
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CalcList, StructDatabase.InvokeEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), CalcList, StructDatabase.CheckEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseDown, StructDatabase.InvokeEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseDown, StructDatabase.CheckEvent);
 
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), InterruptList, StructDatabase.ListEvent);
-                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), InterruptList, StructDatabase.DefineEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseMove, StructDatabase.ListEvent);
+                StructDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), Canvas_MouseMove, StructDatabase.DefineEvent);
             }
         }
         ////Mouse Interaction
@@ -161,7 +161,7 @@ namespace prisaTor.ZalveTor
             SetActive(ManagerDatabase.ResolveDatabase(this, ManagerDatabase.CompareAttr));
         }
 
-        private void CallList(object sender, KeyEventArgs e)
+        private void Canvas_KeyDown(object sender, KeyEventArgs e)
         {
             bool m_on = m_Prototype;
             if (m_on)
@@ -177,18 +177,18 @@ namespace prisaTor.ZalveTor
                 }
             }
         }
-        private void CloneList(object sender, KeyEventArgs e)
+        private void Canvas_KeyUp(object sender, KeyEventArgs e)
         {
             bool m_on = m_Prototype;
             if (m_on)
             {
-                // Letting go of a key always disarms the drag, even with one in progress; PostList
-                // then skips the wire search because _Broadcaster is false.
+                // Letting go of a key always disarms the drag, even with one in progress;
+                // Canvas_MouseUp then skips the wire search because _Broadcaster is false.
                 _Broadcaster = false;
             }
             else return;
         }
-        private void CalcList(object sender, MouseEventArgs e)
+        private void Canvas_MouseDown(object sender, MouseEventArgs e)
         {
             // A new press first clears the last rectangle and the drag flag, so a press that is
             // not armed can never reuse an old selection.
@@ -210,7 +210,7 @@ namespace prisaTor.ZalveTor
                         // zooming during the drag.
                         _Param = MerchantSetter.ResolveDatabase(canvarg, MerchantSetter.ManageEvent);
                         // m_Importer marks that an armed left press started this drag;
-                        // InterruptList only grows the rectangle while it is set.
+                        // Canvas_MouseMove only grows the rectangle while it is set.
                         m_Importer = true;
                         return;
                     }
@@ -220,7 +220,7 @@ namespace prisaTor.ZalveTor
             }
             else return;
         }
-        private void PostList(object sender, MouseEventArgs e)
+        private void Canvas_MouseUp(object sender, MouseEventArgs e)
         {
             if (!m_Prototype) return;
 
@@ -269,8 +269,8 @@ namespace prisaTor.ZalveTor
                     }
                 }
             }
-            // Clearing the rectangle before the redraw stops IncludeList from painting a stale
-            // selection box.
+            // Clearing the rectangle before the redraw stops Canvas_PaintBackground from painting a
+            // stale selection box.
             _Reponse = new Rectangle();
             EventDatabase.ResolveDatabase(_Canvas, EventDatabase.PrepareDatabase);
 
@@ -281,7 +281,7 @@ namespace prisaTor.ZalveTor
                 // The undo record is built and pushed before any display is changed; each
                 // GH_WireDisplayAction is created while the parameter still has its old display,
                 // so undo restores the previous state.
-                MapperDatabase.ResolveDatabase(ListDecorator(FieldDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), FieldDatabase.RemoveAttr)), EnableList((string)RemoveDecorator(10274), dic_Existing_DefaultDisplay.Values), MapperDatabase.ViewAttr);
+                MapperDatabase.ResolveDatabase(ListDecorator(FieldDatabase.ResolveDatabase(TagDatabase.ResolveDatabase(TagDatabase.SetDatabase), FieldDatabase.RemoveAttr)), CreateUndoRecord((string)RemoveDecorator(10274), dic_Existing_DefaultDisplay.Values), MapperDatabase.ViewAttr);
                 for (int j = 0; j < dic_Existing_DefaultDisplay.Count; j++)
                 {
                     IGH_Param param = Enumerable.ToArray(dic_Existing_DefaultDisplay.Values)[j];
@@ -303,7 +303,7 @@ namespace prisaTor.ZalveTor
         /// Builds one undo record holding a wire-display action for every parameter in the
         /// collection; an empty collection gives a record with no actions.
         /// </summary>
-        private GH_UndoRecord EnableList(string ids,
+        private GH_UndoRecord CreateUndoRecord(string ids,
         IEnumerable<IGH_Param> collection)
         {
             GH_UndoRecord undoRecord =
@@ -317,7 +317,7 @@ namespace prisaTor.ZalveTor
             }
             return undoRecord;
         }
-        private void InterruptList(object sender, MouseEventArgs e)
+        private void Canvas_MouseMove(object sender, MouseEventArgs e)
         {
             GH_CanvasMouseEvent canvarg = new GH_CanvasMouseEvent(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), e);
 
@@ -349,7 +349,7 @@ namespace prisaTor.ZalveTor
             // The canvas is redrawn on every move, even when the tool is off or not dragging.
             EventDatabase.ResolveDatabase(_Canvas, EventDatabase.PrepareDatabase);
         }
-        private void IncludeList(object instance)
+        private void Canvas_PaintBackground(object instance)
         {
             // A zero width and zero height mean no active selection, so nothing is drawn.
             bool isEmpty = GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.UpdateAttr) == 0;
@@ -361,7 +361,7 @@ namespace prisaTor.ZalveTor
             // The brush is disposed after each paint, because this handler runs on every redraw.
             EventDatabase.ResolveDatabase(myBrush, EventDatabase.CancelEvent);
         }
-        private void NewList(object asset)
+        private void PaintBoxWithOutline(object asset)
         {
             bool isEmpty = GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.UpdateAttr) == 0;
             if (isEmpty) return;
@@ -384,7 +384,7 @@ namespace prisaTor.ZalveTor
 
         ////Some functions for this item
         #region
-        private List<PointF> SortList(Rectangle config)
+        private List<PointF> CellCentres(Rectangle config)
         {
             // Counts grid cells along the width as floor(width / (2*m_Publisher)); with
             // m_Publisher 6 and width 30 that is floor(30/12) = 2.
