@@ -27,12 +27,12 @@ namespace prisaTor.ZalveTor
     {
         GH_Canvas creator;
         int _Order;
-        bool _Worker;
-        private bool attribute;
-        private Rectangle m_Composer;
-        private PointF value;
-        private GH_PickBox proccesor;
-        private bool _Service;
+        bool isActive;
+        private bool armed;
+        private Rectangle box;
+        private PointF dragStart;
+        private GH_PickBox pickBox;
+        private bool dragging;
 
         static DeleteWireButton()
         {
@@ -58,7 +58,7 @@ namespace prisaTor.ZalveTor
             this.Image = (Image)RevertPrototype();
             ToolTipText = (string)ReflectDecorator(6850);
             Checked = false;
-            _Worker = false;
+            isActive = false;
             this.Padding = new Padding(1, 1, 1, 1);
             // The toggle starts in whatever state the settings store holds, so the choice survives
             // between sessions.
@@ -71,7 +71,7 @@ namespace prisaTor.ZalveTor
             {
                 this.Image = (Image)ExcludeDecorator();
                 ToolTipText = (string)ReflectDecorator(7168);
-                _Worker = true;
+                isActive = true;
                 Checked = true;
                 // The on state is written back to the settings so the next session starts with the
                 // toggle on.
@@ -99,7 +99,7 @@ namespace prisaTor.ZalveTor
             {
                 this.Image = (Image)RevertPrototype();
                 ToolTipText = (string)ReflectDecorator(6850);
-                _Worker = false;
+                isActive = false;
                 Checked = false;
                 // The off state is saved too, and the cursor is reset so the cut cursor does not
                 // stay after the toggle is turned off.
@@ -134,16 +134,15 @@ namespace prisaTor.ZalveTor
 
         void Canvas_KeyDown(object v, KeyEventArgs pol)
         {
-            bool flag = this._Worker;
-            if (flag)
+            if (this.isActive)
             {
-                this.attribute = false;
+                this.armed = false;
                 // Alt must be pressed without Shift or Control; any other combination clears the
                 // armed state.
                 bool flag2 = pol.Shift != true && pol.Control != true && pol.Alt == true;
                 if (flag2)
                 {
-                    this.attribute = true;
+                    this.armed = true;
                     Grasshopper.Instances.CursorServer.AttachCursor(this.creator, (string)ReflectDecorator(7448));
                 }
             }
@@ -154,10 +153,9 @@ namespace prisaTor.ZalveTor
         /// </summary>
         private void Canvas_KeyUp(object setup, KeyEventArgs b)
         {
-            bool flag = this._Worker;
-            if (flag)
+            if (this.isActive)
             {
-                this.attribute = false;
+                this.armed = false;
             }
         }
 
@@ -167,13 +165,12 @@ namespace prisaTor.ZalveTor
         /// </summary>
         private void Canvas_MouseDown(object init, MouseEventArgs caller)
         {
-            this.m_Composer = Rectangle.Empty;
-            this._Service = false;
+            this.box = Rectangle.Empty;
+            this.dragging = false;
             GH_CanvasMouseEvent e = new GH_CanvasMouseEvent(this.creator.Viewport, caller);
-            bool flag = this._Worker;
-            if (flag)
+            if (this.isActive)
             {
-                if (this.attribute)
+                if (this.armed)
                 {
                     Grasshopper.Instances.CursorServer.AttachCursor(this.creator, (string)ReflectDecorator(7448));
                     bool flag2 = caller.Button == MouseButtons.Left;
@@ -181,8 +178,8 @@ namespace prisaTor.ZalveTor
                     {
                         // The drag start is stored in canvas coordinates, not screen pixels, so it
                         // matches the wire curves when zoomed or panned.
-                        this.value = e.CanvasLocation;
-                        this._Service = true;
+                        this.dragStart = e.CanvasLocation;
+                        this.dragging = true;
                     }
                 }
             }
@@ -190,8 +187,7 @@ namespace prisaTor.ZalveTor
 
         private void Canvas_MouseUp(object last, MouseEventArgs visitor)
         {
-            bool flag = this._Worker;
-            if (!flag)
+            if (!this.isActive)
             {
                 return;
             }
@@ -201,16 +197,16 @@ namespace prisaTor.ZalveTor
             Grasshopper.Instances.CursorServer.ResetCursor(this.creator);
             // With an empty rectangle both intervals collapse to zero length, so a plain click
             // without dragging finds nothing to cut.
-            Interval intervalX = new Interval((double)this.m_Composer.Left, (double)this.m_Composer.Right);
-            Interval intervalY = new Interval((double)this.m_Composer.Top, (double)this.m_Composer.Bottom);
+            Interval intervalX = new Interval((double)this.box.Left, (double)this.box.Right);
+            Interval intervalY = new Interval((double)this.box.Top, (double)this.box.Bottom);
             PlaneSurface planeSurface = new PlaneSurface(Plane.WorldXY, intervalX, intervalY);
             // Clearing the drag flag here ends the box, so mouse moves after release no longer
             // resize it.
-            this._Service = false;
+            this.dragging = false;
 
             // Wires are cut only when the left button is released while Alt alone is still held;
             // otherwise the box is discarded with no change to the document.
-            bool flag2 = visitor.Button == MouseButtons.Left && this.attribute;
+            bool flag2 = visitor.Button == MouseButtons.Left && this.armed;
             if (flag2)
             {
                 //Wire刪除功能
@@ -251,7 +247,7 @@ namespace prisaTor.ZalveTor
 
             // The box is cleared and the canvas redrawn before the wires change, so the red
             // overlay is gone by the time the solution re-runs.
-            this.m_Composer = Rectangle.Empty;
+            this.box = Rectangle.Empty;
             this.creator.Refresh();
 
             if (results_Repose != null && results_Repose.Count != 0)
@@ -284,41 +280,38 @@ namespace prisaTor.ZalveTor
         private void Canvas_MouseMove(object first, MouseEventArgs cust)
         {
             GH_CanvasMouseEvent e = new GH_CanvasMouseEvent(this.creator.Viewport, cust);
-            bool flag = this._Worker;
-            if (!flag)
+            if (!this.isActive)
             {
                 this.creator.Refresh();
                 return;
             }
 
-            this.m_Composer = Rectangle.Empty;
-            bool flag2 = this.attribute;
-            if (flag2)
+            this.box = Rectangle.Empty;
+            if (this.armed)
             {
                 Grasshopper.Instances.CursorServer.AttachCursor(this.creator, (string)ReflectDecorator(7448));
-                bool _Service = this._Service;
-                if (_Service)
+                if (this.dragging)
                 {
                     this.creator.Invalidate();
                     // Rectangle.Union of two zero-size rectangles gives the box spanning both
                     // corners whatever direction the drag runs, for example (10,40) and (30,20)
                     // give X 10, Y 20, width 20, height 20.
-                    this.m_Composer = Rectangle.Union(new Rectangle(System.Drawing.Point.Round(this.value), new Size(0, 0)), new Rectangle(System.Drawing.Point.Round(e.CanvasLocation), new Size(0, 0)));
+                    this.box = Rectangle.Union(new Rectangle(System.Drawing.Point.Round(this.dragStart), new Size(0, 0)), new Rectangle(System.Drawing.Point.Round(e.CanvasLocation), new Size(0, 0)));
 
-                    bool flag4 = cust.X < this.value.X;
+                    bool flag4 = cust.X < this.dragStart.X;
                     if (flag4)
                     {
-                        this.proccesor = GH_PickBox.Crossing;
+                        this.pickBox = GH_PickBox.Crossing;
                     }
                     else
                     {
-                        this.proccesor = GH_PickBox.Crossing;
+                        this.pickBox = GH_PickBox.Crossing;
                     }
                 }
             }
             else
             {
-                this.m_Composer = Rectangle.Empty;
+                this.box = Rectangle.Empty;
             }
 
             this.creator.Refresh();
@@ -331,13 +324,12 @@ namespace prisaTor.ZalveTor
         private void Canvas_PaintBackground(GH_Canvas res)
         {
             // A zero-area box means no drag is in progress, so nothing is drawn.
-            bool num = this.m_Composer.Width == 0 && this.m_Composer.Height == 0;
-            bool flag = !num;
-            if (flag)
+            bool empty = this.box.Width == 0 && this.box.Height == 0;
+            if (!empty)
             {
                 //长按背景颜色
                 SolidBrush brush = new SolidBrush(Color.FromArgb(150, 255, 0, 0));
-                this.creator.Graphics.FillRectangle(brush, this.m_Composer);
+                this.creator.Graphics.FillRectangle(brush, this.box);
                 // The brush is created for each paint and disposed straight away to release its
                 // GDI handle.
                 brush.Dispose();
@@ -346,17 +338,17 @@ namespace prisaTor.ZalveTor
 
         void PaintBoxWithOutline(GH_Canvas setup)
         {
-            bool flag2 = this.m_Composer.Width == 0 && this.m_Composer.Height == 0;
-            if (!flag2)
+            bool empty = this.box.Width == 0 && this.box.Height == 0;
+            if (!empty)
             {
                 //长按背景颜色
                 SolidBrush brush = new SolidBrush(Color.FromArgb(50, 255, 0, 0));
-                creator.Graphics.FillRectangle(brush, m_Composer);
+                creator.Graphics.FillRectangle(brush, box);
                 brush.Dispose();
 
                 //白色虚线边框设置
                 Pen pen = new Pen(Color.White, 1f);
-                if (this.proccesor == GH_PickBox.Crossing)
+                if (this.pickBox == GH_PickBox.Crossing)
                 {
                     pen.DashPattern = new float[] { 2f, 2f };
                 }
@@ -364,7 +356,7 @@ namespace prisaTor.ZalveTor
                 // The box is projected to screen space and the transform is reset, so the
                 // one-pixel border keeps its width at any zoom; the canvas transform is restored
                 // afterwards.
-                Rectangle composer = Rectangle.Round(creator.Viewport.ProjectRectangle(m_Composer));
+                Rectangle composer = Rectangle.Round(creator.Viewport.ProjectRectangle(box));
                 creator.Graphics.ResetTransform();
                 creator.Graphics.DrawRectangle(pen, composer);
                 creator.Viewport.ApplyTransformation(creator.Graphics);
