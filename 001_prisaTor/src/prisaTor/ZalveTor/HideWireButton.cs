@@ -32,10 +32,10 @@ namespace prisaTor.ZalveTor
             InstantiateDecorator();
             _Canvas = TagDatabase.ResolveDatabase(TagDatabase.SetDatabase);
             m_Publisher = 6;
-            m_Prototype = false;
-            indexer = false;
-            _Broadcaster = false;
-            m_Importer = false;
+            isActive = false;
+            hideMode = false;
+            armed = false;
+            dragging = false;
             InitializeButton();
             Load();
             StructDatabase.ResolveDatabase(this, OnButtonMouseDown, StructDatabase.CheckSetter);
@@ -50,8 +50,8 @@ namespace prisaTor.ZalveTor
             DecoratorDatabase.ResolveDatabase(this, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(8200), DecoratorDatabase.OrderSetter);
             CallbackDatabase.ResolveDatabase(this, false, CallbackDatabase.CustomizeSetter);
 
-            m_Prototype = false;
-            indexer = false;
+            isActive = false;
+            hideMode = false;
             ReponseDatabase.ResolveDatabase(this, new Padding(1, 1, 1, 1), ReponseDatabase.InvokeSetter);
 
             bool flag = WriterDatabase.ResolveDatabase(BaseDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), (string)RemoveDecorator(8612), (string)RemoveDecorator(478), BaseDatabase.AddSetter), (string)RemoveDecorator(3736), WriterDatabase.CountDatabase);
@@ -63,12 +63,11 @@ namespace prisaTor.ZalveTor
         }
         private void SetActive(bool active)
         {
-            // indexer picks hide mode (true) or fade mode (false); it only changes the icon and
+            // hideMode picks hiding (true) or fading (false); it only changes the icon and
             // text here, while the handlers read it when they apply the change.
-            bool onto = indexer;
             if (!active)
             {
-                if (onto)
+                if (hideMode)
                 {
                     Image = (Image)OrderDecorator();
                     DecoratorDatabase.ResolveDatabase(this, (string)RemoveDecorator(9466), DecoratorDatabase.OrderSetter);
@@ -78,7 +77,7 @@ namespace prisaTor.ZalveTor
                     Image = (Image)AddDecorator();
                     DecoratorDatabase.ResolveDatabase(this, (string)RemoveDecorator(9860), DecoratorDatabase.OrderSetter);
                 }
-                m_Prototype = false;
+                isActive = false;
                 CallbackDatabase.ResolveDatabase(this, false, CallbackDatabase.CustomizeSetter);
                 ClassDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), (string)RemoveDecorator(8612), (string)RemoveDecorator(478), ClassDatabase.LogoutSetter);
                 // Sends the canvas into the call on leaving, so a cursor or drag state set while
@@ -98,7 +97,7 @@ namespace prisaTor.ZalveTor
             }
             else
             {
-                if (onto)
+                if (hideMode)
                 {
                     Image = (Image)InsertDecorator();
                     DecoratorDatabase.ResolveDatabase(this, (string)RemoveDecorator(8644), DecoratorDatabase.OrderSetter);
@@ -108,7 +107,7 @@ namespace prisaTor.ZalveTor
                     Image = (Image)DeleteDecorator();
                     DecoratorDatabase.ResolveDatabase(this, (string)RemoveDecorator(9056), DecoratorDatabase.OrderSetter);
                 }
-                m_Prototype = true;
+                isActive = true;
                 CallbackDatabase.ResolveDatabase(this, true, CallbackDatabase.CustomizeSetter);
                 ClassDatabase.ResolveDatabase(ExpressionDatabase.ResolveDatabase(ExpressionDatabase.CompareSetter), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(8612), (string)RemoveDecorator(3736), ClassDatabase.LogoutSetter);
 
@@ -144,7 +143,7 @@ namespace prisaTor.ZalveTor
             // checked state alone; left-click flips the checked state and then applies it.
             if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Right)
             {
-                indexer = !indexer;
+                hideMode = !hideMode;
                 ApplyCheckedState(sender, e);
             }
             else if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left)
@@ -163,28 +162,26 @@ namespace prisaTor.ZalveTor
 
         private void Canvas_KeyDown(object sender, KeyEventArgs e)
         {
-            bool m_on = m_Prototype;
-            if (m_on)
+            if (isActive)
             {
-                _Broadcaster = false;
+                armed = false;
                 // Arms the drag only for the one accepted modifier combination; any other key
-                // leaves _Broadcaster false, so a plain drag keeps the canvas's own behavior.
+                // leaves armed false, so a plain drag keeps the canvas's own behavior.
                 bool flag = !ManagerDatabase.ResolveDatabase(e, ManagerDatabase.FindEvent) && ManagerDatabase.ResolveDatabase(e, ManagerDatabase.ReadEvent) && !ManagerDatabase.ResolveDatabase(e, ManagerDatabase.CalculateEvent);
                 if (flag)
                 {
-                    _Broadcaster = true;
+                    armed = true;
                     ProcessSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), _Canvas, (string)RemoveDecorator(10252), ProcessSetter.DisableEvent);
                 }
             }
         }
         private void Canvas_KeyUp(object sender, KeyEventArgs e)
         {
-            bool m_on = m_Prototype;
-            if (m_on)
+            if (isActive)
             {
                 // Letting go of a key always disarms the drag, even with one in progress;
-                // Canvas_MouseUp then skips the wire search because _Broadcaster is false.
-                _Broadcaster = false;
+                // Canvas_MouseUp then skips the wire search because armed is false.
+                armed = false;
             }
             else return;
         }
@@ -192,14 +189,12 @@ namespace prisaTor.ZalveTor
         {
             // A new press first clears the last rectangle and the drag flag, so a press that is
             // not armed can never reuse an old selection.
-            _Reponse = new Rectangle();
-            m_Importer = false;
+            box = new Rectangle();
+            dragging = false;
             GH_CanvasMouseEvent canvarg = new GH_CanvasMouseEvent(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), e);
-            bool m_on = m_Prototype;
-            if (m_on)
+            if (isActive)
             {
-                bool active = _Broadcaster;
-                if (active)
+                if (armed)
                 {
                     ProcessSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), _Canvas, (string)RemoveDecorator(10252), ProcessSetter.DisableEvent);
                     bool leftbutton = ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left;
@@ -208,10 +203,10 @@ namespace prisaTor.ZalveTor
                         // The press point is stored in canvas coordinates, not control
                         // coordinates, so it still matches the mouse position after panning or
                         // zooming during the drag.
-                        _Param = MerchantSetter.ResolveDatabase(canvarg, MerchantSetter.ManageEvent);
-                        // m_Importer marks that an armed left press started this drag;
+                        dragStart = MerchantSetter.ResolveDatabase(canvarg, MerchantSetter.ManageEvent);
+                        // dragging marks that an armed left press started this drag;
                         // Canvas_MouseMove only grows the rectangle while it is set.
-                        m_Importer = true;
+                        dragging = true;
                         return;
                     }
                     else return;
@@ -222,20 +217,20 @@ namespace prisaTor.ZalveTor
         }
         private void Canvas_MouseUp(object sender, MouseEventArgs e)
         {
-            if (!m_Prototype) return;
+            if (!isActive) return;
 
             Dictionary<string, IGH_Param> dic_Existing_DefaultDisplay = new Dictionary<string, IGH_Param>();
             EventSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), _Canvas, EventSetter.MoveEvent);
             // The rectangle's extents in X and Y become the domain of a planar surface, so wire
             // curves on the canvas plane can be intersected with it.
-            Interval width = new Interval(GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.ResolveEvent), GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.IncludeEvent));
-            Interval height = new Interval(GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.FillEvent), GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.SearchEvent));
+            Interval width = new Interval(GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.ResolveEvent), GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.IncludeEvent));
+            Interval height = new Interval(GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.FillEvent), GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.SearchEvent));
             PlaneSurface plane = new PlaneSurface(ErrorSetter.ResolveDatabase(ErrorSetter.FlushEvent), width, height);
             // The drag ends here whatever the outcome, so a later move without a new press does
             // not grow the rectangle.
-            m_Importer = false;
+            dragging = false;
 
-            if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left && _Broadcaster)
+            if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left && armed)
             {
                 var dic_Curve_IGHParams = CustomWireFunction.FindWireParam();
                 Curve[] curve_list = Enumerable.ToArray(dic_Curve_IGHParams.Keys);
@@ -271,7 +266,7 @@ namespace prisaTor.ZalveTor
             }
             // Clearing the rectangle before the redraw stops Canvas_PaintBackground from painting a
             // stale selection box.
-            _Reponse = new Rectangle();
+            box = new Rectangle();
             EventDatabase.ResolveDatabase(_Canvas, EventDatabase.PrepareDatabase);
 
             // With nothing crossed, no undo record is pushed, so an empty drag leaves the undo
@@ -285,9 +280,9 @@ namespace prisaTor.ZalveTor
                 for (int j = 0; j < dic_Existing_DefaultDisplay.Count; j++)
                 {
                     IGH_Param param = Enumerable.ToArray(dic_Existing_DefaultDisplay.Values)[j];
-                    // indexer is read at release time, so a right-click between drags changes the
+                    // hideMode is read at release time, so a right-click between drags changes the
                     // mode for the next selection only.
-                    if (indexer)
+                    if (hideMode)
                     {
                         ReaderSetter.ResolveDatabase(param, GH_ParamWireDisplay.hidden, ReaderSetter.InvokeProcess);
                     }
@@ -321,28 +316,27 @@ namespace prisaTor.ZalveTor
         {
             GH_CanvasMouseEvent canvarg = new GH_CanvasMouseEvent(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), e);
 
-            if (m_Prototype)
+            if (isActive)
             {
-                _Reponse = new Rectangle();
-                bool _on = _Broadcaster;
-                if (_on)
+                box = new Rectangle();
+                if (armed)
                 {
                     ProcessSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), _Canvas, (string)RemoveDecorator(10252), ProcessSetter.DisableEvent);
-                    if (m_Importer)
+                    if (dragging)
                     {
                         EventDatabase.ResolveDatabase(_Canvas, EventDatabase.PublishEvent);
                         // The rectangle is rebuilt each move from two zero-size rectangles at the
                         // press point and the current point, so it stays correct whichever way the
                         // drag goes.
-                        _Reponse = ResolverSetter.ResolveDatabase(new Rectangle(AlgoSetter.ResolveDatabase(_Param, AlgoSetter.ChangeEvent), new Size(0, 0)), new Rectangle(AlgoSetter.ResolveDatabase(MerchantSetter.ResolveDatabase(canvarg, MerchantSetter.ManageEvent), AlgoSetter.ChangeEvent), new Size(0, 0)), ResolverSetter.CalcEvent);
-                        bool leftbutton = AlgoDatabase.ResolveDatabase(e, AlgoDatabase.TestEvent) < UtilsSetter.ResolveDatabase(ref _Param, UtilsSetter.StartEvent);
+                        box = ResolverSetter.ResolveDatabase(new Rectangle(AlgoSetter.ResolveDatabase(dragStart, AlgoSetter.ChangeEvent), new Size(0, 0)), new Rectangle(AlgoSetter.ResolveDatabase(MerchantSetter.ResolveDatabase(canvarg, MerchantSetter.ManageEvent), AlgoSetter.ChangeEvent), new Size(0, 0)), ResolverSetter.CalcEvent);
+                        bool leftbutton = AlgoDatabase.ResolveDatabase(e, AlgoDatabase.TestEvent) < UtilsSetter.ResolveDatabase(ref dragStart, UtilsSetter.StartEvent);
                         if (leftbutton)
                         {
                             // Both branches pick Crossing, so the drag direction never changes the
                             // pick mode.
-                            exporter = GH_PickBox.Crossing;
+                            pickBox = GH_PickBox.Crossing;
                         }
-                        else exporter = GH_PickBox.Crossing;
+                        else pickBox = GH_PickBox.Crossing;
                     }
                 }
             }
@@ -352,30 +346,30 @@ namespace prisaTor.ZalveTor
         private void Canvas_PaintBackground(object instance)
         {
             // A zero width and zero height mean no active selection, so nothing is drawn.
-            bool isEmpty = GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.UpdateAttr) == 0;
+            bool isEmpty = GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.UpdateAttr) == 0;
             if (isEmpty) return;
 
             // Alpha 150 gives a see-through yellow fill over the canvas background.
             SolidBrush myBrush = new SolidBrush(InfoDatabase.ResolveDatabase(150, 255, 255, 0, InfoDatabase.StopEvent));
-            WriterSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), myBrush, _Reponse, WriterSetter.ValidateEvent);
+            WriterSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), myBrush, box, WriterSetter.ValidateEvent);
             // The brush is disposed after each paint, because this handler runs on every redraw.
             EventDatabase.ResolveDatabase(myBrush, EventDatabase.CancelEvent);
         }
         private void PaintBoxWithOutline(object asset)
         {
-            bool isEmpty = GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref _Reponse, GlobalDatabase.UpdateAttr) == 0;
+            bool isEmpty = GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.ForgotAttr) == 0 && GlobalDatabase.ResolveDatabase(ref box, GlobalDatabase.UpdateAttr) == 0;
             if (isEmpty) return;
             SolidBrush myBrush = new SolidBrush(InfoDatabase.ResolveDatabase(50, 255, 255, 0, InfoDatabase.StopEvent));
-            WriterSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), myBrush, _Reponse, WriterSetter.ValidateEvent);
+            WriterSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), myBrush, box, WriterSetter.ValidateEvent);
             EventDatabase.ResolveDatabase(myBrush, EventDatabase.CancelEvent);
             Pen pen = new Pen(AccountDatabase.ResolveDatabase(AccountDatabase.PrepareEvent), 1);
             // A Crossing pick box gets a dashed outline of 2-unit dashes and 2-unit gaps.
-            if (exporter == GH_PickBox.Crossing)
+            if (pickBox == GH_PickBox.Crossing)
             {
                 GetterSetter.ResolveDatabase(pen, new float[] { RecordDatabase.ResolveDatabase(2, RecordDatabase.InterruptDatabase), RecordDatabase.ResolveDatabase(2, RecordDatabase.InterruptDatabase) }, GetterSetter.CountEvent);
             }
             CallbackSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), SmoothingMode.None, CallbackSetter.QueryEvent);
-            var selectionRec = RecordSetter.ResolveDatabase(PolicySetter.ResolveDatabase(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), InstanceSetter.ResolveDatabase(_Reponse, InstanceSetter.CustomizeEvent), PolicySetter.GetEvent), RecordSetter.SortEvent);
+            var selectionRec = RecordSetter.ResolveDatabase(PolicySetter.ResolveDatabase(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), InstanceSetter.ResolveDatabase(box, InstanceSetter.CustomizeEvent), PolicySetter.GetEvent), RecordSetter.SortEvent);
             EventDatabase.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), EventDatabase.LoginEvent);
             ComposerSetter.ResolveDatabase(SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), pen, selectionRec, ComposerSetter.VisitEvent);
             AccountSetter.ResolveDatabase(TagSetter.ResolveDatabase(_Canvas, TagSetter.PushEvent), SpecificationSetter.ResolveDatabase(_Canvas, SpecificationSetter.AssetEvent), AccountSetter.InterruptEvent);
@@ -491,13 +485,13 @@ namespace prisaTor.ZalveTor
 
         GH_Canvas _Canvas;
         int m_Publisher;
-        bool m_Prototype;
-        bool indexer;
-        bool _Broadcaster;
-        Rectangle _Reponse;
-        PointF _Param;
-        GH_PickBox exporter;
-        bool m_Importer;
+        bool isActive;
+        bool hideMode;
+        bool armed;
+        Rectangle box;
+        PointF dragStart;
+        GH_PickBox pickBox;
+        bool dragging;
 
     }
 }
