@@ -142,7 +142,7 @@ namespace prisaTor.ZalveTor
                     Guid newId = Guid.NewGuid();
                     // One colour is taken for the whole batch so all separated copies get matching
                     // icons.
-                    Color color = Registry.FillList();
+                    Color color = ClusterColours.RandomColour();
                     foreach (GH_Cluster cluster in list)
                     {
                         if (cluster != null)
@@ -152,7 +152,7 @@ namespace prisaTor.ZalveTor
                             // copies do not have, which splits them off.
                             this.SetPrivateFieldValue(cluster, newId);
                             Bitmap icon = cluster.Icon_24x24;
-                            Bitmap bitmap = (Bitmap)Registry.CreateList(icon, color);
+                            Bitmap bitmap = ClusterColours.Tint(icon, color);
                             cluster.SetIconOverride(bitmap);
                         }
                     }

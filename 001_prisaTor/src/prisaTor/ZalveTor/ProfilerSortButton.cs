@@ -43,11 +43,11 @@ namespace prisaTor.ZalveTor
 		{
 			if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Left)
 			{
-				InstantiateList();
+				ShowSearchForm();
 			}
 			if (ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ListSetter) == MouseButtons.Right)
 			{
-				WriteList();
+				ShowProfilerForm();
 			}
 		}
 
@@ -56,7 +56,7 @@ namespace prisaTor.ZalveTor
 		/// the ManagerDatabase check on the old one reports true. Any exception from locating or
 		/// attaching to the editor is swallowed, so a click that fails does nothing visible.
 		/// </summary>
-		internal void InstantiateList()
+		internal void ShowSearchForm()
 		{
 			if (searchForm == null || ManagerDatabase.ResolveDatabase(searchForm, ManagerDatabase.CustomizeDatabase))
 			{
@@ -86,7 +86,7 @@ namespace prisaTor.ZalveTor
 		/// by a search of the canvas widgets. Every failure after the form is created is swallowed
 		/// by the empty catch.
 		/// </summary>
-		internal void WriteList()
+		internal void ShowProfilerForm()
 		{
 			if (profilerForm == null || ManagerDatabase.ResolveDatabase(profilerForm, ManagerDatabase.CustomizeDatabase))
 			{

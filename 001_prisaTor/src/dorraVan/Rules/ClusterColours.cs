@@ -7,14 +7,14 @@ namespace dorraVan.Rules
     /// <summary>
     /// Colours that mark clusters split off by DisentangleClusters.
     /// </summary>
-    internal static class Registry
+    internal static class ClusterColours
     {
         private static readonly Random random = new Random();
 
         /// <summary>
         /// A random fully saturated colour, one per batch of clusters.
         /// </summary>
-        internal static Color FillList()
+        internal static Color RandomColour()
         {
             return new ColorHSV(random.NextDouble(), 1d, 1d).ToArgbColor();
         }
@@ -22,7 +22,7 @@ namespace dorraVan.Rules
         /// <summary>
         /// A copy of the icon with every pixel blended half way to the colour, its transparency kept.
         /// </summary>
-        internal static object CreateList(Bitmap icon, Color color)
+        internal static Bitmap Tint(Bitmap icon, Color color)
         {
             Bitmap tinted = new Bitmap(icon);
             for (int x = 0; x < tinted.Width; x++)
