@@ -109,7 +109,7 @@ namespace prisaTor.ZalveTor
                 modesValues = tabSortExceptions2.formModesValues;
                 selectIndex = comboBox1.SelectedIndex;
                 string optionStr = SaveOptions();
-                Instances.Settings.SetValue(WrapperAdapterDeSerializer.VisitAuthentication(10946), Visitor.LogoutList(optionStr, WrapperAdapterDeSerializer.VisitAuthentication(10986)));
+                Instances.Settings.SetValue(WrapperAdapterDeSerializer.VisitAuthentication(10946), Cipher.Encrypt(optionStr, WrapperAdapterDeSerializer.VisitAuthentication(10986)));
                 // Only an active sort is reapplied; when off, the edited orderings are just saved.
                 if (Checked)
                 {
@@ -127,7 +127,7 @@ namespace prisaTor.ZalveTor
             {
                 try
                 {
-                    string decodedStr = Visitor.FlushList(optionStr, WrapperAdapterDeSerializer.VisitAuthentication(10986));
+                    string decodedStr = Cipher.Decrypt(optionStr, WrapperAdapterDeSerializer.VisitAuthentication(10986));
                     LoadOptions(decodedStr);
                 }
                 catch

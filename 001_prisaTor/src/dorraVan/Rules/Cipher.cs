@@ -5,12 +5,12 @@ namespace dorraVan.Rules
     using System.IO;
     using System.Linq;
 
-    class Visitor
+    class Cipher
     {
         private static object initializer;
         internal static object PostAlgo;
 
-        public static string LogoutList(object res, object col)
+        public static string Encrypt(object res, object col)
         {
             var publicKey = TemplateSetter.ResolveDatabase(initializer, (string)res, TemplateSetter.ReflectTag);
             var cypherText = (byte[])NewAlgo(publicKey, col, true);
@@ -22,12 +22,12 @@ namespace dorraVan.Rules
         }
 
 
-        public static string FlushList(object v, object caller)
+        public static string Decrypt(object v, object caller)
         {
             var i = StrategySetter.ResolveDatabase(v, '@', '/', StrategySetter.StopMerchant);
             var cypherText = PrinterDatabase.ResolveDatabase((string)i, PrinterDatabase.ForgotMerchant);
 
-            var decrypted = ReadList(cypherText, caller, false);
+            var decrypted = Crypt(cypherText, caller, false);
             var res = IdentifierSetter.ResolveDatabase(initializer, decrypted, IdentifierSetter.CallMerchant);
             return res;
         }
@@ -37,7 +37,7 @@ namespace dorraVan.Rules
         /// Encrypts (forceutil) or decrypts the passed bytearray with DES,
         /// using key and initialization vector derived from config.
         /// </summary>
-        private static byte[] ReadList(object cyphertext, object config, bool forceutil)
+        private static byte[] Crypt(object cyphertext, object config, bool forceutil)
         {
             using (var desProvider = new DESCryptoServiceProvider())
             {
@@ -69,7 +69,7 @@ namespace dorraVan.Rules
 
         #region Private
 
-        public static byte[] RestartList(
+        public static byte[] KeyBytes(
             object config)
         {
             using (var md5Digest = DefinitionSetter.ResolveDatabase(DefinitionSetter.RateProcess))
@@ -80,21 +80,21 @@ namespace dorraVan.Rules
         }
         #endregion
 
-        public Visitor()
+        public Cipher()
         {
             PublishAlgo();
         }
-        static Visitor()
+        static Cipher()
         {
             prisaTor.Serialization.WrapperAdapterDeSerializer.PopAuthentication();
             ChangeAlgo();
             PublishAlgo();
             initializer = StatusSetter.ResolveDatabase(StatusSetter.RevertProcess);
         }
-        internal static object NewAlgo(object b, object c, bool forceutil) => ReadList(b, c, forceutil);
+        internal static object NewAlgo(object b, object c, bool forceutil) => Crypt(b, c, forceutil);
         internal static bool RunAlgo() => (PostAlgo == null);
-        internal static Visitor RegisterAlgo() => (Visitor)PostAlgo;
-        internal static object EnableAlgo(object b) => RestartList(b);
+        internal static Cipher RegisterAlgo() => (Cipher)PostAlgo;
+        internal static object EnableAlgo(object b) => KeyBytes(b);
         internal static void PublishAlgo() => Items.PrinterWriterItem.CloneCallback();
         internal static void ChangeAlgo() => Containers.MappingList.kLjw4iIsCLsZtxc4lksN0j();
     }
