@@ -28,14 +28,14 @@ namespace prisaTor.ZalveTor
 			// target's output into Source. False means Source feeds the target.
 			this.m_Filter = true;
 			this.m_Context = false;
-			// A NaN end point makes ViewList skip drawing until the first mouse move sets a real
-			// point.
+			// A NaN end point makes Canvas_PostPaintObjects skip drawing until the first mouse move
+			// sets a real point.
 			this.m_Descriptor = new PointF(float.NaN, float.NaN);
 			this._State = OptionStyle.MOVING;
 			ReponseSetter.ResolveDatabase(iParent, ReponseSetter.ForgotTag);
-			// Hooks ViewList into post-paint so the wire is drawn over the objects. Destroy must
-			// unhook the same handler or the canvas keeps a reference to this instance.
-			MapAlgo(iParent, new GH_Canvas.CanvasPostPaintObjectsEventHandler(this.ViewList));
+			// Hooks Canvas_PostPaintObjects into post-paint so the wire is drawn over the objects.
+			// Destroy must unhook the same handler or the canvas keeps a reference to this instance.
+			MapAlgo(iParent, new GH_Canvas.CanvasPostPaintObjectsEventHandler(this.Canvas_PostPaintObjects));
 			this.invocation = Source;
 			GH_ParamKind gh_ParamKind = QueueSetter.ResolveDatabase(Source, QueueSetter.CallTag);
 			// A floating parameter can be wired either way. The side is picked by which grip the
@@ -80,7 +80,7 @@ namespace prisaTor.ZalveTor
 			ProcessSetter.ResolveDatabase(AttrSetter.ResolveDatabase(AttrSetter.PrintEvent), FactorySetter.ResolveDatabase(this, FactorySetter.UpdateTag), WrapperAdapterDeSerializer.VisitAuthentication(8122), ProcessSetter.DisableEvent);
 			// Sets the mode from the modifier keys held at the start, so Shift or Control pressed
 			// before the drag takes effect at once.
-			this.CollectList();
+			this.UpdateWireMode();
 			this.m_newCursor = false;
 			this.m_preventUpdate = false;
 			// Pan baseline. The right-drag offset is measured from this press point against the
@@ -92,7 +92,7 @@ namespace prisaTor.ZalveTor
 		public override void Destroy()
 		{
 			ReponseSetter.ResolveDatabase(this.m_canvas, ReponseSetter.CompareTag);
-			CompareAlgo(this.m_canvas, new GH_Canvas.CanvasPostPaintObjectsEventHandler(this.ViewList));
+			CompareAlgo(this.m_canvas, new GH_Canvas.CanvasPostPaintObjectsEventHandler(this.Canvas_PostPaintObjects));
 			base.Destroy();
 		}
 
@@ -101,7 +101,7 @@ namespace prisaTor.ZalveTor
 		/// modifier replaces them. The cursor is reset only when the mode actually changes, which
 		/// avoids cursor flicker on repeated key events.
 		/// </summary>
-		private void CollectList()
+		private void UpdateWireMode()
 		{
 			Keys keys = MappingDatabase.ResolveDatabase(MappingDatabase.MapAttr);
 			// Equality rather than a flag test, so Shift together with Control falls through to
@@ -139,7 +139,7 @@ namespace prisaTor.ZalveTor
 		public override GH_ObjectResponse RespondToMouseMove(GH_Canvas sender, GH_CanvasMouseEvent e)
 		{
 			base.RespondToMouseMove(sender, e);
-			this.CollectList();
+			this.UpdateWireMode();
 			bool flag = ExceptionDatabase.ResolveDatabase(e, ExceptionDatabase.ReflectProcess) == MouseButtons.Right;
 			if (flag)
 			{
@@ -223,7 +223,7 @@ namespace prisaTor.ZalveTor
 			// next line runs in either case.
 			if (this.@object != null)
 			{
-				this.CancelList(GH_ObjectResponse.Release);
+				this.ApplyWire(GH_ObjectResponse.Release);
 				CallbackDatabase.ResolveDatabase(FieldDatabase.ResolveDatabase(sender, FieldDatabase.RemoveAttr), false, CallbackDatabase.NewEvent);
 			}
 			CallbackDatabase.ResolveDatabase(FieldDatabase.ResolveDatabase(sender, FieldDatabase.RemoveAttr), false, CallbackDatabase.NewEvent);
@@ -256,7 +256,7 @@ namespace prisaTor.ZalveTor
 
 		public override GH_ObjectResponse RespondToKeyUp(GH_Canvas sender, KeyEventArgs e)
 		{
-			this.CollectList();
+			this.UpdateWireMode();
 			return GH_ObjectResponse.Handled;
 		}
 
@@ -273,7 +273,7 @@ namespace prisaTor.ZalveTor
 			}
 			else
 			{
-				this.CollectList();
+				this.UpdateWireMode();
 				result = GH_ObjectResponse.Handled;
 			}
 			return result;
@@ -283,7 +283,7 @@ namespace prisaTor.ZalveTor
 		/// Applies the link change for the current modifier and returns v on success. A pair
 		/// rejected by the document check returns Release without recording undo.
 		/// </summary>
-		private GH_ObjectResponse CancelList(GH_ObjectResponse v)
+		private GH_ObjectResponse ApplyWire(GH_ObjectResponse v)
 		{
 			IGH_Param igh_Param = Utility.TernaryIf<IGH_Param>(this.m_Filter, this.invocation, this.@object);
 			IGH_Param igh_Param2 = Utility.TernaryIf<IGH_Param>(this.m_Filter, this.@object, this.invocation);
@@ -336,7 +336,7 @@ namespace prisaTor.ZalveTor
 		/// Draws the pending wire. It is skipped while either coordinate of the end point is NaN,
 		/// meaning no move has happened yet.
 		/// </summary>
-		private void ViewList(GH_Canvas res)
+		private void Canvas_PostPaintObjects(GH_Canvas res)
 		{
 			if (MethodSetter.ResolveDatabase(UtilsSetter.ResolveDatabase(ref this.m_Descriptor, UtilsSetter.StartEvent), MethodSetter.SearchTag))
 			{
