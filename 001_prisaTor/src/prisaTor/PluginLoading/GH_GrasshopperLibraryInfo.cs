@@ -37,7 +37,7 @@ namespace prisaTor.PluginLoading
     {
       // The value is cast with "as", so anything that is not a string gives null instead of
       // throwing.
-      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1028) as string; }
+      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1028); }
     }
 
     /// <summary>
@@ -45,7 +45,7 @@ namespace prisaTor.PluginLoading
     /// </summary>
     public override string AssemblyDescription
     {
-      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1052) as string; }
+      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1052); }
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ namespace prisaTor.PluginLoading
     /// </summary>
     public override string AssemblyVersion
     {
-      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1172) as string; }
+      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1172); }
     }
 
     /// <summary>
@@ -80,7 +80,7 @@ namespace prisaTor.PluginLoading
     /// </summary>
     public override string AuthorName
     {
-      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1198) as string; }
+      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1198); }
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ namespace prisaTor.PluginLoading
     /// </summary>
     public override string AuthorContact
     {
-      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1230) as string; }
+      get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1230); }
     }
     #endregion
 

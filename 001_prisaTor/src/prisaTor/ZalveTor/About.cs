@@ -21,7 +21,7 @@ namespace prisaTor.ZalveTor
     {
         public About()
         {
-            this.Name = prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(646) as string;
+            this.Name = prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(646);
             // The icon is chosen once, when the button is built, so a later change in licence
             // state does not update it.
             if (prisaTor.PluginLoading.Astrict.ShowWarningMessage())
@@ -34,7 +34,7 @@ namespace prisaTor.ZalveTor
             }
             this.ImageScaling = ToolStripItemImageScaling.SizeToFit;
             this.Padding = new Padding(1, 1, 1, 1);
-            this.ToolTipText = prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1276) as string;
+            this.ToolTipText = prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1276);
             this.Load();
             // Uses MouseUp rather than Click so the handler can tell the left and right buttons
             // apart.
@@ -60,7 +60,7 @@ namespace prisaTor.ZalveTor
                 System.Windows.Forms.ContextMenuStrip mMenu = new System.Windows.Forms.ContextMenuStrip();
 
                 // toolbar
-                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(586) as string, null, (object sender2, EventArgs e2) =>
+                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(586), null, (object sender2, EventArgs e2) =>
                 {
                     // The new location is stored before the calls below, which take only the
                     // canvas as input. The toolbar option, unlike the edge options, does not call
@@ -69,42 +69,42 @@ namespace prisaTor.ZalveTor
                     prisaTor.PluginLoading.AssemblyPriority.ShowToolButtons(Grasshopper.Instances.ActiveCanvas);
                     // All options save under the same settings key. The saved value is the same
                     // string as the menu label, so a label and its saved value cannot drift apart.
-                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608) as string, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(586) as string);
+                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(586));
                 }));
                 mMenu.Items.Add(new System.Windows.Forms.ToolStripSeparator());
                 // left
-                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1406) as string, null, (object sender2, EventArgs e2) =>
+                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1406), null, (object sender2, EventArgs e2) =>
                 {
                     prisaTor.PluginLoading.AssemblyPriority.stripLocation = prisaTor.PluginLoading.AssemblyPriority.prisaTorStripLocation.Left;
                     prisaTor.PluginLoading.AssemblyPriority.ShowToolButtons(Grasshopper.Instances.ActiveCanvas);
                     // Runs after ShowToolButtons, so the strip is shown before it is moved to the
                     // chosen edge.
                     prisaTor.PluginLoading.AssemblyPriority.ChangeStripLocation(Grasshopper.Instances.ActiveCanvas);
-                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608) as string, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1406) as string);
+                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1406));
                 }));
                 // top
-                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1418) as string, null, (object sender2, EventArgs e2) =>
+                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1418), null, (object sender2, EventArgs e2) =>
                 {
                     prisaTor.PluginLoading.AssemblyPriority.stripLocation = prisaTor.PluginLoading.AssemblyPriority.prisaTorStripLocation.Top;
                     prisaTor.PluginLoading.AssemblyPriority.ShowToolButtons(Grasshopper.Instances.ActiveCanvas);
                     prisaTor.PluginLoading.AssemblyPriority.ChangeStripLocation(Grasshopper.Instances.ActiveCanvas);
-                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608) as string, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1418) as string);
+                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1418));
                 }));
                 // right
-                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1428) as string, null, (object sender2, EventArgs e2) =>
+                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1428), null, (object sender2, EventArgs e2) =>
                 {
                     prisaTor.PluginLoading.AssemblyPriority.stripLocation = prisaTor.PluginLoading.AssemblyPriority.prisaTorStripLocation.Right;
                     prisaTor.PluginLoading.AssemblyPriority.ShowToolButtons(Grasshopper.Instances.ActiveCanvas);
                     prisaTor.PluginLoading.AssemblyPriority.ChangeStripLocation(Grasshopper.Instances.ActiveCanvas);
-                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608) as string, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1428) as string);
+                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1428));
                 }));
                 // bottom
-                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1442) as string, null, (object sender2, EventArgs e2) =>
+                mMenu.Items.Add(new System.Windows.Forms.ToolStripMenuItem(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1442), null, (object sender2, EventArgs e2) =>
                 {
                     prisaTor.PluginLoading.AssemblyPriority.stripLocation = prisaTor.PluginLoading.AssemblyPriority.prisaTorStripLocation.Bottom;
                     prisaTor.PluginLoading.AssemblyPriority.ShowToolButtons(Grasshopper.Instances.ActiveCanvas);
                     prisaTor.PluginLoading.AssemblyPriority.ChangeStripLocation(Grasshopper.Instances.ActiveCanvas);
-                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608) as string, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1442) as string);
+                    Grasshopper.Instances.Settings.SetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(608), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1442));
                 }));
                 // Show!!
                 mMenu.Show(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
