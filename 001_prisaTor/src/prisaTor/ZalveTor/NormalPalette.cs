@@ -19,14 +19,14 @@ namespace prisaTor.ZalveTor
     /// </summary>
     public class NormalPalette : ToolStripButton
     {
-        private PaletteCoverHintForm m_Algo;
-        private GH_PaletteStyle m_Info;
-        private GH_PaletteStyle _Page;
-        private GH_PaletteStyle request;
-        private GH_PaletteStyle m_Proxy;
-        private GH_PaletteStyle model;
-        private Color _Mapper;
-        private Color _Utils;
+        private PaletteCoverHintForm coverHintForm;
+        private GH_PaletteStyle savedNormal;
+        private GH_PaletteStyle savedHidden;
+        private GH_PaletteStyle savedLocked;
+        private GH_PaletteStyle savedWarning;
+        private GH_PaletteStyle savedError;
+        private Color savedWireDefault;
+        private Color savedWireEmpty;
         /// <summary>
         /// The static helpers run once per type, before any instance is created, and in this order.
         /// </summary>
@@ -43,7 +43,7 @@ namespace prisaTor.ZalveTor
         public NormalPalette()
         {
             NormalPalette.GetPrototype();
-            this.m_Algo = new PaletteCoverHintForm();
+            this.coverHintForm = new PaletteCoverHintForm();
             this.InitializeButton();
             this.Load();
             base.MouseDown += new MouseEventHandler(this.OnButtonMouseDown);
@@ -78,7 +78,7 @@ namespace prisaTor.ZalveTor
             {
                 base.Image = (Image)NormalPalette.LoginPrototype();
                 base.Text = (string)NormalPalette.SortPrototype(5658);
-                this.RegisterTokenizer();
+                this.ApplyGreyPalette();
                 base.Checked = true;
                 // The state is saved in the host settings, and InitializeButton reads it back on the
                 // next load. The value written here must match the one compared there for the
@@ -96,7 +96,7 @@ namespace prisaTor.ZalveTor
             {
                 base.Image = (Image)NormalPalette.VisitPrototype();
                 base.Text = (string)prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(5888);
-                this.FindTokenizer();
+                this.RestorePalette();
                 base.Checked = false;
                 Instances.Settings.SetValue((string)NormalPalette.SortPrototype(492), (string)NormalPalette.SortPrototype(478));
                 if (iGH_Widget != null && !iGH_Widget.Visible)
@@ -118,7 +118,7 @@ namespace prisaTor.ZalveTor
                 this.SetActive(base.Checked);
             }
         }
-        private void RegisterTokenizer()
+        private void ApplyGreyPalette()
         {
             // Light grey fill (200,200,200) with a dark grey edge (50,50,50) and black text;
             // color4 is also opaque black and colours both wire kinds.
@@ -141,16 +141,16 @@ namespace prisaTor.ZalveTor
         /// This reloads from the registry on every switch-off instead of trusting the fields, so
         /// the restored colours always come from the stored backup.
         /// </summary>
-        private void FindTokenizer()
+        private void RestorePalette()
         {
             this.ReadSetting();
-            GH_Skin.palette_normal_standard = this.m_Info;
-            GH_Skin.palette_hidden_standard = this._Page;
-            GH_Skin.palette_locked_standard = this.request;
-            GH_Skin.palette_warning_standard = this.m_Proxy;
-            GH_Skin.palette_error_standard = this.model;
-            GH_Skin.wire_default = this._Mapper;
-            GH_Skin.wire_empty = this._Utils;
+            GH_Skin.palette_normal_standard = this.savedNormal;
+            GH_Skin.palette_hidden_standard = this.savedHidden;
+            GH_Skin.palette_locked_standard = this.savedLocked;
+            GH_Skin.palette_warning_standard = this.savedWarning;
+            GH_Skin.palette_error_standard = this.savedError;
+            GH_Skin.wire_default = this.savedWireDefault;
+            GH_Skin.wire_empty = this.savedWireEmpty;
         }
         /// <summary>
         /// Hex is tried first so ARGB strings round-trip. For example, "ffc8c8c8" parses as the
@@ -168,7 +168,7 @@ namespace prisaTor.ZalveTor
         }
         /// <summary>
         /// If the key is absent, nothing is loaded and the backup fields keep whatever values they
-        /// already hold. FindTokenizer then applies those values as they are.
+        /// already hold. RestorePalette then applies those values as they are.
         /// </summary>
         public void ReadSetting()
         {
@@ -196,13 +196,13 @@ namespace prisaTor.ZalveTor
                 string wireEmpty = registryKey.GetValue(prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(6808).ToString(), prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(6830).ToString()).ToString();
                 // The key is closed before parsing, so a failure in ToColor cannot leave it open.
                 registryKey.Close();
-                this.m_Info = new GH_PaletteStyle(NormalPalette.ToColor(normalFill), NormalPalette.ToColor(normalEdge), NormalPalette.ToColor(normalText));
-                this._Page = new GH_PaletteStyle(NormalPalette.ToColor(hiddenFill), NormalPalette.ToColor(hiddenEdge), NormalPalette.ToColor(hiddenText));
-                this.request = new GH_PaletteStyle(NormalPalette.ToColor(lockedFill), NormalPalette.ToColor(lockedEdge), NormalPalette.ToColor(lockedText));
-                this.m_Proxy = new GH_PaletteStyle(NormalPalette.ToColor(warningFill), NormalPalette.ToColor(warningEdge), NormalPalette.ToColor(warningText));
-                this.model = new GH_PaletteStyle(NormalPalette.ToColor(errorFill), NormalPalette.ToColor(errorEdge), NormalPalette.ToColor(errorText));
-                this._Mapper = NormalPalette.ToColor(wireDefault);
-                this._Utils = NormalPalette.ToColor(wireEmpty);
+                this.savedNormal = new GH_PaletteStyle(NormalPalette.ToColor(normalFill), NormalPalette.ToColor(normalEdge), NormalPalette.ToColor(normalText));
+                this.savedHidden = new GH_PaletteStyle(NormalPalette.ToColor(hiddenFill), NormalPalette.ToColor(hiddenEdge), NormalPalette.ToColor(hiddenText));
+                this.savedLocked = new GH_PaletteStyle(NormalPalette.ToColor(lockedFill), NormalPalette.ToColor(lockedEdge), NormalPalette.ToColor(lockedText));
+                this.savedWarning = new GH_PaletteStyle(NormalPalette.ToColor(warningFill), NormalPalette.ToColor(warningEdge), NormalPalette.ToColor(warningText));
+                this.savedError = new GH_PaletteStyle(NormalPalette.ToColor(errorFill), NormalPalette.ToColor(errorEdge), NormalPalette.ToColor(errorText));
+                this.savedWireDefault = NormalPalette.ToColor(wireDefault);
+                this.savedWireEmpty = NormalPalette.ToColor(wireEmpty);
             }
         }
         /// <summary>
