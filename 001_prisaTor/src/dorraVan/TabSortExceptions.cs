@@ -28,7 +28,7 @@ namespace dorraVan
             // This stays null and is never assigned a container, so the container branch in
             // Dispose is skipped unless the field is set elsewhere.
             pageList = null;
-            EnableAuthentication();
+            InitializeComponent();
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace dorraVan
         /// <summary>
         /// Runs on every text change, so _text always matches the box while the form is open.
         /// </summary>
-        private void CalcAuthentication(object def, EventArgs col)
+        private void richTextBox1_TextChanged(object sender, EventArgs e)
         {
             _text = UtilsDatabase.ResolveDatabase(richTextBox1, UtilsDatabase.ConnectMerchant);
         }
@@ -54,7 +54,7 @@ namespace dorraVan
         /// Reads the box again on close, so _text holds the final text even if no change event
         /// fired.
         /// </summary>
-        private void PostAuthentication(object ident, FormClosedEventArgs second)
+        private void TabSortExceptions_FormClosed(object sender, FormClosedEventArgs e)
         {
             _text = UtilsDatabase.ResolveDatabase(richTextBox1, UtilsDatabase.ConnectMerchant);
         }
@@ -63,7 +63,7 @@ namespace dorraVan
         /// Layout order matters. The split container and this form are suspended first and resumed
         /// last, so the docking, sizes and splitter distance below are applied in one layout pass.
         /// </summary>
-        private void EnableAuthentication()
+        private void InitializeComponent()
         {
             richTextBox1 = new RichTextBox();
             _RequestList = new SplitContainer();
@@ -83,7 +83,7 @@ namespace dorraVan
             // The tab order is text box 1, split container 2, label 0.
             GetterDatabase.ResolveDatabase(richTextBox1, 1, GetterDatabase.ViewMerchant);
             DecoratorDatabase.ResolveDatabase(richTextBox1, "", DecoratorDatabase.PrintProcess);
-            ProcessDatabase.ResolveDatabase(richTextBox1, new EventHandler(CalcAuthentication), ProcessDatabase.InitSchema);
+            ProcessDatabase.ResolveDatabase(richTextBox1, new EventHandler(richTextBox1_TextChanged), ProcessDatabase.InitSchema);
 
             PolicyDatabase.ResolveDatabase(_RequestList, DockStyle.Fill, PolicyDatabase.SetupMerchant);
             // Panel2 is fixed, so when the form resizes only Panel1 changes height.
@@ -129,7 +129,7 @@ namespace dorraVan
             DecoratorDatabase.ResolveDatabase(this, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(19162), DecoratorDatabase.IncludeMerchant);
             ReponseDatabase.ResolveDatabase(this, new Padding(5), ReponseDatabase.StartSchema);
             DecoratorDatabase.ResolveDatabase(this, prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(18994), DecoratorDatabase.PrintProcess);
-            ExporterAttr.ResolveDatabase(this, new FormClosedEventHandler(PostAuthentication), ExporterAttr.RestartCustomer);
+            ExporterAttr.ResolveDatabase(this, new FormClosedEventHandler(TabSortExceptions_FormClosed), ExporterAttr.RestartCustomer);
 
             CallbackDatabase.ResolveDatabase(MessageAttr.ResolveDatabase(_RequestList, MessageAttr.LoginMerchant), false, CallbackDatabase.ComputeError);
             CallbackDatabase.ResolveDatabase(MessageAttr.ResolveDatabase(_RequestList, MessageAttr.InterruptMerchant), false, CallbackDatabase.ComputeError);

@@ -38,11 +38,11 @@ namespace dorraVan
             _DefinitionList = null;
             // The controls must exist before the info panel is filled below. Otherwise m_InfoList
             // would still be null.
-            CloneAuthentication();
+            InitializeComponent();
             var def = WrapperAdapterDeSerializer.VisitAuthentication(10940);
             // The list of tab names comes from the Grasshopper ribbon at the moment the form
             // opens. It is not refreshed later.
-            var ivk = RevertReg();
+            var ivk = GetRibbonTabNames();
             var first = ExceptionSetter.ResolveDatabase(def, ivk, ExceptionSetter.DefineProcess);
 
             // The info panel is filled once, from the tab names, when the form is built.
@@ -52,7 +52,7 @@ namespace dorraVan
         /// <summary>
         /// Returns one string for each toolbar tab found in the Grasshopper ribbon.
         /// </summary>
-        private List<string> RevertReg()
+        private List<string> GetRibbonTabNames()
         {
             var val = prisaTor.ZalveTor.TabFunctions.GetGHRibbon();
 
@@ -64,7 +64,7 @@ namespace dorraVan
             return second;
         }
 
-        private void CheckAuthentication(object def, EventArgs ivk)
+        private void richTextBox1_TextChanged(object sender, EventArgs e)
         {
             // The selected mode name is the dictionary key. A name not in the dictionary leaves
             // the stored values unchanged, but _text still mirrors the editor.
@@ -86,14 +86,14 @@ namespace dorraVan
             _text = UtilsDatabase.ResolveDatabase(richTextBox1, UtilsDatabase.ConnectMerchant);
         }
 
-        private void AwakeAuthentication(object last, FormClosedEventArgs reg)
+        private void TabSortExceptions2_FormClosed(object sender, FormClosedEventArgs e)
         {
             // The editor text is captured again when the form closes, for callers that read _text
             // after the dialog ends.
             _text = UtilsDatabase.ResolveDatabase(richTextBox1, UtilsDatabase.ConnectMerchant);
         }
 
-        private void ResetAuthentication(object value, EventArgs second)
+        private void button1_Click(object sender, EventArgs e)
         {
             var def = new AddNewOptionForm();
 
@@ -121,7 +121,7 @@ namespace dorraVan
             StructAttr.ResolveDatabase(def.textBox1, StructAttr.MapCustomer);
         }
 
-        private void ListAuthentication(object info, EventArgs b)
+        private void button2_Click(object sender, EventArgs e)
         {
             // The selected index is read before anything is removed, because the clamping below
             // needs the position the user had selected.
@@ -164,7 +164,7 @@ namespace dorraVan
             }
         }
 
-        private void CallAuthentication(object first, EventArgs ivk)
+        private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
         {
             // The selection can change before formModesValues has been assigned, so a null
             // dictionary is ignored instead of throwing.
@@ -201,7 +201,7 @@ namespace dorraVan
             base.Dispose(disposing);
         }
 
-        private void CloneAuthentication()
+        private void InitializeComponent()
         {
             richTextBox1 = new RichTextBox();
             _ItemList = new TableLayoutPanel();
@@ -227,7 +227,7 @@ namespace dorraVan
             InstanceDatabase.ResolveDatabase(richTextBox1, new System.Drawing.Size(210, 147), InstanceDatabase.SortDatabase);
             GetterDatabase.ResolveDatabase(richTextBox1, 1, GetterDatabase.ViewMerchant);
             DecoratorDatabase.ResolveDatabase(richTextBox1, "", DecoratorDatabase.PrintProcess);
-            ProcessDatabase.ResolveDatabase(richTextBox1, new EventHandler(CheckAuthentication), ProcessDatabase.InitSchema);
+            ProcessDatabase.ResolveDatabase(richTextBox1, new EventHandler(richTextBox1_TextChanged), ProcessDatabase.InitSchema);
 
             // // _ItemList
             // //
@@ -302,7 +302,7 @@ namespace dorraVan
             InstanceDatabase.ResolveDatabase(comboBox1, new System.Drawing.Size(108, 20), InstanceDatabase.SortDatabase);
             GetterDatabase.ResolveDatabase(comboBox1, 0, GetterDatabase.ViewMerchant);
             // Changing the selected mode reloads the editor with that mode's values.
-            ProcessDatabase.ResolveDatabase(comboBox1, new EventHandler(CallAuthentication), ProcessDatabase.FindSchema);
+            ProcessDatabase.ResolveDatabase(comboBox1, new EventHandler(comboBox1_SelectedIndexChanged), ProcessDatabase.FindSchema);
 
             // // button1
             // //
@@ -314,7 +314,7 @@ namespace dorraVan
             DecoratorDatabase.ResolveDatabase(button1, WrapperAdapterDeSerializer.VisitAuthentication(18790), DecoratorDatabase.PrintProcess);
             CallbackDatabase.ResolveDatabase(button1, true, CallbackDatabase.CheckMerchant);
             // The first button opens the add-mode dialog.
-            ProcessDatabase.ResolveDatabase(button1, new EventHandler(ResetAuthentication), ProcessDatabase.ListMerchant);
+            ProcessDatabase.ResolveDatabase(button1, new EventHandler(button1_Click), ProcessDatabase.ListMerchant);
 
             // // button2
             // //
@@ -326,7 +326,7 @@ namespace dorraVan
             DecoratorDatabase.ResolveDatabase(button2, WrapperAdapterDeSerializer.VisitAuthentication(18796), DecoratorDatabase.PrintProcess);
             CallbackDatabase.ResolveDatabase(button2, true, CallbackDatabase.CheckMerchant);
             // The second button removes the selected mode.
-            ProcessDatabase.ResolveDatabase(button2, new EventHandler(ListAuthentication), ProcessDatabase.ListMerchant);
+            ProcessDatabase.ResolveDatabase(button2, new EventHandler(button2_Click), ProcessDatabase.ListMerchant);
 
             // 
             // algoList
@@ -378,7 +378,7 @@ namespace dorraVan
                 DecoratorDatabase.PrintProcess);
 
             // The FormClosed handler is what keeps _text current when the form closes.
-            ExporterAttr.ResolveDatabase(this, new FormClosedEventHandler(AwakeAuthentication), ExporterAttr.RestartCustomer);
+            ExporterAttr.ResolveDatabase(this, new FormClosedEventHandler(TabSortExceptions2_FormClosed), ExporterAttr.RestartCustomer);
             CallbackDatabase.ResolveDatabase(_ItemList, false, CallbackDatabase.ComputeError);
             CallbackDatabase.ResolveDatabase(m_ConfigurationList, false, CallbackDatabase.ComputeError);
             // Layout is resumed here and not earlier, so the tables are laid out once, with every
