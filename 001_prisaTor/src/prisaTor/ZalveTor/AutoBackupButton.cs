@@ -20,7 +20,7 @@ namespace prisaTor.ZalveTor
         /// </summary>
         public int m_interval = 0;
 
-        System.Timers.Timer m_Item = new System.Timers.Timer();
+        System.Timers.Timer m_Timer = new System.Timers.Timer();
         Stopwatch m_Watch = new Stopwatch();
 
         #endregion
@@ -149,10 +149,10 @@ namespace prisaTor.ZalveTor
         /// <summary>
         /// Switch the backup on or off, update the icon and store the state.
         /// </summary>
-        /// <param name="createreference">Whether the backup is on.</param>
-        private void SetBackupState(bool createreference)
+        /// <param name="active">Whether the backup is on.</param>
+        private void SetBackupState(bool active)
         {
-            if (createreference)
+            if (active)
             {
                 Image = dorraVan.prisaTor_Res.prisaTor_AutoBackupOn;
                 ToolTipText = GetString(4798);
@@ -223,12 +223,12 @@ namespace prisaTor.ZalveTor
             // total is 0 * 60 + 30 = 30.
             m_interval = Grasshopper.Instances.Settings.GetValue(GetString(5350), 0) * 60 + Grasshopper.Instances.Settings.GetValue(GetString(5384), 30);
             this.m_Watch.Start();
-            this.m_Item.Enabled = true;
+            this.m_Timer.Enabled = true;
             // The Interval is the total multiplied by 60,000 ms, so 30 becomes 1,800,000 ms.
-            this.m_Item.Interval = (double)this.m_interval * 60.0 * 1000.0;
+            this.m_Timer.Interval = this.m_interval * 60.0 * 1000.0;
             // Each call adds one subscription, and EndTimer removes one. Start and End calls must
             // stay paired, or a tick would run Backup more than once.
-            this.m_Item.Elapsed += new System.Timers.ElapsedEventHandler(TimerActive);
+            this.m_Timer.Elapsed += new System.Timers.ElapsedEventHandler(TimerActive);
         }
         /// <summary>
         /// End timer.
@@ -237,10 +237,10 @@ namespace prisaTor.ZalveTor
         {
             this.m_Watch.Stop();
             this.m_Watch.Reset();
-            this.m_Item.Enabled = false;
+            this.m_Timer.Enabled = false;
             // A new delegate for the same static method is equal to the one added, so this removes
             // one earlier subscription.
-            this.m_Item.Elapsed -= new System.Timers.ElapsedEventHandler(TimerActive);
+            this.m_Timer.Elapsed -= new System.Timers.ElapsedEventHandler(TimerActive);
         }
         /// <summary>
         /// Periodic backup.

@@ -18,7 +18,7 @@ namespace prisaTor.ZalveTor
     {
         public bool isActive;
         
-        private int _Product;
+        private int wireClicks;
 
         static EasyWireButton()
         {
@@ -34,7 +34,7 @@ namespace prisaTor.ZalveTor
         {
             PrinterWriterItem.CloneCallback();
             isActive = false;
-            _Product = 0;
+            wireClicks = 0;
             InitializeButton();
             Load();
             StructDatabase.ResolveDatabase(this, new MouseEventHandler(OnButtonMouseDown), StructDatabase.CheckSetter);
@@ -116,12 +116,12 @@ namespace prisaTor.ZalveTor
             bool flag = (RefSetter.ResolveDatabase(selection, RefSetter.RevertEvent) == Keys.Escape);
             if (flag)
             {
-                _Product = 0;
+                wireClicks = 0;
             }
         }
         
         /// <summary>
-        /// _Product is 0 or 1 and tracks a started wire. A first click on a parameter sets it to 1
+        /// wireClicks is 0 or 1 and tracks a started wire. A first click on a parameter sets it to 1
         /// and starts a wire. A second click on a parameter sets it back to 0 and starts nothing. A
         /// click on a widget or on empty canvas also sets it to 0.
         /// </summary>
@@ -143,7 +143,7 @@ namespace prisaTor.ZalveTor
             {
                 GH_ObjectSpecies gH_ObjectSpecies = ProxySetter.ResolveDatabase(gH_RelevantObjectData, ProxySetter.DestroyProcess);
                 // Only these three species values go on. Any other object under the cursor ends
-                // the click, and _Product is left as it is.
+                // the click, and wireClicks is left as it is.
                 if (!(((int) gH_ObjectSpecies == 256) || ((int) gH_ObjectSpecies == 512) || ((int) gH_ObjectSpecies == 768)))
                 {
                     return;
@@ -162,20 +162,20 @@ namespace prisaTor.ZalveTor
                     }
                     return;
                 }
-                if (_Product == 0)
+                if (wireClicks == 0)
                 {
-                    _Product++;
+                    wireClicks++;
                     RulesSetter.ResolveDatabase(gH_Canvas, new GH_WireInteraction3(gH_Canvas, config, TestsSetter.ResolveDatabase(gH_RelevantObjectData, TestsSetter.CloneProcess)), RulesSetter.WriteProcess);
                     return;
                 }
-                _Product = 0;
+                wireClicks = 0;
                 return;
             }
             // A hit on a canvas widget takes priority over box selection. The click resets the
             // pending wire and stops here.
             if (FindWidgetAt(SetterDatabase.ResolveDatabase(config, SetterDatabase.ComputeProcess)) >= 0)
             {
-                _Product = 0;
+                wireClicks = 0;
                 return;
             }
             bool flag = (MappingDatabase.ResolveDatabase(MappingDatabase.MapAttr) & Keys.Shift) == Keys.Shift;
@@ -198,7 +198,7 @@ namespace prisaTor.ZalveTor
             // Box selection starts on every click that gets this far, whether or not the selection
             // was cleared.
             RulesSetter.ResolveDatabase(gH_Canvas, new GH_WindowSelectInteraction(gH_Canvas, config), RulesSetter.WriteProcess);
-            _Product = 0;
+            wireClicks = 0;
         }
         
         /// <summary>
