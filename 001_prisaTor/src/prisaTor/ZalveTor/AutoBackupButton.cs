@@ -269,7 +269,7 @@ namespace prisaTor.ZalveTor
         }
         #endregion
 
-        #region manually
+        #region Strings
         internal static string GetString(int res_Ptr) => prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(res_Ptr);
 
         #endregion
