@@ -35,8 +35,6 @@ namespace prisaTor.PluginLoading
     /// </summary>
     public override string AssemblyName
     {
-      // The value is cast with "as", so anything that is not a string gives null instead of
-      // throwing.
       get { return prisaTor.Serialization.WrapperAdapterDeSerializer.VisitAuthentication(1028); }
     }
 
