@@ -44,7 +44,7 @@ namespace tOposCore.Model.Parameters
 
         public static float YoungUnitSingle
         {
-            get { return (1f); }
+            get { return 1f; }
         }
 
         public double Poisson
