@@ -122,7 +122,7 @@ namespace topos
             int ndopt = 1;
             double ratio = 0.0;
             DA.GetData(4, ref ratio);
-            int[] passive = domain.passive;
+            int[] passive = domain.passive; // different here comparing with desgin space!
             Plane plane = Plane.WorldXY;
             plane.Origin = A;
             Rectangle3d rec = new Rectangle3d(plane, A, Z);
